@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Sirenix.OdinInspector;
+
+namespace com.RalleVel.DeathTycoon
+{
+    /// <summary>
+    /// Stores named snapshots of the game state, serialized with the component.
+    /// </summary>
+    public class GamePresetsManager : SerializedSingleton<GamePresetsManager>
+    {
+        [SerializeField, ShowInInspector]
+        private List<GamePreset> _gamePresets;
+
+        public List<GamePreset> GamePresets { get { return _gamePresets; } }
+
+        /// <summary>
+        /// Names do not have to be unique; a repeated name adds another entry.
+        /// </summary>
+        public void SaveCurrentGameStateAsPreset(string name)
+        {
+            DeathTycoonData_v1 gameState = new DeathTycoonData_v1();
+            // FillData fills the new object from the current game state.
+            gameState.FillData();
+            _gamePresets.Add(new GamePreset(name, gameState));
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using UnityEngine;
+using TMPro;
+using com.RalleVel.GameFramework;
+
+namespace com.RalleVel.DeathTycoon
+{
+    /// <summary>
+    /// Shows the hard currency balance and refreshes it on every change event.
+    /// </summary>
+    [RequireComponent(typeof(TMP_Text))]
+    public class HardCurrencyText : BetterBehaviour
+    {
+        private TMP_Text _hardCurrencyText;
+
+        protected void Awake()
+        {
+            _hardCurrencyText = GetComponent<TMP_Text>();
+        }
+
+        private void OnDestroy()
+        {
+            // The HasInstance check prevents errors when EconomyView is destroyed first, for
+            // example during scene teardown.
+            if (EconomyView.HasInstance)
+            {
+                EconomyView.Instance.OnHardCurrencyChange -= EconomyController_OnHardCurrencyChange;
+            }
+        }
+
+        private void OnDisable()
+        {
+            if (EconomyView.HasInstance)
+            {
+                EconomyView.Instance.OnHardCurrencyChange -= EconomyController_OnHardCurrencyChange;
+            }
+        }
+
+        /// <summary>
+        /// Only subscribes if EconomyView already exists; if not, Start does it.
+        /// </summary>
+        private void OnEnable()
+        {
+            if (EconomyView.HasInstance)
+            {
+                SetHardCurrencyText();
+
+                EconomyView.Instance.OnHardCurrencyChange += EconomyController_OnHardCurrencyChange;
+            }
+        }
+
+        /// <summary>
+        /// If OnEnable already subscribed, this subscribes a second time; removing a handler
+        /// removes just one copy.
+        /// </summary>
+        private void Start()
+        {
+            SetHardCurrencyText();
+
+            EconomyView.Instance.OnHardCurrencyChange += EconomyController_OnHardCurrencyChange;
+        }
+
+        private void EconomyController_OnHardCurrencyChange()
+        {
+            SetHardCurrencyText();
+        }
+
+        private void SetHardCurrencyText()
+        {
+            _hardCurrencyText.text = $"<sprite name=HardCurrency>" + BigNumbersHelper.FormatWithSuffix(
+                EconomyView.Instance.HardCurrency);
+        }
+    }
+}

@@ -1,0 +1,71 @@
+using UnityEngine;
+using TMPro;
+using com.RalleVel.GameFramework;
+
+namespace com.RalleVel.DeathTycoon
+{
+    /// <summary>
+    /// Shows the soft currency balance and refreshes it on every change event.
+    /// </summary>
+    [RequireComponent(typeof(TMP_Text))]
+    public class SoftCurrencyText : BetterBehaviour
+    {
+        private TMP_Text _softCurrencyText;
+
+        private void Awake()
+        {
+            _softCurrencyText = GetComponent<TMP_Text>();
+        }
+
+        private void OnDestroy()
+        {
+            if (EconomyView.HasInstance)
+            {
+                EconomyView.Instance.OnSoftCurrencyChange -= EconomyController_OnSoftCurrencyChange;
+            }
+        }
+
+        private void OnDisable()
+        {
+            if (EconomyView.HasInstance)
+            {
+                EconomyView.Instance.OnSoftCurrencyChange -= EconomyController_OnSoftCurrencyChange;
+            }
+        }
+
+        /// <summary>
+        /// Only subscribes if EconomyView already exists; if not, Start does it.
+        /// </summary>
+        private void OnEnable()
+        {
+            if (EconomyView.HasInstance)
+            {
+                SetSoftCurrencyText();
+
+                EconomyView.Instance.OnSoftCurrencyChange += EconomyController_OnSoftCurrencyChange;
+            }
+        }
+
+        /// <summary>
+        /// If OnEnable already subscribed, this subscribes a second time; removing a handler
+        /// removes just one copy.
+        /// </summary>
+        private void Start()
+        {
+            SetSoftCurrencyText();
+
+            EconomyView.Instance.OnSoftCurrencyChange += EconomyController_OnSoftCurrencyChange;
+        }
+
+        private void EconomyController_OnSoftCurrencyChange()
+        {
+            SetSoftCurrencyText();
+        }
+
+        private void SetSoftCurrencyText()
+        {
+            _softCurrencyText.text = $"<sprite name=SoftCurrency>" +
+                BigNumbersHelper.FormatWithSuffix(EconomyView.Instance.SoftCurrency);
+        }
+    }
+}

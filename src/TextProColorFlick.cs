@@ -1,0 +1,46 @@
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+namespace com.RalleVel
+{
+    [RequireComponent(typeof(TMP_Text))]
+    public class TextProColorFlick : BetterBehaviour, IUpdatable
+    {
+        [SerializeField] private Color _startColor;
+        [SerializeField] private Color _endColor;
+        [SerializeField] private float _duration;
+        private TMP_Text _text;
+        private UpdateNodeInfo _updateNode;
+
+        public Color StartColor { get { return _startColor; } set { _startColor = value; } }
+        public Color EndColor { get { return _endColor; } set { _endColor = value; } }
+        public float Duration { get { return _duration; } set { _duration = value; } }
+        public UpdateNodeInfo UpdateNode { get { return _updateNode; } set { _updateNode = value; } }
+
+        private void Start()
+        {
+            Singleton<UpdateManager>.Instance.Add(this);
+            _text = GetComponent<TMP_Text>();
+        }
+
+        private void OnDestroy()
+        {
+            if (UpdateManager.HasInstance) Singleton<UpdateManager>.Instance.Remove(this);
+        }
+
+        public void OnUpdate()
+        {
+            // Uses the global Time.time rather than time since enabling, so this never restarts
+            // and every flick sharing a duration moves in step.
+            float pos = (float) EasingCurves.SineEaseOut(Time.time, 0.5, 0.5, _duration);
+            // pos blends each channel, alpha included: 0 gives the start colour, 1 the end colour.
+            float r = _startColor.r + (_endColor.r - _startColor.r) * pos;
+            float g = _startColor.g + (_endColor.g - _startColor.g) * pos;
+            float b = _startColor.b + (_endColor.b - _startColor.b) * pos;
+            float alpha = _startColor.a + (_endColor.a - _startColor.a) * pos;
+            _text.color = new Color(r, g, b, alpha);
+        }
+    }
+}
