@@ -1,4 +1,4 @@
-namespace com.RalleVel
+namespace com.RalleVel.GameFramework.Ads
 {
     /// <summary>
     /// Describes what a rewarded ad grants; values are fixed at construction and read-only
@@ -40,7 +40,7 @@ namespace com.RalleVel
             get => _rewardQuantity;
         }
 
-        public AdReward(ECategory rewardCategory, string rewardType, string rewardKey, long rewardQuantity)
+        public AdReward(ECategory rewardCategory, string rewardType, string rewardKey, long rewardQuantity = 0)
         {
             _rewardCategory = rewardCategory;
             _rewardType = rewardType;

@@ -43,6 +43,13 @@ namespace com.RalleVel
         public static void LogError(object format, params object[] args)
         {
         }
+
+        /// <summary>
+        /// Pauses the editor; a built game has no editor to pause.
+        /// </summary>
+        public static void Break()
+        {
+        }
         #endregion
     }
 }

@@ -730,7 +730,7 @@ namespace com.RalleVel.DeathTycoon
         {
             // Only soft-currency and hard-currency-chance tap events are recorded. Any other type
             // produces no completion event.
-            if (tapEvent.Model.Type == TapEventModel.ETapEventType.SoftCurrency)
+            if (tapEvent.Model.Type == TapEventModel.ETapEventType.SoftCurrencyIncome)
             {
                 Product productsReceived = new Product();
                 // The soft currency reward is always recorded with an amount of 0.

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using I2.Loc;
+using com.RalleVel.GameFramework;
 
 namespace com.RalleVel.DeathTycoon
 {
@@ -168,7 +169,7 @@ namespace com.RalleVel.DeathTycoon
 				}
 			}
 
-			if(_currencyPack.Tag != CurrencyPackTag.None)
+			if(_currencyPack.Tag != CurrencyPack.ETag.None)
 			{
 				_tagPanel.gameObject.SetActive(true);
 				_tagText.text = ScriptLocalization.Get(string.Format("GemsPack.Tag.{0}", _currencyPack.Tag));

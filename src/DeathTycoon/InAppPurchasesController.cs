@@ -61,6 +61,14 @@ namespace com.RalleVel.DeathTycoon
 			}
 		}
 
+		private void UM_InAppPurchaseManager_OnServiceConnected(UM_BillingConnectionResult result)
+		{
+			if (result.isSuccess && OnConnect != null)
+			{
+				OnConnect();
+			}
+		}
+
 		/// <summary>
 		/// Subscribes before connecting so a connection that completes right away is not missed.
 		/// </summary>

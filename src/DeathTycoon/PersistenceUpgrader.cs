@@ -10,6 +10,11 @@ using com.RalleVel.GameFramework.Persistence;
 using com.RalleVel.GameFramework.Prestige;
 using Sirenix.OdinInspector;
 using UnityEngine;
+using EconomySaveData = com.RalleVel.GameFramework.Economy.EconomySaveData;
+using GeneratorData = com.RalleVel.GameFramework.Generators.GeneratorData;
+using GeneratorsSaveData = com.RalleVel.GameFramework.Generators.GeneratorsSaveData;
+using ImproveGeneratorsSaveData = com.RalleVel.GameFramework.Generators.Improves.ImproveGeneratorsSaveData;
+using PrestigeSaveData = com.RalleVel.GameFramework.Prestige.PrestigeSaveData;
 
 namespace com.RalleVel.DeathTycoon
 {

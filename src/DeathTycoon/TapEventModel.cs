@@ -1,5 +1,6 @@
 using System;
 using com.RalleVel.GameFramework;
+using FMODUnity;
 using I2.Loc;
 using Sirenix.OdinInspector;
 using UnityEngine;
