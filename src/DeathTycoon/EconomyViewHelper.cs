@@ -14,7 +14,8 @@ namespace com.RalleVel.DeathTycoon
             ObjectPoolsManager.Instance.HardCurrencyExplossionEffectPool.
                 Activate(hardCurrency, Camera.main.transform, explossionPosition);
 
-            EconomyView.Instance.AddHardCurrency(hardCurrency);
+            EconomyView view = Object.FindObjectOfType<EconomyView>();
+            view.GetCurrencyView(view.EconomyModule.HardCurrency).Add(hardCurrency);
         }
 
         public static void SoftCurrencyExplossion(double softCurrency, Vector3 explossionPosition)
@@ -22,7 +23,8 @@ namespace com.RalleVel.DeathTycoon
             ObjectPoolsManager.Instance.SoftCurrencyExplossionEffectPool.
                 Activate(softCurrency, Camera.main.transform, explossionPosition);
 
-            EconomyView.Instance.AddSoftCurrency(softCurrency);
+            EconomyView view = Object.FindObjectOfType<EconomyView>();
+            view.GetCurrencyView(view.EconomyModule.SoftCurrency).Add(softCurrency);
         }
     }
 }

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Sirenix.OdinInspector;
+using DeathTycoonData_v1 = com.RalleVel.DeathTycoon.Persistence.Deprecated.v1.DeathTycoonData;
 
 namespace com.RalleVel.DeathTycoon
 {

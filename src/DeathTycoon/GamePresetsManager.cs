@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Sirenix.OdinInspector;
+using DeathTycoonData_v1 = com.RalleVel.DeathTycoon.Persistence.Deprecated.v1.DeathTycoonData;
 
 namespace com.RalleVel.DeathTycoon
 {
@@ -20,8 +21,8 @@ namespace com.RalleVel.DeathTycoon
         public void SaveCurrentGameStateAsPreset(string name)
         {
             DeathTycoonData_v1 gameState = new DeathTycoonData_v1();
-            // FillData fills the new object from the current game state.
-            gameState.FillData();
+            // Fill fills the new object from the current game state.
+            gameState.Fill(null);
             _gamePresets.Add(new GamePreset(name, gameState));
         }
     }

@@ -12,6 +12,9 @@ namespace com.RalleVel.DeathTycoon
     {
         private TMP_Text _hardCurrencyText;
 
+        // The hard currency's view on the scene's EconomyView, null while there is none.
+        private CurrencyView HardCurrencyView => FindObjectOfType<EconomyView>() is EconomyView view ? view.GetCurrencyView(view.EconomyModule.HardCurrency) : null;
+
         protected void Awake()
         {
             _hardCurrencyText = GetComponent<TMP_Text>();
@@ -19,19 +22,19 @@ namespace com.RalleVel.DeathTycoon
 
         private void OnDestroy()
         {
-            // The HasInstance check prevents errors when EconomyView is destroyed first, for
+            // The null check prevents errors when EconomyView is destroyed first, for
             // example during scene teardown.
-            if (EconomyView.HasInstance)
+            if (HardCurrencyView != null)
             {
-                EconomyView.Instance.OnHardCurrencyChange -= EconomyController_OnHardCurrencyChange;
+                HardCurrencyView.OnCurrencyChange -= EconomyController_OnHardCurrencyChange;
             }
         }
 
         private void OnDisable()
         {
-            if (EconomyView.HasInstance)
+            if (HardCurrencyView != null)
             {
-                EconomyView.Instance.OnHardCurrencyChange -= EconomyController_OnHardCurrencyChange;
+                HardCurrencyView.OnCurrencyChange -= EconomyController_OnHardCurrencyChange;
             }
         }
 
@@ -40,11 +43,11 @@ namespace com.RalleVel.DeathTycoon
         /// </summary>
         private void OnEnable()
         {
-            if (EconomyView.HasInstance)
+            if (HardCurrencyView != null)
             {
                 SetHardCurrencyText();
 
-                EconomyView.Instance.OnHardCurrencyChange += EconomyController_OnHardCurrencyChange;
+                HardCurrencyView.OnCurrencyChange += EconomyController_OnHardCurrencyChange;
             }
         }
 
@@ -56,7 +59,7 @@ namespace com.RalleVel.DeathTycoon
         {
             SetHardCurrencyText();
 
-            EconomyView.Instance.OnHardCurrencyChange += EconomyController_OnHardCurrencyChange;
+            HardCurrencyView.OnCurrencyChange += EconomyController_OnHardCurrencyChange;
         }
 
         private void EconomyController_OnHardCurrencyChange()
@@ -67,7 +70,7 @@ namespace com.RalleVel.DeathTycoon
         private void SetHardCurrencyText()
         {
             _hardCurrencyText.text = $"<sprite name=HardCurrency>" + BigNumbersHelper.FormatWithSuffix(
-                EconomyView.Instance.HardCurrency);
+                HardCurrencyView.CurrencyValue);
         }
     }
 }

@@ -12,6 +12,9 @@ namespace com.RalleVel.DeathTycoon
     {
         private TMP_Text _softCurrencyText;
 
+        // The soft currency's view on the scene's EconomyView, null while there is none.
+        private CurrencyView SoftCurrencyView => FindObjectOfType<EconomyView>() is EconomyView view ? view.GetCurrencyView(view.EconomyModule.SoftCurrency) : null;
+
         private void Awake()
         {
             _softCurrencyText = GetComponent<TMP_Text>();
@@ -19,17 +22,17 @@ namespace com.RalleVel.DeathTycoon
 
         private void OnDestroy()
         {
-            if (EconomyView.HasInstance)
+            if (SoftCurrencyView != null)
             {
-                EconomyView.Instance.OnSoftCurrencyChange -= EconomyController_OnSoftCurrencyChange;
+                SoftCurrencyView.OnCurrencyChange -= EconomyController_OnSoftCurrencyChange;
             }
         }
 
         private void OnDisable()
         {
-            if (EconomyView.HasInstance)
+            if (SoftCurrencyView != null)
             {
-                EconomyView.Instance.OnSoftCurrencyChange -= EconomyController_OnSoftCurrencyChange;
+                SoftCurrencyView.OnCurrencyChange -= EconomyController_OnSoftCurrencyChange;
             }
         }
 
@@ -38,11 +41,11 @@ namespace com.RalleVel.DeathTycoon
         /// </summary>
         private void OnEnable()
         {
-            if (EconomyView.HasInstance)
+            if (SoftCurrencyView != null)
             {
                 SetSoftCurrencyText();
 
-                EconomyView.Instance.OnSoftCurrencyChange += EconomyController_OnSoftCurrencyChange;
+                SoftCurrencyView.OnCurrencyChange += EconomyController_OnSoftCurrencyChange;
             }
         }
 
@@ -54,7 +57,7 @@ namespace com.RalleVel.DeathTycoon
         {
             SetSoftCurrencyText();
 
-            EconomyView.Instance.OnSoftCurrencyChange += EconomyController_OnSoftCurrencyChange;
+            SoftCurrencyView.OnCurrencyChange += EconomyController_OnSoftCurrencyChange;
         }
 
         private void EconomyController_OnSoftCurrencyChange()
@@ -65,7 +68,7 @@ namespace com.RalleVel.DeathTycoon
         private void SetSoftCurrencyText()
         {
             _softCurrencyText.text = $"<sprite name=SoftCurrency>" +
-                BigNumbersHelper.FormatWithSuffix(EconomyView.Instance.SoftCurrency);
+                BigNumbersHelper.FormatWithSuffix(SoftCurrencyView.CurrencyValue);
         }
     }
 }

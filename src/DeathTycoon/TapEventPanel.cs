@@ -65,8 +65,8 @@ namespace com.RalleVel.DeathTycoon
         #region Methods
         private void OnDestroy()
         {
-            if (TapEventsController.HasInstance)
-                TapEventsController.Instance.OnTimeLeftChange -= TapEventsController_OnTimeLeftChange;
+            if (FindObjectOfType<TapEventsController>() != null)
+                FindObjectOfType<TapEventsController>().OnTimeLeftChange -= TapEventsController_OnTimeLeftChange;
 
             TapEvent.OnEventEnd -= TapsEventsController_OnEventEnd;
         }
@@ -112,10 +112,10 @@ namespace com.RalleVel.DeathTycoon
 
         private void SetTimeLeft()
         {
-            string specifier = TapEventsController.Instance.TimeLeft.ToString(_specifier);
+            string specifier = FindObjectOfType<TapEventsController>().TimeLeft.ToString(_specifier);
             _timeLeftText.text = string.Format(specifier, 150, 90);
 
-            _timeLeftSlider.value = TapEventsController.Instance.TimeLeft;
+            _timeLeftSlider.value = FindObjectOfType<TapEventsController>().TimeLeft;
         }
 
         private void TapEventsController_OnTimeLeftChange()
@@ -133,7 +133,7 @@ namespace com.RalleVel.DeathTycoon
         {
             // Both handlers are dropped at once so that a later event does not drive this panel
             // before Show subscribes again.
-            TapEventsController.Instance.OnTimeLeftChange -= TapEventsController_OnTimeLeftChange;
+            FindObjectOfType<TapEventsController>().OnTimeLeftChange -= TapEventsController_OnTimeLeftChange;
             TapEvent.OnEventEnd -= TapsEventsController_OnEventEnd;
 
             GameAudioController.Instance.PlayTapEventEndSound();
@@ -196,7 +196,7 @@ namespace com.RalleVel.DeathTycoon
             // Init pool
             ObjectPoolsManager.Instance.TapEffectsPool.Initialize();
 
-            TapEventsController.Instance.OnTimeLeftChange += TapEventsController_OnTimeLeftChange;
+            FindObjectOfType<TapEventsController>().OnTimeLeftChange += TapEventsController_OnTimeLeftChange;
             TapEvent.OnEventEnd += TapsEventsController_OnEventEnd;
 
             // Taps are accepted only after the handlers are attached, so no tap is processed
@@ -220,7 +220,7 @@ namespace com.RalleVel.DeathTycoon
 
             // The end is reported right away, while the scale-out tween is still running; OnHide
             // fires only after the panel is hidden.
-            TapEventsView.Instance.EndEvent();
+            FindObjectOfType<TapEventsView>().TapEventHide();
         }
         #endregion
     }

@@ -13,11 +13,11 @@ namespace com.RalleVel.GameFramework.Demo
 
         private void OnDestroy()
         {
-            // HasInstance guards teardown order, because the economy singleton may already be
+            // The null check guards teardown order, because the economy module may already be
             // destroyed.
-            if (Singleton<Economy.EconomyController>.HasInstance)
+            if (FindObjectOfType<Economy.EconomyModule>() != null)
             {
-                Singleton<Economy.EconomyController>.Instance.OnSoftCurrencyChange -= EconomyController_OnMoneyChange;
+                FindObjectOfType<Economy.EconomyModule>().SoftCurrency.OnChange -= EconomyController_OnMoneyChange;
             }
         }
 
@@ -26,7 +26,7 @@ namespace com.RalleVel.GameFramework.Demo
             // The text is set once up front because the change event only fires on later changes.
             SetMoneyText();
 
-            Singleton<Economy.EconomyController>.Instance.OnSoftCurrencyChange += EconomyController_OnMoneyChange;
+            FindObjectOfType<Economy.EconomyModule>().SoftCurrency.OnChange += EconomyController_OnMoneyChange;
         }
 
         private void EconomyController_OnMoneyChange(double change)
@@ -36,7 +36,7 @@ namespace com.RalleVel.GameFramework.Demo
 
         private void SetMoneyText()
         {
-            _moneyText.text = string.Format("{0} Oro", BigNumbersHelper.FormatWithSuffix(Singleton<Economy.EconomyController>.Instance.SoftCurrency, showDecimals:false));
+            _moneyText.text = string.Format("{0} Oro", BigNumbersHelper.FormatWithSuffix(FindObjectOfType<Economy.EconomyModule>().SoftCurrency.Value, showDecimals:false));
         }
     }
 }
