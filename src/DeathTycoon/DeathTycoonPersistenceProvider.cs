@@ -20,6 +20,13 @@ namespace com.RalleVel.DeathTycoon
 
         void Setup()
         {
+            if (_isSetUp)
+                return;
+
+            // The generated formatters first; the built-in ones and the standard resolver after
+            // them (the old v1 save types have no generated formatter).
+            CompositeResolver.RegisterAndSetAsDefault(GeneratedResolver.Instance, BuiltinResolver.Instance, StandardResolver.Instance);
+            _isSetUp = true;
         }
 
         public override TSaveData LoadData<TSaveData>(string filename)

@@ -150,8 +150,8 @@ namespace com.RalleVel.DeathTycoon
             if (_actionTweener != null)
                 _actionTweener.Kill();
 
-            ActionTextPanel.GetComponentInChildren<TMPro.TMP_Text>().text = ScriptLocalization.Get(textKey);
             ActionTextPanel.gameObject.SetActive(true);
+            ActionTextPanel.GetComponentInChildren<TMPro.TMP_Text>().text = ScriptLocalization.Get(textKey);
             _actionTweener = ActionTextPanel.DOAnchorPosY(-250, 0.25f).OnComplete(() =>
             {
                 _actionTweener = null;

@@ -15,6 +15,12 @@ namespace com.RalleVel.GameFramework
         [SerializeField] private Upgrader[] _upgraders = new Upgrader[0];
         [SerializeField] private Module[] _modules = new Module[0];
 
+        /// <summary>
+        /// A module listed here is initialized only once its condition is met, which may be after
+        /// loading has completed (a tutorial waits for the one before it).
+        /// </summary>
+        [SerializeField] private Dictionary<Module, ICondition> _initConditions = new Dictionary<Module, ICondition>();
+
         private int _totalLoadingSteps = -1;
         private int _currentLoadingStep;
         private bool _isLoaded;
@@ -122,7 +128,7 @@ namespace com.RalleVel.GameFramework
                 if (_modules[i] == null)
                     continue;
 
-                _modules[i].Init();
+                InitWhenMet(_modules[i]);
                 _currentLoadingStep++;
                 OnLoadProgress?.Invoke();
             }
@@ -131,6 +137,31 @@ namespace com.RalleVel.GameFramework
             _isLoading = false;
             _isLoaded = true;
             OnLoadComplete?.Invoke();
+        }
+
+        private void InitWhenMet(Module module)
+        {
+            ICondition condition;
+
+            if (!_initConditions.TryGetValue(module, out condition) || condition == null)
+            {
+                module.Init();
+                return;
+            }
+
+            IConditionController controller = condition.GetController(this);
+            Action<IConditionController> onComplete = null;
+            onComplete = c =>
+            {
+                controller.OnComplete -= onComplete;
+                controller.Dispose();
+                module.Init();
+            };
+
+            if (controller.Check())
+                onComplete(controller);
+            else
+                controller.OnComplete += onComplete;
         }
 
         public T GetModule<T>() where T : Module

@@ -1,5 +1,6 @@
 // Stand-in for what the Unity editor and serializer did: scenes and prefabs built from JSON data,
-// serialized fields filled (data, then auto-fill with blank placeholders), hierarchies cloned by Instantiate.
+// serialized fields filled (data, then auto-fill with blank placeholders; null in the data leaves a field empty,
+// "@Name" also fills an interface field), hierarchies cloned by Instantiate.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -58,6 +59,7 @@ namespace UnityEngine
         private static readonly JsonDocumentOptions Options = new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
         private static readonly Dictionary<Type, FieldInfo[]> _serialized = new Dictionary<Type, FieldInfo[]>();
         private static readonly Dictionary<Assembly, bool> _system = new Dictionary<Assembly, bool>();
+        private static readonly ConditionalWeakTable<object, HashSet<FieldInfo>> _none = new ConditionalWeakTable<object, HashSet<FieldInfo>>();
         private static Dictionary<string, Type> _types;
         private static int _assemblies;
 
@@ -216,6 +218,10 @@ namespace UnityEngine
                     if (field != null)
                     {
                         field.SetValue(target, Value(p.Value, field.FieldType, field.GetValue(target), build));
+                        if (p.Value.ValueKind == JsonValueKind.Null)
+                        {
+                            _none.GetOrCreateValue(target).Add(field); // "None" in the inspector: no auto-fill
+                        }
                     }
                     else if (property != null && property.CanWrite)
                     {
@@ -259,7 +265,7 @@ namespace UnityEngine
                     : v.TryGetInt64(out long whole) ? whole : v.GetDouble();
                 return Convert.ChangeType(number, t, CultureInfo.InvariantCulture);
             }
-            if (typeof(Object).IsAssignableFrom(t))
+            if (typeof(Object).IsAssignableFrom(t) || t.IsInterface && v.ValueKind == JsonValueKind.String)
             {
                 return Reference(v, t, build);
             }
@@ -396,6 +402,10 @@ namespace UnityEngine
             foreach (FieldInfo field in Serialized(target.GetType()))
             {
                 object value = field.GetValue(target);
+                if (_none.TryGetValue(target, out HashSet<FieldInfo> none) && none.Contains(field))
+                {
+                    continue;
+                }
                 if (value is Object o ? !Object.IsNull(o) : value != null)
                 {
                     if (IsPlain(value.GetType()))

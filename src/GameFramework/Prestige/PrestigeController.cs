@@ -164,6 +164,8 @@ namespace com.RalleVel.GameFramework.Prestige
 
             _context.Persistence.SaveAsync();
             _context.Persistence.Clear();
+            // The prestige currency just added is kept too (the first prestige reboots nothing).
+            _context.PrestigeCurrency.Context.Persistence.SaveAsync();
 
             OnPrestige?.Invoke();
         }

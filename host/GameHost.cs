@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using com.RalleVel.DeathTycoon;
+using com.RalleVel.GameFramework;
+using com.RalleVel.GameFramework.Economy;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+// The engine's part: builds the game's scenes, runs frames, hands on the player's taps and prints what the screen shows.
+public static class GameHost
+{
+    private static List<KeyValuePair<FieldInfo, object>> _statics;
+
+    public static void Start(string dataPath)
+    {
+        Engine.Reset();
+        FreshStatics();
+        Engine.DataPath = Path.GetFullPath(dataPath);
+        Engine.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+        Engine.SceneNames = new[] { "LoadingScene", "GameScene" };
+        Engine.LoadScene(0);
+    }
+
+    public static string Execute(string commandLine)
+    {
+        string[] words = commandLine.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        try
+        {
+            switch (words.FirstOrDefault())
+            {
+                case "wait":
+                    Wait(double.Parse(words[1], CultureInfo.InvariantCulture));
+                    return "";
+                case "tap":
+                    return Tap(words[1], words[2], words.Length > 3 ? words[3] : null);
+                case "show":
+                    return Show();
+                case "quit":
+                    Engine.Pause(true);
+                    Engine.Quit();
+                    return "quit";
+            }
+        }
+        catch (Exception e)
+        {
+            Console.Error.WriteLine(e);
+            return "error: " + e.Message;
+        }
+        return "commands: wait SECONDS | tap OBJECT METHOD [ARG] | show | quit";
+    }
+
+    // Frames at 30 a second, paced on the real clock: the game measures time with DateTime too.
+    private static void Wait(double seconds)
+    {
+        var clock = Stopwatch.StartNew();
+        for (double done = 0; done < seconds - 1e-6; done += 1.0 / 30)
+        {
+            Engine.Frame((float)Math.Min(1.0 / 30, seconds - done));
+            Thread.Sleep(Math.Max(0, (int)((done + 1.0 / 30) * 1000 - clock.ElapsedMilliseconds)));
+        }
+    }
+
+    // The first live object named so (or ending in the path "A/B"; "NAME#2" is the third of that name) with a public
+    // method of that name on a component; a one-parameter method tapped without ARG gets the parameter's default.
+    private static string Tap(string path, string method, string arg)
+    {
+        int hash = path.LastIndexOf('#');
+        int skip = hash > 0 ? int.Parse(path.Substring(hash + 1)) : 0;
+        path = hash > 0 ? path.Substring(0, hash) : path;
+        foreach (Transform t in Object.FindObjectsOfType<Transform>().Where(t => ("/" + PathOf(t)).EndsWith("/" + path)).Skip(skip))
+        {
+            foreach (Component c in t.gameObject.GetComponents<Component>())
+            {
+                MethodInfo m = c.GetType().GetMethods().Where(x => x.Name == method && x.GetParameters().Length <= 1)
+                    .OrderBy(x => x.GetParameters().Length != (arg == null ? 0 : 1)).FirstOrDefault();
+                if (m != null)
+                {
+                    Type type = m.GetParameters().FirstOrDefault()?.ParameterType;
+                    object value = type == null ? null : arg == null ? (type.IsValueType ? Activator.CreateInstance(type) : null)
+                        : type.IsEnum ? Enum.Parse(type, arg, true) : Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
+                    object result = m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, type == null ? null : new[] { value }, null);
+                    return $"{PathOf(t)}: {c.GetType().Name}.{method}" + (m.ReturnType == typeof(void) ? "" : " = " + result);
+                }
+            }
+        }
+        return $"no live object '{path}' with a method {method}";
+    }
+
+    private static string Show()
+    {
+        var lines = new List<string> { "scene " + SceneManager.GetActiveScene().name };
+        foreach (ModulesManager manager in Object.FindObjectsOfType<ModulesManager>())
+        {
+            lines.Add(manager.IsLoaded ? "loaded" : $"loading {manager.CurrentLoadingStep}/{manager.TotalLoadingSteps}");
+        }
+        foreach (ScreenBehaviour screen in ViewManager.CurrentScreens.Where(s => s != null))
+        {
+            lines.Add($"[{screen.name}] " + Texts(screen));
+        }
+        // The intro and the tutorials' stories and prompts are not screens.
+        foreach (Component overlay in Object.FindObjectsOfType<IntroScreen>().Concat<Component>(Object.FindObjectsOfType<TutorialView>()))
+        {
+            string texts = Texts(overlay);
+            if (texts.Length > 0)
+            {
+                lines.Add($"[{overlay.name}] " + texts);
+            }
+        }
+        EconomyModule economy = Object.FindObjectOfType<EconomyModule>();
+        if (economy != null && economy.IsInitialized)
+        {
+            lines.Add(string.Join(" ", economy.Currencies.Select(c => $"{c.Key}={c.Value.ToString("0.##", CultureInfo.InvariantCulture)}")));
+        }
+        return string.Join(Environment.NewLine, lines);
+    }
+
+    private static string Texts(Component root) => string.Join(" | ", root.GetComponentsInChildren<Graphic>()
+        .Select(g => (g as TMP_Text)?.text ?? (g as Text)?.text).Where(s => !string.IsNullOrWhiteSpace(s)));
+
+    private static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+
+    // The game's static fields as a new process has them (tests start the game many times in one process).
+    // The persistence provider's set-up flag stays: it stands for MessagePack's resolver, registered once a process.
+    private static void FreshStatics()
+    {
+        if (_statics == null)
+        {
+            _statics = typeof(ScreenBehaviour).Assembly.GetTypes()
+                .SelectMany(t => Bases(t)).Distinct().Where(t => !t.ContainsGenericParameters && t != typeof(DeathTycoonPersistenceProvider))
+                .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                .Where(f => !f.IsLiteral && !f.IsInitOnly)
+                .Select(f => new KeyValuePair<FieldInfo, object>(f, f.GetValue(null))).ToList();
+        }
+        _statics.ForEach(s => s.Key.SetValue(null, s.Value));
+    }
+
+    private static IEnumerable<Type> Bases(Type type)
+    {
+        for (Type t = type; t != null && t.Assembly == type.Assembly; t = t.BaseType)
+        {
+            yield return t;
+        }
+    }
+}
