@@ -106,8 +106,9 @@ public static class GameHost
         {
             lines.Add($"[{screen.name}] " + Texts(screen));
         }
-        // The intro and the tutorials' stories and prompts are not screens.
-        foreach (Component overlay in Object.FindObjectsOfType<IntroScreen>().Concat<Component>(Object.FindObjectsOfType<TutorialView>()))
+        // The intro, the tutorials' stories and prompts and the card packs' opening are not screens.
+        foreach (Component overlay in Object.FindObjectsOfType<IntroScreen>().Concat<Component>(Object.FindObjectsOfType<TutorialView>())
+            .Concat(Object.FindObjectsOfType<OpenCardsPacksScreen>()))
         {
             string texts = Texts(overlay);
             if (texts.Length > 0)
