@@ -144,6 +144,7 @@ namespace com.RalleVel.DeathTycoon
             {
                 _currentDeal = _starterDeal;
                 _currentDealEndTime = Time.time + _currentDeal.DealDuration;
+                _context.Persistence.SaveAsync();
             }
             else
             {

@@ -52,8 +52,6 @@ namespace com.RalleVel.DeathTycoon
 				_context.Generators.Controller.AddGlobalPowerMultiplier(_powerMultiplier);
 
 				_activeBoostEndTime = (float)(timestamp - currentTimestamp) + Time.time;
-
-				_activeBoostCoroutine = Timing.CallDelayed(_activeBoostEndTime, ActiveBoostEnd, gameObject);
 			}
 		}
 
@@ -61,7 +59,7 @@ namespace com.RalleVel.DeathTycoon
 		{
 			if (_activeBoostEndTime > 0f)
 			{
-				_activeBoostCoroutine = Timing.CallDelayed(_activeBoostEndTime, ActiveBoostEnd, gameObject);
+				_activeBoostCoroutine = Timing.CallDelayed(_activeBoostEndTime - Time.time, ActiveBoostEnd, gameObject);
 			}
 		}
 
