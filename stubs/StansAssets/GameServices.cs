@@ -112,12 +112,17 @@ public class UM_GameServiceManager : SA.Common.Pattern.Singleton<UM_GameServiceM
         }
     }
 
+    // Not Ultimate Mobile API: the last game services screen the game asked for.
+    public string ShownUI { get; private set; }
+
     public void ShowLeaderBoardUI(string leaderboardId)
     {
+        ShownUI = "Leaderboard " + leaderboardId;
     }
 
     public void ShowAchievementsUI()
     {
+        ShownUI = "Achievements";
     }
 
     internal static void RaiseConnectionStateChanged(UM_ConnectionState state)

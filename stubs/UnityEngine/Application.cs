@@ -20,7 +20,7 @@ namespace UnityEngine
         public static string version => "1.0";
         public static bool isEditor => false;
         public static bool isPlaying => true;
-        public static NetworkReachability internetReachability => NetworkReachability.NotReachable;
+        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
 
         public static RuntimePlatform platform =>
             RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? RuntimePlatform.WindowsPlayer
