@@ -115,6 +115,15 @@ public static class GameHost
                 lines.Add($"[{overlay.name}] " + texts);
             }
         }
+        // Notices and menu badges are not screens either: a notice's texts while it is out, a badge's name while it is on.
+        foreach (MonoBehaviour mark in Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.GetType().Name.EndsWith("NoticePanel") || b.GetType().Name.EndsWith("Notification")))
+        {
+            string texts = Texts(mark);
+            if (texts.Length > 0 || mark.GetType().Name.EndsWith("Notification"))
+            {
+                lines.Add($"[{mark.name}] " + texts);
+            }
+        }
         EconomyModule economy = Object.FindObjectOfType<EconomyModule>();
         if (economy != null && economy.IsInitialized)
         {
