@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using DG.Tweening;
 using com.RalleVel.GameFramework;
-using com.RalleVel.GameFramework.IdleGenerators;
+using com.RalleVel.GameFramework.Generators;
 using com.RalleVel.GameFramework.Economy;
 
 namespace com.RalleVel.DeathTycoon
@@ -141,7 +141,7 @@ namespace com.RalleVel.DeathTycoon
             // expansion i.
             double rewardHardCurrency = _expansions[_currentRewardIndex].HardCurrencyReward;
 
-            EconomyController.Instance.AddHardCurrency(rewardHardCurrency);
+            FindObjectOfType<EconomyModule>().HardCurrency.Add(rewardHardCurrency);
 
             OnClaimReward?.Invoke(this, _expansions[_currentRewardIndex]);
 
@@ -209,8 +209,8 @@ namespace com.RalleVel.DeathTycoon
                 }
             }
 
-            var expansionData = GlobalSingleton<PersistenceManager>.Instance.Get<DeathTycoonData_v1>().
-                GeneratorsExtensions.BuildingExpansionData;
+            var expansionData = FindObjectOfType<ExpandGeneratorsModule>().Persistence.Data.
+                GeneratorExpansionData;
             if (expansionData != null)
             {
                 // Saved indices are written straight to the fields, skipping the increase-only

@@ -21,27 +21,27 @@ namespace com.RalleVel.DeathTycoon
         [SerializeField]
         private Image _iconImage;
 
-        private Building _building;
+        private ExpandGeneratorController _building;
         private bool _isVisible;
         private Tweener _panelTweener;
 
         private void OnDestroy()
         {
-            Building.OnCanClaimRewardChange -= Building_OnCanClaimRewardChange;
+            ExpandGeneratorController.OnCanClaimRewardChange -= Building_OnCanClaimRewardChange;
             ViewManager.OnScreenBeforeChange -= ViewManager_OnScreenBeforeChange;
         }
 
         void Start()
         {
-            Building.OnCanClaimRewardChange += Building_OnCanClaimRewardChange;
+            ExpandGeneratorController.OnCanClaimRewardChange += Building_OnCanClaimRewardChange;
         }
 
-        private void Setup(Building building)
+        private void Setup(ExpandGeneratorController building)
         {
             _building = building;
         }
 
-        private void Building_OnCanClaimRewardChange(Building building)
+        private void Building_OnCanClaimRewardChange(ExpandGeneratorController building)
         {
             Setup(building);
 
@@ -50,7 +50,7 @@ namespace com.RalleVel.DeathTycoon
             {
                 // On the luchador and musico screens the notice waits until the player moves to
                 // another screen.
-                if (ViewManager.CurrentScreen == ViewManager.EScreen.luchador || ViewManager.CurrentScreen == ViewManager.EScreen.musico)
+                if (ViewManager.CurrentScreen == ViewManager.EScreen.boxing_bag || ViewManager.CurrentScreen == ViewManager.EScreen.drum)
                 {
                     ViewManager.OnScreenBeforeChange += ViewManager_OnScreenBeforeChange;
                 }
@@ -63,7 +63,7 @@ namespace com.RalleVel.DeathTycoon
 
         private void ViewManager_OnScreenBeforeChange(ViewManager.EScreen nextScreen)
         {
-            if (nextScreen != ViewManager.EScreen.luchador && nextScreen != ViewManager.EScreen.musico)
+            if (nextScreen != ViewManager.EScreen.boxing_bag && nextScreen != ViewManager.EScreen.drum)
             {
                 ViewManager.OnScreenBeforeChange -= ViewManager_OnScreenBeforeChange;
                 Show();

@@ -15,9 +15,9 @@ namespace com.RalleVel.DeathTycoon
 		[SerializeField] private TMP_Text _nextStepLevelText;
 		[SerializeField] private Image _notifyIcon;
 
-		private Building _building;
+		private ExpandGeneratorController _building;
 
-		public void Initialize(Building building)
+		public void Initialize(ExpandGeneratorController building)
 		{
 			_building = building;
 			_buildingIconImage.sprite = building.Generator.Model.Icon;
@@ -29,7 +29,7 @@ namespace com.RalleVel.DeathTycoon
 			// the max label is shown.
 			if (_building.CurrentRewardIndex < _building.Expansions.Length)
 			{
-				BuildingExpansion expansion = _building.Expansions[_building.CurrentRewardIndex];
+				Expansion expansion = _building.Expansions[_building.CurrentRewardIndex];
 				_currentStepText.text = _building.CurrentRewardIndex.ToString();
 				// A reached requirement shows the full image instead of the slider even before the
 				// reward is claimed.
@@ -48,7 +48,7 @@ namespace com.RalleVel.DeathTycoon
 					}
 					else
 					{
-						BuildingExpansion prevExpansion = _building.Expansions[expansion.Index - 1];
+						Expansion prevExpansion = _building.Expansions[expansion.Index - 1];
 						// Later stages measure only the span since the previous requirement, for
 						// example levels 20 to 50 at level 35 give 15 out of 30.
 						_nextStepLevelSlider.value = GameFramework.BigNumbersHelper.GetProgress(_building.Generator.Level - prevExpansion.LevelRequired, expansion.LevelRequired - prevExpansion.LevelRequired);

@@ -31,8 +31,8 @@ namespace com.RalleVel.DeathTycoon
 		[SerializeField] private Image _stepIconImage;
         
 		private UpdateNodeInfo _updateNode;
-		private Building _building;
-		private BuildingExpansion _buildingExpansion;
+		private ExpandGeneratorController _building;
+		private Expansion _buildingExpansion;
 		private Tweener _claimTweener;
 
 		public UpdateNodeInfo UpdateNode { get => _updateNode; set => _updateNode = value; }
@@ -109,7 +109,7 @@ namespace com.RalleVel.DeathTycoon
 			{
 				_buttonLevelText.text = string.Format(ScriptLocalization.Get("LevelProgress"), _building.Generator.Level, _buildingExpansion.LevelRequired);
 				_claimInfoText.text = string.Empty;
-				_claimButtonText.text = string.Format(ScriptLocalization.Get("BuildingExpansion.ClaimButton"), _buildingExpansion.HardCurrencyReward);
+				_claimButtonText.text = string.Format(ScriptLocalization.Get("BuildingExpansion.ClaimButton"), _buildingExpansion.CurrencyReward);
 				_claimButton.gameObject.SetActive(true);
 				_claimInfo.gameObject.SetActive(false);
 			}
@@ -126,7 +126,7 @@ namespace com.RalleVel.DeathTycoon
 					}
 					else
 					{
-						BuildingExpansion prevExpansion = _building.Expansions[_buildingExpansion.Index - 1];
+						Expansion prevExpansion = _building.Expansions[_buildingExpansion.Index - 1];
 						_levelSlider.value = GameFramework.BigNumbersHelper.GetProgress(_building.Generator.Level - prevExpansion.LevelRequired, _buildingExpansion.LevelRequired - prevExpansion.LevelRequired);
 					}
 					_levelFullFill.gameObject.SetActive(false);
@@ -143,7 +143,7 @@ namespace com.RalleVel.DeathTycoon
 			_claimPanel.gameObject.SetActive(true);
 		}
 
-		public void Initialize (Building building, BuildingExpansion buildingExpansion)
+		public void Initialize (ExpandGeneratorController building, Expansion buildingExpansion)
 		{
 			_building = building;
 			_buildingExpansion = buildingExpansion;

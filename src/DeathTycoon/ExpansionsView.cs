@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 namespace com.RalleVel.DeathTycoon
 {
-  public class ExpansionsView : Singleton<ExpansionsView>, IView
+  public class ExpansionsView : ScreenBehaviour
   {
     [SerializeField] private VerticalDraggableCamera _cameraDrag = null;
     [SerializeField] private Image _overlayImage = null;
@@ -25,14 +25,14 @@ namespace com.RalleVel.DeathTycoon
     [SerializeField] private Image _notifyIcon = null;
 
     private bool _isVisible = false;
-    public event System.Action OnShow;
-    public event System.Action OnHide;
+    public override event System.Action OnShow;
+    public override event System.Action OnHide;
 
     private bool _isBuildingExpansionsVisible = false;
 
     private Canvas _canvas = null;
 
-    private Building _activeBuilding = null;
+    private ExpandGeneratorController _activeBuilding = null;
     private ExpansionBuildingButton[] _expansionBuildingButtons = null;
     private ExpansionPanel[] _expansionsPanels = null;
 
@@ -40,13 +40,11 @@ namespace com.RalleVel.DeathTycoon
 
     private void OnDestroy()
     {
-      Building.OnCanClaimRewardChange -= Building_OnCanClaimRewardChange;
+      ExpandGeneratorController.OnCanClaimRewardChange -= Building_OnCanClaimRewardChange;
     }
 
-    protected override void Awake()
+    private void Awake()
     {
-      base.Awake();
-
       _canvas = GetComponent<Canvas>();
     }
 
@@ -54,11 +52,11 @@ namespace com.RalleVel.DeathTycoon
     {
       // One button per generator panel, in the same order, so index i here matches index i in
       // GeneratorsPanels and in SetButtonExpansionValues.
-      _expansionBuildingButtons = new ExpansionBuildingButton[Singleton<GeneratorsView>.Instance.GeneratorsPanels.Length];
+      _expansionBuildingButtons = new ExpansionBuildingButton[FindObjectOfType<GeneratorsView>().GeneratorsPanels.Length];
 
-      for (int i = 0; i < Singleton<GeneratorsView>.Instance.GeneratorsPanels.Length; i++)
+      for (int i = 0; i < FindObjectOfType<GeneratorsView>().GeneratorsPanels.Length; i++)
       {
-        GeneratorPanel generatorPanel = Singleton<GeneratorsView>.Instance.GeneratorsPanels[i];
+        GeneratorPanel generatorPanel = FindObjectOfType<GeneratorsView>().GeneratorsPanels[i];
 
         ExpansionBuildingButton expansionBuildingButton = Instantiate(_expansionBuildingButtonPrefab, _buldingsContainer);
 
@@ -81,7 +79,7 @@ namespace com.RalleVel.DeathTycoon
         };
       }
 
-      Building.OnCanClaimRewardChange += Building_OnCanClaimRewardChange;
+      ExpandGeneratorController.OnCanClaimRewardChange += Building_OnCanClaimRewardChange;
 
       _notifyIcon.gameObject.SetActive(_canClaimRewardCount > 0);
     }
@@ -90,7 +88,7 @@ namespace com.RalleVel.DeathTycoon
     /// Keeps _canClaimRewardCount as the number of buildings with a claimable reward; the badge
     /// hides only when it drops to zero or below.
     /// </summary>
-    private void Building_OnCanClaimRewardChange(Building building)
+    private void Building_OnCanClaimRewardChange(ExpandGeneratorController building)
     {
       if (building.CanClaimReward)
       {
@@ -111,7 +109,7 @@ namespace com.RalleVel.DeathTycoon
       }
     }
 
-    public void Show()
+    public override bool Show()
     {
       // Guarded so repeated Show calls do not re-add the view to ViewManager or restart the
       // tweens.
@@ -128,7 +126,7 @@ namespace com.RalleVel.DeathTycoon
         _closeButton.gameObject.SetActive(false);
         _closeButton.RectTransform.localScale = Vector3.zero;
 
-        for (int i = 0; i < Singleton<GeneratorsView>.Instance.GeneratorsPanels.Length; i++)
+        for (int i = 0; i < FindObjectOfType<GeneratorsView>().GeneratorsPanels.Length; i++)
         {
           _expansionBuildingButtons[i].SetStepValues();
         }
@@ -154,10 +152,12 @@ namespace com.RalleVel.DeathTycoon
         {
           OnShow();
         }
+        return true;
       }
+      return false;
     }
 
-    public void Hide()
+    public override void Hide()
     {
       if (_isVisible)
       {
@@ -191,7 +191,7 @@ namespace com.RalleVel.DeathTycoon
       }
     }
 
-    public void ShowBuildingExpansions(Building building)
+    public void ShowBuildingExpansions(ExpandGeneratorController building)
     {
       // Only one building's expansions can be open; a second call is ignored until
       // HideBuildingExpansions runs.

@@ -36,17 +36,17 @@ namespace com.RalleVel.DeathTycoon
         #region Pre-Registered
         private void OnDestroy()
         {
-            // Singletons may already be torn down during scene unload, so each unsubscribe is
-            // guarded by HasInstance.
+            // Singletons and modules may already be torn down during scene unload, so each
+            // unsubscribe is guarded.
             if (Singleton<GemsPacksController>.HasInstance)
             {
                 Singleton<GemsPacksController>.Instance.OnGemsPackCountDownTimeLeftChange -= this.GemsPacksController_OnGemsPackCountDownTimeLeftChange;
                 Singleton<GemsPacksController>.Instance.OnGemsPackCountDownEnd -= this.GemsPacksController_OnGemsPackCountDownEnd;
             }
-            if (GlobalSingleton<InAppPurchasesController>.HasInstance)
+            if (FindObjectOfType<InAppPurchasesModule>() != null)
             {
-                GlobalSingleton<InAppPurchasesController>.Instance.OnConnect -= this.InAppPurchasesController_OnConnect;
-                GlobalSingleton<InAppPurchasesController>.Instance.OnInAppPurchaseEnd -= this.InAppPurchaseController_OnInAppPurchaseEnd;
+                FindObjectOfType<InAppPurchasesModule>().Controller.OnConnect -= this.InAppPurchasesController_OnConnect;
+                FindObjectOfType<InAppPurchasesModule>().Controller.OnInAppPurchaseEnd -= this.InAppPurchaseController_OnInAppPurchaseEnd;
             }
         }
         #endregion
@@ -74,7 +74,7 @@ namespace com.RalleVel.DeathTycoon
         #region Methods
         private void ConfirmPurchase()
         {
-            Singleton<com.RalleVel.GameFramework.Economy.EconomyController>.Instance.AddHardCurrency(_gemsPack.HardCurrencyReward);
+            FindObjectOfType<com.RalleVel.GameFramework.Economy.EconomyModule>().HardCurrency.Add(_gemsPack.HardCurrencyReward);
             EconomyViewHelper.HardCurrencyExplossion(_gemsPack.HardCurrencyReward, Camera.main.ScreenToWorldPoint(Singleton<PointerInputController>.Instance.TouchPosition));
         }
         #endregion
@@ -117,18 +117,19 @@ namespace com.RalleVel.DeathTycoon
         {
             // One-shot: once connected, the price is fetched a single time and the handler
             // detaches itself.
-            GlobalSingleton<InAppPurchasesController>.Instance.OnConnect -= this.InAppPurchasesController_OnConnect;
-            _purchaseButtonText.text = GlobalSingleton<InAppPurchasesController>.Instance.GetProductLocalizedPrice(_gemsPack.ProductId);
+            FindObjectOfType<InAppPurchasesModule>().Controller.OnConnect -= this.InAppPurchasesController_OnConnect;
+            _purchaseButtonText.text = FindObjectOfType<InAppPurchasesModule>().Controller.GetProductLocalizedPrice(_gemsPack.ProductId);
         }
 
         private void InAppPurchaseController_OnInAppPurchaseEnd(InAppPurchaseResult result)
         {
             // Detaches on both success and failure so a later purchase does not deliver the pack
             // twice.
-            GlobalSingleton<InAppPurchasesController>.Instance.OnInAppPurchaseEnd -= this.InAppPurchaseController_OnInAppPurchaseEnd;
+            FindObjectOfType<InAppPurchasesModule>().Controller.OnInAppPurchaseEnd -= this.InAppPurchaseController_OnInAppPurchaseEnd;
             if (result.IsSuccess)
             {
-                Singleton<StoreView>.Instance.PurchaseGemsPack(_gemsPack, _purchaseButtonText.transform.position);
+                // The current store delivers the currency pack with the same key.
+                Singleton<StoreView>.Instance.Screen.PurchaseCurrencyPack(FindObjectOfType<CurrencyPacksModule>().StoreManager.GetCurrencyPackByKey(_gemsPack.Key), _purchaseButtonText.transform.position);
             }
             else
             {
@@ -162,10 +163,10 @@ namespace com.RalleVel.DeathTycoon
             {
                 // The price is read immediately and refreshed on connect, because before
                 // connection the store may not yet know the price.
-                _purchaseButtonText.text = GlobalSingleton<InAppPurchasesController>.Instance.GetProductLocalizedPrice(_gemsPack.ProductId);
-                if (!GlobalSingleton<InAppPurchasesController>.Instance.IsConnected)
+                _purchaseButtonText.text = FindObjectOfType<InAppPurchasesModule>().Controller.GetProductLocalizedPrice(_gemsPack.ProductId);
+                if (!FindObjectOfType<InAppPurchasesModule>().Controller.IsConnected)
                 {
-                    GlobalSingleton<InAppPurchasesController>.Instance.OnConnect += this.InAppPurchasesController_OnConnect;
+                    FindObjectOfType<InAppPurchasesModule>().Controller.OnConnect += this.InAppPurchasesController_OnConnect;
                 }
             }
 
@@ -189,7 +190,7 @@ namespace com.RalleVel.DeathTycoon
                 // countdown starts.
                 _purchaseButton.Interactable = false;
                 _notifyIcon.gameObject.SetActive(false);
-                Singleton<com.RalleVel.GameFramework.Economy.EconomyController>.Instance.AddHardCurrency(_gemsPack.HardCurrencyReward);
+                FindObjectOfType<com.RalleVel.GameFramework.Economy.EconomyModule>().HardCurrency.Add(_gemsPack.HardCurrencyReward);
                 EconomyViewHelper.HardCurrencyExplossion(_gemsPack.HardCurrencyReward, Camera.main.ScreenToWorldPoint(Singleton<PointerInputController>.Instance.TouchPosition));
                 // Gems are granted before the claim starts the cooldown; the claim also raises the
                 // claim event.
@@ -200,8 +201,8 @@ namespace com.RalleVel.DeathTycoon
                 OnInteract?.Invoke(_gemsPack);
                 // Subscribe before starting the purchase so a result raised synchronously is not
                 // missed.
-                GlobalSingleton<InAppPurchasesController>.Instance.OnInAppPurchaseEnd += this.InAppPurchaseController_OnInAppPurchaseEnd;
-                GlobalSingleton<InAppPurchasesController>.Instance.PurchaseProduct(_gemsPack.ProductId);
+                FindObjectOfType<InAppPurchasesModule>().Controller.OnInAppPurchaseEnd += this.InAppPurchaseController_OnInAppPurchaseEnd;
+                FindObjectOfType<InAppPurchasesModule>().Controller.PurchaseProduct(_gemsPack.ProductId);
             }
         }
         #endregion

@@ -109,7 +109,7 @@ namespace com.RalleVel.DeathTycoon
         /// </summary>
         public void Initialize()
         {
-            GemsPackData[] savedGemsPackTimers = GlobalSingleton<PersistenceManager>.Instance.Get<DeathTycoonData_v1>().GemsPacks.GemsPacksTimers;
+            CurrencyPackData[] savedGemsPackTimers = FindObjectOfType<CurrencyPacksModule>().Persistence.Data.CurrencyPacksTimers;
             for (int i = 0; i < Singleton<StoreManager>.Instance.GemsPacks.Length; ++i)
             {
                 if (Singleton<StoreManager>.Instance.GemsPacks[i].IsFree)
@@ -121,7 +121,7 @@ namespace com.RalleVel.DeathTycoon
             {
                 // Remaining time is end minus now. An expired timer yields a negative value and
                 // ends on the first update.
-                double timestampNow = com.RalleVel.GameFramework.TimeHelper.GetTimestamp();
+                double timestampNow = TimeHelper.GetTimestamp();
                 for (int i = 0; i < savedGemsPackTimers.Length; ++i)
                 {
                     GemsPack gemsPack = Singleton<StoreManager>.Instance.GetGemsPackByKey(savedGemsPackTimers[i].Key);

@@ -1,6 +1,6 @@
 using System;
 using com.RalleVel.GameFramework;
-using com.RalleVel.GameFramework.Reset;
+using com.RalleVel.GameFramework.Prestige;
 using DG.Tweening;
 using Sirenix.OdinInspector;
 using UnityEngine;
@@ -36,7 +36,8 @@ namespace com.RalleVel.DeathTycoon
         Singleton<IntroView>.Instance.OnHide -= IntroView_OnHide;
       }
       
-      com.RalleVel.GameFramework.Reset.ResetController.OnReset -= ResetController_OnReset;
+      if (FindObjectOfType<PrestigeModule>() != null)
+        FindObjectOfType<PrestigeModule>().Controller.OnPrestige -= ResetController_OnReset;
     }
 
     /// <summary>
@@ -44,9 +45,9 @@ namespace com.RalleVel.DeathTycoon
     /// </summary>
     private void StartResetTutorial()
     {
-      GlobalSingleton<GameStateManager>.Instance.IsTutorialActive = true;
+      GameStateManager.IsTutorialActive = true;
 
-      GlobalSingleton<GameStateManager>.Instance.RegisterFirstTimeFlowStep(GameStateManager.EFirstTimeFlowStep.Show_popUp_1);
+      FindObjectOfType<GameStateModule>().FtueStateController.RegisterFirstTimeFlowStep(FtueStateController.EFirstTimeFlowStep.Show_popUp_1);
       
 
       // Story page indexes 0 and 1 map to the popup 2 sub-steps; later pages log nothing.
@@ -55,10 +56,10 @@ namespace com.RalleVel.DeathTycoon
         switch (index)
         {
           case 0:
-            GlobalSingleton<GameStateManager>.Instance.RegisterFirstTimeFlowStep(GameStateManager.EFirstTimeFlowStep.Press_popUp_2_1);
+            FindObjectOfType<GameStateModule>().FtueStateController.RegisterFirstTimeFlowStep(FtueStateController.EFirstTimeFlowStep.Press_popUp_2_1);
             break;
           case 1:
-            GlobalSingleton<GameStateManager>.Instance.RegisterFirstTimeFlowStep(GameStateManager.EFirstTimeFlowStep.Press_popUp_2_2);
+            FindObjectOfType<GameStateModule>().FtueStateController.RegisterFirstTimeFlowStep(FtueStateController.EFirstTimeFlowStep.Press_popUp_2_2);
             break;
         }
       };
@@ -67,22 +68,22 @@ namespace com.RalleVel.DeathTycoon
         {
           // The reset listener is added only once the story ends, so the Press_popUp_2_3 step is
           // logged only after the text is read.
-          ResetController.OnReset += ResetController_OnReset;
+          FindObjectOfType<PrestigeModule>().Controller.OnPrestige += ResetController_OnReset;
 
           // The confirm button starts at zero scale, then pops in with an overshoot ease.
           _confirmResetButton.RectTransform.localScale = Vector3.zero;
           _confirmResetButton.gameObject.SetActive(true);
           _confirmResetButton.RectTransform.DOScale(1f, 0.2f).SetEase(Ease.OutBack);
         };
-      GlobalSingleton<GameStateManager>.Instance.RegisterFirstTimeFlowStep(GameStateManager.EFirstTimeFlowStep.Show_popUp_2);
+      FindObjectOfType<GameStateModule>().FtueStateController.RegisterFirstTimeFlowStep(FtueStateController.EFirstTimeFlowStep.Show_popUp_2);
       _storyText.Begin();
     }
 
     private void ResetController_OnReset()
     { 
       // Unsubscribes first, so the step is logged once even when more resets follow.
-      ResetController.OnReset -= ResetController_OnReset;
-      GlobalSingleton<GameStateManager>.Instance.RegisterFirstTimeFlowStep(GameStateManager.EFirstTimeFlowStep.Press_popUp_2_3);
+      FindObjectOfType<PrestigeModule>().Controller.OnPrestige -= ResetController_OnReset;
+      FindObjectOfType<GameStateModule>().FtueStateController.RegisterFirstTimeFlowStep(FtueStateController.EFirstTimeFlowStep.Press_popUp_2_3);
     }
 
     private void IntroView_OnHide()

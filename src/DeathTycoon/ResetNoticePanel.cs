@@ -1,4 +1,4 @@
-using com.RalleVel.GameFramework.Reset;
+using com.RalleVel.GameFramework.Prestige;
 using DG.Tweening;
 using MEC;
 using UnityEngine;
@@ -19,28 +19,28 @@ namespace com.RalleVel.DeathTycoon
         private Tweener _panelTweener;
 
         /// <summary>
-        /// ResetController can be destroyed first, so HasInstance is checked before unsubscribing.
+        /// PrestigeModule can be destroyed first, so it is checked for null before unsubscribing.
         /// </summary>
         private void OnDestroy()
         {
-            if (Singleton<ResetController>.HasInstance)
+            if (FindObjectOfType<PrestigeModule>() != null)
             {
-                Singleton<ResetController>.Instance.OnCanReset -= ResetController_OnCanReset;
+                FindObjectOfType<PrestigeModule>().Controller.OnPrestigeAvailable -= ResetController_OnCanReset;
             }
             ViewManager.OnScreenBeforeChange -= ViewManager_OnScreenBeforeChange;
         }
 
         void Start()
         {
-            Singleton<ResetController>.Instance.OnCanReset += ResetController_OnCanReset;
+            FindObjectOfType<PrestigeModule>().Controller.OnPrestigeAvailable += ResetController_OnCanReset;
         }
 
         private void ResetController_OnCanReset()
         {
             // The handler unsubscribes right away, so the notice appears at most once for each
             // component's lifetime.
-            Singleton<ResetController>.Instance.OnCanReset -= ResetController_OnCanReset;
-            if (ViewManager.CurrentScreen == ViewManager.EScreen.luchador || ViewManager.CurrentScreen == ViewManager.EScreen.musico)
+            FindObjectOfType<PrestigeModule>().Controller.OnPrestigeAvailable -= ResetController_OnCanReset;
+            if (ViewManager.CurrentScreen == ViewManager.EScreen.boxing_bag || ViewManager.CurrentScreen == ViewManager.EScreen.drum)
             {
                 ViewManager.OnScreenBeforeChange += ViewManager_OnScreenBeforeChange;
             }
@@ -52,7 +52,7 @@ namespace com.RalleVel.DeathTycoon
 
         private void ViewManager_OnScreenBeforeChange(ViewManager.EScreen nextScreen)
         {
-            if (nextScreen != ViewManager.EScreen.luchador && nextScreen != ViewManager.EScreen.musico)
+            if (nextScreen != ViewManager.EScreen.boxing_bag && nextScreen != ViewManager.EScreen.drum)
             {
                 ViewManager.OnScreenBeforeChange -= ViewManager_OnScreenBeforeChange;
                 Show();

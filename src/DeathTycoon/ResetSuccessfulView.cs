@@ -5,14 +5,14 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using com.RalleVel.GameFramework.Reset;
+using com.RalleVel.GameFramework.Prestige;
 
 namespace com.RalleVel.DeathTycoon
 {
   /// <summary>
   /// Popup shown after a reset, with the earned bonus or a first-reset message.
   /// </summary>
-  public class ResetSuccessfulView : Singleton<ResetSuccessfulView>, IView
+  public class ResetSuccessfulView : ScreenBehaviour
   {
     [SerializeField]
     private Image _overlayImage;
@@ -28,10 +28,10 @@ namespace com.RalleVel.DeathTycoon
 
     private bool _isVisible;
 
-    public event Action OnShow;
-    public event Action OnHide;
+    public override event Action OnShow;
+    public override event Action OnHide;
 
-    public void Show()
+    public override bool Show()
     {
       // The visibility flag stops repeated calls from restarting the animation or adding the view
       // twice.
@@ -47,15 +47,15 @@ namespace com.RalleVel.DeathTycoon
         UnityEngine.Camera.main.GetComponent<VerticalDraggableCamera>().MovementLocked = true;
 
         // A reset count of zero takes the first-reset text and logs the tutorial step.
-        if(Singleton<ResetController>.Instance.ResetCount == 0)
+        if(FindObjectOfType<PrestigeModule>().Controller.PrestigesCount == 0)
         {
           _infoText.text = ScriptLocalization.Get("Reset.Successfull.FirstReset");
-          GlobalSingleton<GameStateManager>.Instance.RegisterFirstTimeFlowStep(GameStateManager.EFirstTimeFlowStep.Show_popUp_3);
+          FindObjectOfType<GameStateModule>().FtueStateController.RegisterFirstTimeFlowStep(FtueStateController.EFirstTimeFlowStep.Show_popUp_3);
         }
         else
         {
           // The multiplier is shown as a percentage bonus: a multiplier of 1.35 shows as 35.
-          _infoText.text = string.Format(ScriptLocalization.Get("Reset.Successfull.Info"), BigNumbersHelper.FormatWithSuffix((Singleton<ResetController>.Instance.CurrentResetMultiplier - 1) * 100d, false));
+          _infoText.text = string.Format(ScriptLocalization.Get("Reset.Successfull.Info"), BigNumbersHelper.FormatWithSuffix((FindObjectOfType<PrestigeModule>().Controller.CurrentPrestigeMultiplier - 1) * 100d, false));
         }
         // Start positions are set before activation so every show slides the panel in from the
         // left and the character up from below.
@@ -72,10 +72,12 @@ namespace com.RalleVel.DeathTycoon
           .Join(_characterImage.rectTransform.DOAnchorPosY(-30, 0.3f).SetEase(Ease.OutBack));
         
           OnShow?.Invoke();
+          return true;
       }
+      return false;
     }
 
-    public void Hide()
+    public override void Hide()
     {
       if (_isVisible)
       {
@@ -85,9 +87,9 @@ namespace com.RalleVel.DeathTycoon
 
         // Logs the first-reset close step before the animation so it is recorded even if the tween
         // is killed.
-        if (Singleton<ResetController>.Instance.ResetCount == 0)
+        if (FindObjectOfType<PrestigeModule>().Controller.PrestigesCount == 0)
         {
-          GlobalSingleton<GameStateManager>.Instance.RegisterFirstTimeFlowStep(GameStateManager.EFirstTimeFlowStep.Press_popUp_3_1);
+          FindObjectOfType<GameStateModule>().FtueStateController.RegisterFirstTimeFlowStep(FtueStateController.EFirstTimeFlowStep.Press_popUp_3_1);
         }
 
         Singleton<GameAudioController>.Instance.PlayGenericButtonSound();

@@ -8,14 +8,14 @@ using UnityEngine;
 using UnityEngine.UI;
 using com.RalleVel.DeathTycoon;
 using com.RalleVel.GameFramework;
-using com.RalleVel.GameFramework.Reset;
+using com.RalleVel.GameFramework.Prestige;
 using com.RalleVel.GameFramework.Economy;
 using Sirenix.OdinInspector;
 using I2.Loc;
 
 namespace com.RalleVel.DeathTycoon
 {
-	public class ResetView : Singleton<ResetView>, IView
+	public class ResetView : ScreenBehaviour
 	{
 		[SerializeField, BoxGroup("Screen")]
 		private CanvasGroup _resetPanel;
@@ -88,16 +88,21 @@ namespace com.RalleVel.DeathTycoon
 
 		private int _currentEntranceIndex;
 
-		#region IView Implementation
+		// The current prestige, its locations and its currency, which this screen shows.
+		private PrestigeController Prestige => FindObjectOfType<PrestigeModule>().Controller;
+		private PrestigeLocationsManager Locations => FindObjectOfType<PrestigeLocationsModule>().Manager;
+		private CurrencyController PrestigeCurrency => FindObjectOfType<EconomyModule>().PrestigeCurrency;
+
+		#region ScreenBehaviour Implementation
 		#pragma warning disable
-		public event Action OnShow;
-		public event Action OnHide;
+		public override event Action OnShow;
+		public override event Action OnHide;
 
 		private void OnDestroy()
 		{
-			if (ResetController.HasInstance)
+			if (FindObjectOfType<PrestigeModule>() != null)
 			{
-				ResetController.Instance.OnCanReset -= ResetController_OnCanReset;
+				Prestige.OnPrestigeAvailable -= ResetController_OnCanReset;
 			}
 
 			LocalizationManager.OnLocalizeEvent -= LocalizationManager_OnLocalizeEvent;
@@ -108,19 +113,19 @@ namespace com.RalleVel.DeathTycoon
 		{
 			// Shows the current balance with the sprite tag. DoSetCurrentClients later overwrites
 			// this during the count-up.
-			_resetCurrencyText.text = string.Format("<sprite name=ResetCurrency>{0}", EconomyController.Instance.ResetCurrency.FormatWithSuffix());
-			_resetProgressText.text = string.Format(ScriptLocalization.Get("Reset.ProgressInfo"), ResetController.Instance.CurrentResetCurrency.FormatWithSuffix());
+			_resetCurrencyText.text = string.Format("<sprite name=ResetCurrency>{0}", PrestigeCurrency.Value.FormatWithSuffix());
+			_resetProgressText.text = string.Format(ScriptLocalization.Get("Reset.ProgressInfo"), Prestige.CurrentPrestigeCurrency.FormatWithSuffix());
 			// Snaps the pointer to the stored entrance without animation. Animated moves happen
 			// only in MovePointerToCurrentLocation.
 			_currentEntrancePointer.position = _entrances[_currentEntranceIndex].PointerPosition;
 
-			if (!ResetController.Instance.CanReset)
+			if (!Prestige.PrestigeAvailable)
 			{
 				_resetButton.Interactable = false;
 				_resetButtonText.fontSize = 40f;
 				// Shows how much reset currency is still needed. The smaller font leaves room for
 				// the longer text.
-				_resetButtonText.text = string.Format(ScriptLocalization.Get("Reset.ResetCurrencyLeft"), (ResetController.Instance.MinResetCurrencyNeeded - ResetController.Instance.CurrentResetCurrency).FormatWithSuffix());
+				_resetButtonText.text = string.Format(ScriptLocalization.Get("Reset.ResetCurrencyLeft"), (Prestige.MinPrestigeCurrencyNeeded - Prestige.CurrentPrestigeCurrency).FormatWithSuffix());
 			}
 			else
 			{
@@ -139,32 +144,34 @@ namespace com.RalleVel.DeathTycoon
 		{
 			// The bonus text is rebuilt when the language changes. The factor is shown as a whole
 			// percentage, so 0.25 becomes 25 and the fraction is truncated.
-			_bonusText.text = string.Format(ScriptLocalization.Get("Reset.ResetCurrencyToMultiplier"), (int)(ResetController.Instance.ResetCurrencyMultiplierFactor * 100));
+			_bonusText.text = string.Format(ScriptLocalization.Get("Reset.ResetCurrencyToMultiplier"), (int)(Prestige.PrestigeCurrencyMultiplierFactor * 100));
 		}
 
 		public void Initialize()
 		{
-			_bonusText.text = string.Format(ScriptLocalization.Get("Reset.ResetCurrencyToMultiplier"), (int)(ResetController.Instance.ResetCurrencyMultiplierFactor * 100));
+			_bonusText.text = string.Format(ScriptLocalization.Get("Reset.ResetCurrencyToMultiplier"), (int)(Prestige.PrestigeCurrencyMultiplierFactor * 100));
 
 			for (var i = 0; i < _entrances.Length; i++)
 			{
 				// Entries are matched by index, so there must be at least as many Locations as
 				// there are _entrances.
-				_entrances[i].Initialize(i, ResetLocationsManager.Instance.Locations[i]);
+				_entrances[i].Initialize(FindObjectOfType<PrestigeView>(), i);
 			}
 
-			_currentEntranceIndex = ResetLocationsManager.Instance.CurrentLocationIndex;
-			_notifyIcon.gameObject.SetActive(ResetController.Instance.CanReset);
-			// Both subscriptions are removed in OnDestroy. ResetController is checked first
+			_currentEntranceIndex = Locations.CurrentLocationIndex;
+			_notifyIcon.gameObject.SetActive(Prestige.PrestigeAvailable);
+			// Both subscriptions are removed in OnDestroy. PrestigeModule is checked first
 			// because it may already be destroyed at that point.
-			ResetController.Instance.OnCanReset += ResetController_OnCanReset;
+			Prestige.OnPrestigeAvailable += ResetController_OnCanReset;
 			LocalizationManager.OnLocalizeEvent += LocalizationManager_OnLocalizeEvent;
 		}
 
 		#pragma warning restore
-		public void Show()
+		public override bool Show()
 		{
+			bool shown = !_isVisible;
 			Show(true);
+			return shown;
 		}
 
 		public void Show(bool animate)
@@ -221,7 +228,7 @@ namespace com.RalleVel.DeathTycoon
 				OnShow();
 		}
 
-		public void Hide()
+		public override void Hide()
 		{
 			if (!_isVisible) return;
 
@@ -260,13 +267,13 @@ namespace com.RalleVel.DeathTycoon
 
 		public void ShowConfirmReset()
 		{
-			var nextLocationIndex = ResetLocationsManager.Instance.CurrentLocationIndex + 1;
+			var nextLocationIndex = Locations.CurrentLocationIndex + 1;
 			// A next location opens only if one exists and this reset is the last one needed to
 			// complete the current location. It must match the check in HideConfirmReset, so the
 			// entrance image that is shown is also the one that gets hidden.
-			var hasNextLocation = nextLocationIndex < ResetLocationsManager.Instance.Locations.Length &&
-			                      ResetLocationsManager.Instance.CurrentLocationStars + 1 ==
-			                      ResetLocationsManager.Instance.CurrentLocation.ResetsToComplete;
+			var hasNextLocation = nextLocationIndex < Locations.Locations.Length &&
+			                      Locations.CurrentLocationStars + 1 ==
+			                      Locations.CurrentLocation.PrestigesToComplete;
 
 			if (hasNextLocation)
 			{
@@ -274,20 +281,20 @@ namespace com.RalleVel.DeathTycoon
 				// 1090. The callback below resets it again, because a hide may have moved it off
 				// screen.
 				_entranceImage.rectTransform.anchoredPosition = new Vector2(0, 100 + 50);
-				_entranceImage.sprite = ResetLocationsManager.Instance.Locations[nextLocationIndex].EntranceSprite;
+				_entranceImage.sprite = Locations.Locations[nextLocationIndex].EntranceSprite;
 				_titleText.text = ScriptLocalization.Get("Reset.Confirm.ChangeLocationTitle");
 				_rewardText.text = string.Format(ScriptLocalization.Get("Reset.Confirm.ChangeLocationReward"),
-					ResetController.Instance.CurrentResetCurrency.FormatWithSuffix(),
-					(ResetController.Instance.CurrentResetMultiplier *
-				     ResetController.Instance.ResetCurrencyMultiplierFactor * 100).FormatWithSuffix());
+					Prestige.CurrentPrestigeCurrency.FormatWithSuffix(),
+					(Prestige.CurrentPrestigeMultiplier *
+				     Prestige.PrestigeCurrencyMultiplierFactor * 100).FormatWithSuffix());
 			}
 			else
 			{
 				_titleText.text = ScriptLocalization.Get("Reset.Confirm.Title");
 				_rewardText.text = string.Format(ScriptLocalization.Get("Reset.Confirm.Reward"),
-					ResetController.Instance.CurrentResetCurrency.FormatWithSuffix(),
-					(ResetController.Instance.CurrentResetMultiplier *
-				     ResetController.Instance.ResetCurrencyMultiplierFactor * 100).FormatWithSuffix());
+					Prestige.CurrentPrestigeCurrency.FormatWithSuffix(),
+					(Prestige.CurrentPrestigeMultiplier *
+				     Prestige.PrestigeCurrencyMultiplierFactor * 100).FormatWithSuffix());
 			}
 
 			// The texts above are refreshed on every call. Only the entrance animation is guarded,
@@ -350,9 +357,9 @@ namespace com.RalleVel.DeathTycoon
 			_closeButton.RectTransform.anchoredPosition = new Vector2(480f, 535f);
 			_closeButton.RectTransform.localScale = Vector3.zero;
 
-			var nextLocationIndex = ResetLocationsManager.Instance.CurrentLocationIndex + 1;
-			var hasNextLocation = nextLocationIndex < ResetLocationsManager.Instance.Locations.Length &&
-			                      ResetLocationsManager.Instance.CurrentLocationStars + 1 == ResetLocationsManager.Instance.CurrentLocation.ResetsToComplete;
+			var nextLocationIndex = Locations.CurrentLocationIndex + 1;
+			var hasNextLocation = nextLocationIndex < Locations.Locations.Length &&
+			                      Locations.CurrentLocationStars + 1 == Locations.CurrentLocation.PrestigesToComplete;
 
 			var s = DOTween.Sequence()
 				.Append(_confirmResetPanel.DOAnchorPos(new Vector2(1380, 160), 0.2f))
@@ -390,7 +397,7 @@ namespace com.RalleVel.DeathTycoon
 			// Disabled before the reset so a second tap cannot trigger the reset twice. It is
 			// never re-enabled here because the scene reloads at the end.
 			_confirmResetButton.Interactable = false;
-			ResetController.Instance.Reset();
+			Prestige.Prestige();
 
 			_onResetPanel.anchoredPosition = new Vector2(-1380, 30);
 			var s = DOTween.Sequence();
@@ -400,10 +407,10 @@ namespace com.RalleVel.DeathTycoon
 				_isConfirmResetVisible = false;
 				// Reset() has already run, so the location state is read after the reset. Zero
 				// stars here means the reset moved the player into a new location, the same case
-				// ShowConfirmReset predicted as stars + 1 == ResetsToComplete. That is when the
+				// ShowConfirmReset predicted as stars + 1 == PrestigesToComplete. That is when the
 				// entrance image was shown and needs to slide out.
-				var hasNextLocation = ResetLocationsManager.Instance.CurrentLocationIndex < ResetLocationsManager.Instance.Locations.Length &&
-									  ResetLocationsManager.Instance.CurrentLocationStars == 0;
+				var hasNextLocation = Locations.CurrentLocationIndex < Locations.Locations.Length &&
+									  Locations.CurrentLocationStars == 0;
 
 				s.Append(_confirmResetPanel.DOAnchorPos(new Vector2(1380, 160), 0.2f))
 					.Join(_confirmResetButton.RectTransform.DOAnchorPos(new Vector2(1560, 220), 0.2f))
@@ -457,7 +464,7 @@ namespace com.RalleVel.DeathTycoon
 					// _currentEntranceIndex still holds the pre-reset location. A difference means
 					// this reset moved the player to a new location, which triggers the unlock,
 					// pointer move and next-entrance steps.
-					if (_currentEntranceIndex == ResetLocationsManager.Instance.CurrentLocationIndex)
+					if (_currentEntranceIndex == Locations.CurrentLocationIndex)
 					{
 						onComplete();
 					}
@@ -465,7 +472,7 @@ namespace com.RalleVel.DeathTycoon
 					{
 						// Updated before the unlock steps because every one of them indexes
 						// _entrances through this field.
-						_currentEntranceIndex = ResetLocationsManager.Instance.CurrentLocationIndex;
+						_currentEntranceIndex = Locations.CurrentLocationIndex;
 						SetUnlockEntrance(() =>
 						{
 							MovePointerToCurrentLocation(() =>
@@ -484,26 +491,26 @@ namespace com.RalleVel.DeathTycoon
 		private IEnumerator<float> DoSetCurrentClients(Action onComplete)
 		{
 			// Starts the count-up at the balance before the reset's reward, so only the reward
-			// portion is animated. ResetCurrency is read after ResetController.Reset has run, so
-			// it already includes the reward.
-			double resetCurrency = EconomyController.Instance.ResetCurrency - ResetController.Instance.LastResetCurrency;
+			// portion is animated. PrestigeCurrency is read after Prestige() has run, so it already
+			// includes the reward.
+			double resetCurrency = PrestigeCurrency.Value - Prestige.LastPrestigeCurrency;
 
 			// A zero reward would divide by a zero duration below, so the count-up is skipped and
 			// only the callback runs.
-			if (ResetController.Instance.LastResetCurrency > 0)
+			if (Prestige.LastPrestigeCurrency > 0)
 			{
 				// Duration scales with the reward at one unit per 1/15 s and is capped at 2 s. For
 				// example, a reward of 15 takes 1 s, and a reward of 300 takes the full 2 s.
 				// Because the rate is reward / duration, the count always covers the reward in
 				// that time, at any frame rate.
-				var duration = Mathf.Min((float)ResetController.Instance.LastResetCurrency / 15, 2f);
-				var currencyPerSecond = (float)ResetController.Instance.LastResetCurrency / duration;
+				var duration = Mathf.Min((float)Prestige.LastPrestigeCurrency / 15, 2f);
+				var currencyPerSecond = (float)Prestige.LastPrestigeCurrency / duration;
 
-				while (resetCurrency < EconomyController.Instance.ResetCurrency)
+				while (resetCurrency < PrestigeCurrency.Value)
 				{
 					// Clamps to the final balance so the last frame never overshoots it and the
 					// loop ends on the exact value.
-					resetCurrency = Math.Min(EconomyController.Instance.ResetCurrency, resetCurrency + currencyPerSecond * Time.deltaTime);
+					resetCurrency = Math.Min(PrestigeCurrency.Value, resetCurrency + currencyPerSecond * Time.deltaTime);
 					_resetCurrencyText.text = string.Format("<sprite name=ResetCurrency> {0}", resetCurrency.FormatWithSuffix());
 
 					yield return 0;
@@ -522,7 +529,7 @@ namespace com.RalleVel.DeathTycoon
 		{
 			// On the first reset there is no progress to animate on the current entrance, so this
 			// step is skipped.
-			if (ResetController.Instance.ResetCount > 0)
+			if (Prestige.PrestigesCount > 0)
 			{
 				_entrances[_currentEntranceIndex].SetResetProgress(onComplete);
 			}

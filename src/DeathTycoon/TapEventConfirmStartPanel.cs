@@ -7,7 +7,7 @@ using UnityEngine.UI;
 
 namespace com.RalleVel.DeathTycoon
 {
-    public class TapEventConfirmStartPanel : BetterBehaviour, IView
+    public class TapEventConfirmStartPanel : ScreenBehaviour
     {
         #region Serialized Fields
         [SerializeField]
@@ -36,8 +36,8 @@ namespace com.RalleVel.DeathTycoon
         #endregion
 
         #region Properties
-        public event System.Action OnShow;
-        public event System.Action OnHide;
+        public override event System.Action OnShow;
+        public override event System.Action OnHide;
 
         #endregion
 
@@ -114,12 +114,12 @@ namespace com.RalleVel.DeathTycoon
                         // Values are cleared before handing off, since the next Show reads fresh
                         // values through Setup.
                         ClearTapEventValues();
-                        TapEventsView.Instance.ConfirmTapEvent();
+                        FindObjectOfType<TapEventsView>().ConfirmTapEvent();
                     }
                     else
                     {
                         ClearTapEventValues();
-                        TapEventsView.Instance.Clear();
+                        FindObjectOfType<TapEventsView>().TapEventHide();
                     }
 
                     if (OnHide != null) OnHide();
@@ -144,7 +144,7 @@ namespace com.RalleVel.DeathTycoon
             Show();
         }
 
-        public void Show()
+        public override bool Show()
         {
             if (!_isVisible)
             {
@@ -188,14 +188,16 @@ namespace com.RalleVel.DeathTycoon
                 });
 
                 if (OnShow != null) OnShow();
+                return true;
             }
+            return false;
         }
 
-        public void Hide()
+        public override void Hide()
         {
             // Dismissing is blocked whenever the view disallows closing; Confirm has no such
             // check.
-            if (TapEventsView.Instance.CloseEnabled)
+            if (FindObjectOfType<TapEventsView>().CloseEnabled)
                 Close(false);
         }
 

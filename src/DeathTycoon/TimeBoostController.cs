@@ -37,19 +37,19 @@ namespace com.RalleVel.DeathTycoon
         private void ActiveBoostEnd()
         {
             _activeBoostEndTime = 0;
-            Singleton<GameFramework.IdleGenerators.GeneratorsController>.Instance.SubstractGlobalPowerMultiplier(_powerMultiplier);
+            FindObjectOfType<GameFramework.Generators.GeneratorsModule>().Controller.SubstractGlobalPowerMultiplier(_powerMultiplier);
             OnActiveBoostChange?.Invoke();
         }
 
         public void Initialize()
         {
-            double endTimestamp = GlobalSingleton<PersistenceManager>.Instance.Get<DeathTycoonData_v1>().TimeBoost.ActiveBoostEndTimestamp;
-            double timestampNow = GameFramework.TimeHelper.GetTimestamp();
+            double endTimestamp = FindObjectOfType<TemporaryBoostModule>().Persistence.Data.ActiveBoostEndTimestamp;
+            double timestampNow = TimeHelper.GetTimestamp();
             // Restores only boosts still running. A saved boost that expired while closed just
             // raises the change event so views update.
             if (endTimestamp > timestampNow)
             {
-                Singleton<GameFramework.IdleGenerators.GeneratorsController>.Instance.AddGlobalPowerMultiplier(_powerMultiplier);
+                FindObjectOfType<GameFramework.Generators.GeneratorsModule>().Controller.AddGlobalPowerMultiplier(_powerMultiplier);
                 // Wall-clock remaining time is mapped onto the Time.time clock, which restarts
                 // each session.
                 _activeBoostEndTime = Time.time + (float)(endTimestamp - timestampNow);
@@ -74,7 +74,7 @@ namespace com.RalleVel.DeathTycoon
             }
             else
             {
-                Singleton<GameFramework.IdleGenerators.GeneratorsController>.Instance.AddGlobalPowerMultiplier(_powerMultiplier);
+                FindObjectOfType<GameFramework.Generators.GeneratorsModule>().Controller.AddGlobalPowerMultiplier(_powerMultiplier);
                 _activeBoostEndTime = Time.time + duration;
                 _activeBoostCoroutine = Timing.CallDelayed(duration, this.ActiveBoostEnd, base.gameObject);
                 OnActiveBoostChange?.Invoke();

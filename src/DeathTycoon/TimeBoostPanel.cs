@@ -66,7 +66,8 @@ namespace com.RalleVel.DeathTycoon
         #region Methods
         private void ConfirmPurchase()
         {
-            Singleton<StoreView>.Instance.PurchaseTimeBoost(_timeBoost);
+            // The current store buys the temporary boost with the same key.
+            Singleton<StoreView>.Instance.Screen.TemporaryBoostPurchase(Array.Find(FindObjectOfType<TemporaryBoostModule>().StoreManager.TemporaryBoosts, boost => boost.Key == _timeBoost.Key));
         }
         #endregion
 
@@ -87,7 +88,7 @@ namespace com.RalleVel.DeathTycoon
         {
             // The balance is re-checked at confirm time because it may have changed while the
             // dialog was open.
-            if (Singleton<com.RalleVel.GameFramework.Economy.EconomyController>.Instance.HardCurrency >= _timeBoost.HardCurrencyCost)
+            if (FindObjectOfType<com.RalleVel.GameFramework.Economy.EconomyModule>().HardCurrency.Value >= _timeBoost.HardCurrencyCost)
             {
                 Singleton<ConfirmPurchaseView>.Instance.Hide();
                 this.ConfirmPurchase();
@@ -95,7 +96,7 @@ namespace com.RalleVel.DeathTycoon
             else
             {
                 // Passes the shortfall, e.g. a cost of 50 with 30 held shows 20 missing.
-                Singleton<NoHardCurrencyView>.Instance.Show(_timeBoost.HardCurrencyCost - Singleton<com.RalleVel.GameFramework.Economy.EconomyController>.Instance.HardCurrency);
+                Singleton<NoHardCurrencyView>.Instance.Show(_timeBoost.HardCurrencyCost - FindObjectOfType<com.RalleVel.GameFramework.Economy.EconomyModule>().HardCurrency.Value);
             }
         }
 

@@ -4,7 +4,6 @@ using MilkshakeTween;
 using TMPro;
 using UnityEngine;
 using MEC;
-using Project.Core;
 
 namespace com.RalleVel.DeathTycoon
 {

@@ -11,9 +11,7 @@ namespace com.RalleVel.GameFramework.Demo
     {
         public void Reset()
         {
-            // ResetProgression is initialized before ResetController.Reset is called.
-            Singleton<GameFramework.Reset.ResetProgression>.Instance.Initialize();
-            Singleton<GameFramework.Reset.ResetController>.Instance.Reset();
+            FindObjectOfType<Prestige.PrestigeModule>().Controller.Prestige();
             GlobalSingleton<ScenesManager>.Instance.LoadScene(ScenesManager.Scene.GameScene);
         }
     }
