@@ -1,4 +1,5 @@
 using System.Linq;
+using com.RalleVel;
 using com.RalleVel.DeathTycoon;
 using com.RalleVel.GameFramework.Economy;
 using com.RalleVel.GameFramework.Generators;
@@ -69,12 +70,70 @@ namespace Game.Tests
             game.Do("wait 1.5", "tap StoryTextPanel(Clone) Next", "wait 1");
             Assert.True(Complete(game, "AutoCollect"));
 
-            game.Do("tap MenuView SwitchUpgradesView", "wait 1");
+            game.Do("tap MenuView SwitchUpgradesView", "wait 1.5");
+            Assert.Contains("[TutorialView] Tutorial.ImproveGenerators.1", game.Do("show"));
+            game.Do("tap StoryTextPanel(Clone) Next", "wait 1");
+            Assert.Contains("[TutorialView] Tutorial.ImproveGenerators.Action", game.Do("show"));
             game.Do("tap ImprovePanel(Clone) Purchase", "wait 0.5");
             Assert.True(Complete(game, "ImproveGenerators"));
             game.Do("tap MenuView SwitchUpgradesView", "wait 1", "quit");
 
             game.Start().Do("wait 2");
+            Assert.DoesNotContain("Tutorial.", game.Do("show"));
+        }
+
+        [Fact]
+        public void TheTapEventsTutorialWaitsForTheFirstEventGuidesItsPlayAndIsNotShownAgain()
+        {
+            var game = AfterFirstPrestige(1000, 1, "PurchaseGenerator", "Collect", "UpgradeGenerator", "AutoCollect", "ImproveGenerators");
+            game.Do("wait 6.5");
+            Assert.Contains("[TutorialView] Tutorial.TapEvents.1", game.Do("show"));
+            game.Do("tap StoryTextPanel(Clone) Next", "wait 1");
+            Assert.Contains("[TutorialView] Tutorial.TapEvents.Action", game.Do("show"));
+
+            game.Do("tap TapEventsView Show", "wait 1", "tap StartTapEventScreen(Clone) Confirm", "wait 0.5", "tap BoxingBag(Clone) Tap", "wait 7");
+            game.Do("tap EndTapEventScreen(Clone) Hide", "wait 3");
+            Assert.Contains("[TutorialView] Tutorial.TapEvents.End", game.Do("show"));
+            Assert.False(Complete(game, "TapEvents"));
+            game.Do("tap StoryTextPanel(Clone) Next", "wait 1");
+            Assert.True(Complete(game, "TapEvents"));
+            game.Do("quit");
+
+            game.Start().Do("wait 7");
+            Assert.DoesNotContain("Tutorial.", game.Do("show"));
+        }
+
+        [Fact]
+        public void ThePurchaseCardsTutorialGiftsThePackCostGuidesItsPurchaseAndIsNotShownAgain()
+        {
+            var game = AfterFirstPrestige(1000, 1, "PurchaseGenerator", "Collect", "UpgradeGenerator", "AutoCollect", "ImproveGenerators", "TapEvents");
+            game.Do("wait 1.5", "tap MenuView SwitchCardsView", "wait 1.5");
+            Assert.Contains("[TutorialView] Tutorial.PurchaseCards.1", game.Do("show"));
+            game.Do("tap StoryTextPanel(Clone) Next", "wait 0.5", "tap MenuView SwitchStoreView", "wait 1.5");
+            Assert.Contains("[TutorialView] Tutorial.GetHardCurrency.1", game.Do("show"));
+
+            game.Do("tap StoryTextPanel(Clone) Next", "wait 1", "tap CurrencyGift(Clone) OnPointerClick", "wait 2");
+            Assert.Equal(50, HostGame.Find<EconomyModule>().HardCurrency.Value);
+            Assert.Contains("[TutorialView] Tutorial.PurchaseCardsPack.Action", game.Do("show"));
+
+            game.Do("tap WoodenPack Purchase", "wait 0.5", "tap CardsPackConfirmPurchaseScreen(Clone) Confirm", "wait 1");
+            Assert.Equal(0, HostGame.Find<EconomyModule>().HardCurrency.Value);
+            // The stand-in has no touches: each tap on the opened pack is its screen's update with the touch flag up.
+            var input = typeof(PointerInputController).GetField("_touchedDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            for (int i = 0; i < 30 && HostGame.Find<OpenCardsPacksScreen>().IsVisible; i++)
+            {
+                input.SetValue(Singleton<PointerInputController>.Instance, true);
+                HostGame.Find<OpenCardsPacksScreen>().OnUpdate();
+                input.SetValue(Singleton<PointerInputController>.Instance, false);
+                game.Do("wait 0.5");
+            }
+            game.Do("wait 1.5");
+            Assert.Contains("[TutorialView] Tutorial.PurchaseCards.End", game.Do("show"));
+            game.Do("tap StoryTextPanel(Clone) Next", "wait 1");
+            Assert.True(Complete(game, "PurchaseCards"));
+            game.Do("quit");
+
+            game.Start().Do("wait 1.5", "tap MenuView SwitchCardsView", "wait 1.5");
             Assert.DoesNotContain("Tutorial.", game.Do("show"));
         }
     }
