@@ -1,4 +1,4 @@
-// Stand-in for Unity's Application: data folder from the host, no network, no browser.
+// Stand-in for Unity's Application: data folder from the host; reachable, since the services it guards are stand-ins; no browser.
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
