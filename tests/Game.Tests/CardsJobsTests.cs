@@ -11,8 +11,7 @@ namespace Game.Tests
         // Past the first run with one coffin, this many gems and these cards owned.
         private static HostGame WithGems(double gems, params CardData[] cards)
         {
-            HostGame game = HostGame.PastFirstRun(0, 1, 0, 0);
-            game.Save("EconomyModule", new EconomySaveData { CurrenciesValues = new[] { 0, gems, 20 } });
+            HostGame game = HostGame.Seeded(0, gems, HostGame.Tutorials, 1, 0, 0);
             game.Save("CardsModule", new CardsSaveData { Cards = cards.ToList() });
             game.Start().Do("wait 1.5");
             return game;
@@ -20,8 +19,6 @@ namespace Game.Tests
 
         private static CardData Owned(string key, byte level, int quantity) =>
             new CardData { Key = key, Level = level, Quantity = quantity, Viewed = true, LevelUpgradeNotified = level };
-
-        private static double Gems => HostGame.Find<EconomyModule>().HardCurrency.Value;
 
         private static Card Card(string key) => HostGame.Find<CardsModule>().Controller.Cards.Values.Single(c => c.Model.Key == key);
 
@@ -48,7 +45,7 @@ namespace Game.Tests
             // Level 1 costs 2 cards and 10 gems; the power bonus goes from +50% to +75%.
             Assert.Equal(2, Card("Gravedigger").Level);
             Assert.Equal(1, Card("Gravedigger").Quantity);
-            Assert.Equal(90, Gems);
+            Assert.Equal(90, HostGame.Hard.Value);
             Assert.Equal(power * 1.75 / 1.5, HostGame.Generator(0).Power, 6);
             CardData saved = game.Load<CardsSaveData>("CardsModule").GetCardDataByKey("Gravedigger");
             Assert.Equal((2, 1), (saved.Level, saved.Quantity));
@@ -70,7 +67,7 @@ namespace Game.Tests
             Assert.Contains("[NoHardCurrencyScreen(Clone)]", game.Do("show"));
             Assert.Equal(1, Card("Gravedigger").Level);
             Assert.Equal(3, Card("Gravedigger").Quantity);
-            Assert.Equal(5, Gems);
+            Assert.Equal(5, HostGame.Hard.Value);
         }
 
         [Fact]
@@ -83,7 +80,7 @@ namespace Game.Tests
             game.Do("tap CardsPackConfirmPurchaseScreen(Clone) Confirm", "wait 1");
             Assert.Contains("[OpenCardsPacksScreen(Clone)] CardsPack.Golden.Name | CardsPacks.TapToContinue | 4", game.Do("show"));
             Assert.DoesNotContain("[CardsPackConfirmPurchaseScreen(Clone)]", game.Do("show"));
-            Assert.Equal(100, Gems);
+            Assert.Equal(100, HostGame.Hard.Value);
             Assert.Equal(20, HostGame.Find<CardsModule>().Controller.Cards.Values.Sum(c => c.Quantity));
             Assert.Equal(20, SavedQuantity(game));
             Assert.Equal(100, game.Load<EconomySaveData>("EconomyModule").CurrenciesValues[1]);
@@ -91,7 +88,7 @@ namespace Game.Tests
             game.Do("quit");
             game.Start().Do("wait 1.5");
             Assert.Equal(20, HostGame.Find<CardsModule>().Controller.Cards.Values.Sum(c => c.Quantity));
-            Assert.Equal(100, Gems);
+            Assert.Equal(100, HostGame.Hard.Value);
         }
 
         [Fact]
@@ -103,7 +100,7 @@ namespace Game.Tests
             string screen = game.Do("show");
             Assert.Contains("[NoHardCurrencyScreen(Clone)]", screen);
             Assert.DoesNotContain("OpenCardsPacksScreen", screen);
-            Assert.Equal(100, Gems);
+            Assert.Equal(100, HostGame.Hard.Value);
             Assert.Equal(0, HostGame.Find<CardsModule>().Controller.Cards.Values.Sum(c => c.Quantity));
         }
 

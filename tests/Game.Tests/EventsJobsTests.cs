@@ -11,8 +11,6 @@ namespace Game.Tests
 {
     public class EventsJobsTests
     {
-        private static double Hard => HostGame.Find<TapEventsModule>().HardCurrency.Value;
-
         private static TapEventsController TapEvents => HostGame.Find<TapEventsModule>().Controller;
 
         private static DailyMissionsController Missions => HostGame.Find<DailyMissionsModule>().Controller;
@@ -52,13 +50,13 @@ namespace Game.Tests
             // No income without generators: a soft tap is worth 1, a hard tap adds its 0.5 chance.
             double reward = soft ? 4 : 2;
             Assert.Equal(soft ? 1000 + reward : 1000, HostGame.Soft.Value);
-            Assert.Equal(soft ? 0 : reward, Hard);
+            Assert.Equal(soft ? 0 : reward, HostGame.Hard.Value);
             Assert.Contains("[EndTapEventScreen(Clone)]", game.Do("show"));
             Assert.Equal(4, game.Load<TapEventsSaveData>("TapEventsModule").GetTapEventDataByKey(key).Record);
 
             game.Do("tap EndTapEventScreen(Clone) WatchVideo", "wait 3");
             Assert.Equal(soft ? 1000 + 2 * reward : 1000, HostGame.Soft.Value);
-            Assert.Equal(soft ? 0 : 2 * reward, Hard);
+            Assert.Equal(soft ? 0 : 2 * reward, HostGame.Hard.Value);
             Assert.DoesNotContain("EndTapEventScreen", game.Do("show"));
             Assert.NotSame(tapEvent, TapEvents.CurrentEvent);
         }
@@ -115,16 +113,16 @@ namespace Game.Tests
             }
             Assert.NotNull(element);
             bool soft = element.Model.RewardType == DynamicInteractiveElementModel.ERewardType.SoftCurrency;
-            double before = soft ? HostGame.Soft.Value : Hard;
+            double before = soft ? HostGame.Soft.Value : HostGame.Hard.Value;
 
             game.Do($"tap {element.name} Interact", "wait 1.5");
             double reward = element.Reward;
             Assert.True(reward > 0);
-            Assert.Equal(before + reward, soft ? HostGame.Soft.Value : Hard);
+            Assert.Equal(before + reward, soft ? HostGame.Soft.Value : HostGame.Hard.Value);
             Assert.Contains($"[DynamicInteractiveElementRewardScreen(Clone)] DynamicInteractiveElement.Reward.Title", game.Do("show"));
 
             game.Do("tap DynamicInteractiveElementRewardScreen(Clone) WatchVideo", "wait 3");
-            Assert.Equal(before + 2 * reward, soft ? HostGame.Soft.Value : Hard);
+            Assert.Equal(before + 2 * reward, soft ? HostGame.Soft.Value : HostGame.Hard.Value);
             Assert.DoesNotContain("DynamicInteractiveElementRewardScreen", game.Do("show"));
         }
 

@@ -32,28 +32,35 @@ namespace Game.Tests
             Provider.SaveData(data, Path.Combine(Dir, module + "_v2.gd"));
         }
 
+        public static readonly string[] Tutorials = { "PurchaseGenerator", "Collect", "UpgradeGenerator", "AutoCollect", "ImproveGenerators", "TapEvents", "PurchaseCards" };
+
         // Past the first run (first prestige done, tutorials done) with this soft balance and these generator levels.
-        public static HostGame PastFirstRun(double soft, params uint[] levels)
+        public static HostGame PastFirstRun(double soft, params uint[] levels) => Seeded(soft, 0, Tutorials, levels).Start();
+
+        // The saves of a game just after its first prestige, with these balances, generator levels and tutorials done; not started.
+        public static HostGame Seeded(double soft, double hard, string[] tutorialsDone, params uint[] levels)
         {
             var game = new HostGame();
             game.Save("PrestigeModule", new PrestigeSaveData { PrestigeCount = 0, LastPrestigeCurrency = 20 });
-            game.Save("EconomyModule", new EconomySaveData { CurrenciesValues = new[] { soft, 0, 20 } });
+            game.Save("EconomyModule", new EconomySaveData { CurrenciesValues = new[] { soft, hard, 20 } });
             game.Save("GeneratorsModule", new GeneratorsSaveData { List = levels.Select(l => new GeneratorData { Level = l }).ToArray() });
             game.Save("ExpandGeneratorsModule", new ExpandGeneratorsSaveData
             {
                 GeneratorExpansionData = levels.Select(l => new GeneratorExpansionData(l > 0 ? 0 : -1, 0)).ToArray()
             });
             // Every tutorial saves the one flag at key 0.
-            foreach (string t in new[] { "PurchaseGenerator", "Collect", "UpgradeGenerator", "AutoCollect", "ImproveGenerators", "TapEvents", "PurchaseCards" })
+            foreach (string t in tutorialsDone)
             {
                 game.Save(t + "TutorialModule", new CollectTutorialSaveData { IsComplete = true });
             }
-            return game.Start();
+            return game;
         }
 
         public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 
         public static CurrencyController Soft => Find<EconomyModule>().SoftCurrency;
+
+        public static CurrencyController Hard => Find<EconomyModule>().HardCurrency;
 
         public static Generator Generator(int index) => Find<GeneratorsModule>().Controller.Generators[index];
     }

@@ -11,9 +11,7 @@ namespace Game.Tests
         // Past the first run with this balance of gems, the first generator at this level and the store open.
         private static HostGame InStore(double gems, uint level, bool premiumTab)
         {
-            var game = HostGame.PastFirstRun(1000, level, 0, 0);
-            game.Do("quit");
-            game.Save("EconomyModule", new EconomySaveData { CurrenciesValues = new[] { 1000, gems, 20 } });
+            var game = HostGame.Seeded(1000, gems, HostGame.Tutorials, level, 0, 0);
             game.Start().Do("wait 1.5", "tap MenuView SwitchStoreView", "wait 1");
             if (premiumTab)
             {
@@ -36,8 +34,6 @@ namespace Game.Tests
             }
         }
 
-        private static CurrencyController Hard => HostGame.Find<EconomyModule>().HardCurrency;
-
         private static double IncomePerSecond => HostGame.Find<GeneratorsModule>().Controller.TotalPowerPerSecond;
 
         private static double Now => com.RalleVel.TimeHelper.GetTimestamp();
@@ -51,7 +47,7 @@ namespace Game.Tests
             Assert.Contains("$0.99", game.Do("show"));
 
             game.Do("tap CurrencyPackPanel(Clone) Purchase", "wait 0.2");
-            Assert.Equal(20, Hard.Value);
+            Assert.Equal(20, HostGame.Hard.Value);
             Assert.Contains("Store.TimeLeft", game.Do("show"));
             CurrencyPackData timer = game.Load<CurrencyPacksSaveData>("HardCurrencyPacksModule").CurrencyPacksTimers[0];
             Assert.Equal("Free", timer.Key);
@@ -64,13 +60,13 @@ namespace Game.Tests
             game.Start().Do("wait 2.5", "tap MenuView SwitchStoreView", "wait 1", "tap StoreScreen(Clone) ShowPremiumTab", "wait 0.5");
             Assert.Contains("Store.Free", game.Do("show"));
             game.Do("tap CurrencyPackPanel(Clone) Purchase", "wait 0.2");
-            Assert.Equal(40, Hard.Value);
+            Assert.Equal(40, HostGame.Hard.Value);
             Assert.InRange(game.Load<CurrencyPacksSaveData>("HardCurrencyPacksModule").CurrencyPacksTimers[0].EndTimestamp - Now, 55, 61);
 
             game.Do("tap CurrencyPackPanel(Clone)#1 Purchase");
-            Assert.Equal(40, Hard.Value);
+            Assert.Equal(40, HostGame.Hard.Value);
             Paid(() => game.Do("tap CurrencyPackPanel(Clone)#1 Purchase"));
-            Assert.Equal(140, Hard.Value);
+            Assert.Equal(140, HostGame.Hard.Value);
         }
 
         [Fact]
@@ -82,7 +78,7 @@ namespace Game.Tests
             Assert.Contains("$1.99", game.Do("show"));
             game.Do("tap DealPanel(Clone) Purchase");
             Assert.Equal("Starter", deals.CurrentDeal.Key);
-            Assert.Equal(0, Hard.Value);
+            Assert.Equal(0, HostGame.Hard.Value);
 
             // Its time and the time between deals have passed: the next start brings another deal.
             game.Do("quit");
@@ -101,7 +97,7 @@ namespace Game.Tests
             Paid(() => game.Do("tap DealPanel(Clone) Purchase", "wait 0.2"));
             Assert.Null(HostGame.Find<DealsModule>().Controller.CurrentDeal);
             Assert.Null(game.Load<DealSaveData>("DealsModule").CurrentDealKey);
-            Assert.Equal(deal.CurrencyReward, Hard.Value);
+            Assert.Equal(deal.CurrencyReward, HostGame.Hard.Value);
             Assert.Equal(soft + jump, HostGame.Soft.Value, 3);
             Assert.True(HostGame.Find<TemporaryBoostModule>().Controller.IsBoostActive);
         }
@@ -116,7 +112,7 @@ namespace Game.Tests
 
             game.Do("tap ConfirmPurchaseScreen(Clone) Confirm");
             Assert.Equal(1000 + 3600 * income, HostGame.Soft.Value, 3);
-            Assert.Equal(40, Hard.Value);
+            Assert.Equal(40, HostGame.Hard.Value);
         }
 
         [Fact]
@@ -126,7 +122,7 @@ namespace Game.Tests
             double income = IncomePerSecond;
             game.Do("tap TemporaryBoostPanel(Clone) Purchase", "tap ConfirmPurchaseScreen(Clone) Confirm", "wait 0.2");
             Assert.Equal(2 * income, IncomePerSecond, 3);
-            Assert.Equal(40, Hard.Value);
+            Assert.Equal(40, HostGame.Hard.Value);
             Assert.InRange(game.Load<TemporaryBoostSaveData>("TemporaryBoostModule").ActiveBoostEndTimestamp - Now, 55, 61);
 
             game.Do("quit");
@@ -162,9 +158,9 @@ namespace Game.Tests
 
             game.Do("tap PiggyBankPanel Purchase");
             Assert.Equal(2, piggy.CurrencyValue);
-            Assert.Equal(0, Hard.Value);
+            Assert.Equal(0, HostGame.Hard.Value);
             Paid(() => game.Do("tap PiggyBankPanel Purchase", "wait 0.2"));
-            Assert.Equal(2, Hard.Value);
+            Assert.Equal(2, HostGame.Hard.Value);
             var saved = game.Load<PiggyBankSaveData>("PiggyBankModule");
             Assert.Equal(0, saved.CurrencyValue);
             Assert.Equal(1, saved.CurrentLevelIndex);
@@ -179,13 +175,13 @@ namespace Game.Tests
             game.Do("tap TimeJumpPanel(Clone) Purchase", "tap ConfirmPurchaseScreen(Clone) Confirm", "wait 0.5");
             Assert.Contains("[NoHardCurrencyScreen(Clone)]", game.Do("show"));
             Assert.Contains("$1.99", game.Do("show"));
-            Assert.Equal(5, Hard.Value);
+            Assert.Equal(5, HostGame.Hard.Value);
             Assert.Equal(1000, HostGame.Soft.Value);
 
             game.Do("tap NoHardCurrencyScreen(Clone) Purchase");
-            Assert.Equal(5, Hard.Value);
+            Assert.Equal(5, HostGame.Hard.Value);
             Paid(() => game.Do("tap NoHardCurrencyScreen(Clone) Purchase", "wait 1"));
-            Assert.Equal(105, Hard.Value);
+            Assert.Equal(105, HostGame.Hard.Value);
             Assert.Equal(1000 + 3600 * income, HostGame.Soft.Value, 3);
             Assert.DoesNotContain("NoHardCurrencyScreen", game.Do("show"));
         }

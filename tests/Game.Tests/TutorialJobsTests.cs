@@ -10,23 +10,8 @@ namespace Game.Tests
 {
     public class TutorialJobsTests
     {
-        // Just after the first prestige: no generator bought, these tutorials already done.
-        private static HostGame AfterFirstPrestige(double soft, uint level, params string[] done)
-        {
-            var game = new HostGame();
-            game.Save("PrestigeModule", new PrestigeSaveData { PrestigeCount = 0, LastPrestigeCurrency = 20 });
-            game.Save("EconomyModule", new EconomySaveData { CurrenciesValues = new[] { soft, 0, 20 } });
-            game.Save("GeneratorsModule", new GeneratorsSaveData { List = new[] { level, level, level }.Select(l => new GeneratorData { Level = l }).ToArray() });
-            game.Save("ExpandGeneratorsModule", new ExpandGeneratorsSaveData
-            {
-                GeneratorExpansionData = Enumerable.Range(0, 3).Select(i => new GeneratorExpansionData(level > 0 ? 0 : -1, 0)).ToArray()
-            });
-            foreach (string t in done)
-            {
-                game.Save(t + "TutorialModule", new CollectTutorialSaveData { IsComplete = true });
-            }
-            return game.Start();
-        }
+        // Just after the first prestige with the three generators at this level, these tutorials already done.
+        private static HostGame AfterFirstPrestige(double soft, uint level, params string[] done) => HostGame.Seeded(soft, 0, done, level, level, level).Start();
 
         private static bool Complete(HostGame game, string tutorial) => game.Load<CollectTutorialSaveData>(tutorial + "TutorialModule").IsComplete;
 
