@@ -89,14 +89,6 @@ namespace UnityEngine
             EndOfFrame();
         }
 
-        public static void Run(float seconds, float step = 1f / 30f)
-        {
-            for (double left = seconds; left > 1e-6; left -= step)
-            {
-                Frame((float)Math.Min(step, left));
-            }
-        }
-
         public static void Pause(bool paused)
         {
             if (paused)
