@@ -13,6 +13,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using Button = com.RalleVel.DeathTycoon.Button;
 using Object = UnityEngine.Object;
 
 // The engine's part: builds the game's scenes, runs frames, hands on the player's taps and prints what the screen shows.
@@ -71,24 +72,42 @@ public static class GameHost
 
     // The first live object named so (or ending in the path "A/B"; "NAME#2" is the third of that name) with a public
     // method of that name on a component; a one-parameter method tapped without ARG gets the parameter's default.
+    // A game button, hidden ones counted too, is tapped as a finger would: refused while hidden or not interactable,
+    // only its disabled handler (...Warning) while disabled; its method is on it or on a parent, then on the parents
+    // it was placed under. The tap lands in a frame.
     private static string Tap(string path, string method, string arg)
     {
         int hash = path.LastIndexOf('#');
         int skip = hash > 0 ? int.Parse(path.Substring(hash + 1)) : 0;
         path = hash > 0 ? path.Substring(0, hash) : path;
-        foreach (Transform t in Object.FindObjectsOfType<Transform>().Where(t => ("/" + PathOf(t)).EndsWith("/" + path)).Skip(skip))
+        IEnumerable<Transform> all = Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).SelectMany(t => t.GetComponentsInChildren<Transform>(true));
+        foreach (Transform t in all.Where(t => (t.gameObject.activeInHierarchy || t.GetComponent<Button>() != null) && ("/" + PathOf(t)).EndsWith("/" + path)).Skip(skip))
         {
-            foreach (Component c in t.gameObject.GetComponents<Component>())
+            Button button = t.GetComponent<Button>();
+            if (button != null && (!button.gameObject.activeInHierarchy || !button.Interactable))
             {
-                MethodInfo m = c.GetType().GetMethods().Where(x => x.Name == method && x.GetParameters().Length <= 1)
-                    .OrderBy(x => x.GetParameters().Length != (arg == null ? 0 : 1)).FirstOrDefault();
-                if (m != null)
+                return $"refused: the button {PathOf(t)} is " + (button.gameObject.activeInHierarchy ? "not interactable" : "hidden");
+            }
+            if (button != null && button.Enabled == method.EndsWith("Warning"))
+            {
+                return $"refused: the button {PathOf(t)} is " + (button.Enabled ? "enabled: its disabled handler doesn't run" : "disabled: only its ...Warning handler runs");
+            }
+            // A button that the game moved (a tutorial lifts it above its overlay) is still wired to where it was placed.
+            foreach (Transform owner in button == null ? new[] { t } : Chain(t).Concat(Chain(Engine.HomeOf(t))))
+            {
+                foreach (Component c in owner.gameObject.GetComponents<Component>())
                 {
-                    Type type = m.GetParameters().FirstOrDefault()?.ParameterType;
-                    object value = type == null ? null : arg == null ? (type.IsValueType ? Activator.CreateInstance(type) : null)
-                        : type.IsEnum ? Enum.Parse(type, arg, true) : Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
-                    object result = m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, type == null ? null : new[] { value }, null);
-                    return $"{PathOf(t)}: {c.GetType().Name}.{method}" + (m.ReturnType == typeof(void) ? "" : " = " + result);
+                    MethodInfo m = c.GetType().GetMethods().Where(x => x.Name == method && x.GetParameters().Length <= 1)
+                        .OrderBy(x => x.GetParameters().Length != (arg == null ? 0 : 1)).FirstOrDefault();
+                    if (m != null)
+                    {
+                        Type type = m.GetParameters().FirstOrDefault()?.ParameterType;
+                        object value = type == null ? null : arg == null ? (type.IsValueType ? Activator.CreateInstance(type) : null)
+                            : type.IsEnum ? Enum.Parse(type, arg, true) : Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
+                        object result = m.Invoke(c, BindingFlags.DoNotWrapExceptions, null, type == null ? null : new[] { value }, null);
+                        Wait(1.0 / 30);
+                        return $"{PathOf(owner)}: {c.GetType().Name}.{method}" + (m.ReturnType == typeof(void) ? "" : " = " + result);
+                    }
                 }
             }
         }
@@ -105,6 +124,16 @@ public static class GameHost
         foreach (ScreenBehaviour screen in ViewManager.CurrentScreens.Where(s => s != null))
         {
             lines.Add($"[{screen.name}] " + Texts(screen));
+            lines.AddRange(Buttons(screen));
+        }
+        foreach (GeneratorPanel panel in Object.FindObjectsOfType<GeneratorPanel>())
+        {
+            lines.Add($"[{panel.name}] {panel.Generator?.Model?.Key}");
+            lines.AddRange(Buttons(panel));
+        }
+        foreach (Warning warning in Object.FindObjectsOfType<Warning>().Where(w => Texts(w).Length > 0))
+        {
+            lines.Add($"[{warning.name}] " + Texts(warning));
         }
         // The intro, the tutorials' stories and prompts and the card packs' opening are not screens.
         foreach (Component overlay in Object.FindObjectsOfType<IntroScreen>().Concat<Component>(Object.FindObjectsOfType<TutorialView>())
@@ -135,6 +164,22 @@ public static class GameHost
 
     private static string Texts(Component root) => string.Join(" | ", root.GetComponentsInChildren<Graphic>()
         .Select(g => (g as TMP_Text)?.text ?? (g as Text)?.text).Where(s => !string.IsNullOrWhiteSpace(s)));
+
+    // What can be pressed: the live game buttons under the object, by their path from it; a disabled one is marked.
+    private static IEnumerable<string> Buttons(Component root)
+    {
+        string[] buttons = root.GetComponentsInChildren<Button>()
+            .Select(b => PathOf(b.transform).Substring(PathOf(root.transform).Length + 1) + (b.Enabled ? "" : " (disabled)")).ToArray();
+        return buttons.Length == 0 ? new string[0] : new[] { "  buttons: " + string.Join(", ", buttons) };
+    }
+
+    private static IEnumerable<Transform> Chain(Transform t)
+    {
+        for (; t != null; t = t.parent)
+        {
+            yield return t;
+        }
+    }
 
     private static string PathOf(Transform t) => t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
 

@@ -130,6 +130,9 @@ namespace UnityEngine
             Raise(OnReset);
         }
 
+        // The parent an object was first placed under (where its scene or prefab put it), kept when code moves it.
+        public static Transform HomeOf(Transform transform) => transform._home;
+
         internal static void RequestScene(int index)
         {
             _pendingScene = index;

@@ -8,6 +8,7 @@ namespace UnityEngine
     public class Transform : Component, IEnumerable
     {
         internal Transform _parent;
+        internal Transform _home;
         internal readonly List<Transform> _children = new List<Transform>();
         internal Vector3 _localPosition;
         internal Quaternion _localRotation = Quaternion.identity;
@@ -176,6 +177,7 @@ namespace UnityEngine
         internal void Attach(Transform parent)
         {
             _parent = parent;
+            _home ??= parent;
             parent?._children.Add(this);
         }
 

@@ -36,11 +36,11 @@ namespace Game.Tests
             var game = WithGems(100, Owned("Gravedigger", 1, 3));
             double power = HostGame.Generator(0).Power;
 
-            game.Do("tap MenuView SwitchCardsView", "wait 0.5");
+            game.Do("tap CardsButton SwitchCardsView", "wait 0.5");
             Assert.Contains("[CardsScreen(Clone)] Location.Graveyard.Name | Card.Reaper.Name | Card.Gravedigger.Name | 1 | 3/2", game.Do("show"));
-            game.Do("tap InteractableCardPanel(Clone) ShowCardInfo", "wait 0.5");
+            game.Do("tap InteractableCardPanel(Clone)/ShowInfoButton ShowCardInfo", "wait 0.5");
             Assert.Contains("Mechanic.GeneratorPowerMultiplier.Description", game.Do("show"));
-            game.Do("tap CardInfoScreen(Clone) UpgradeCard");
+            game.Do("tap CardInfoScreen(Clone)/InfoPanel/UpgradeButton UpgradeCard");
 
             // Level 1 costs 2 cards and 10 gems; the power bonus goes from +50% to +75%.
             Assert.Equal(2, Card("Gravedigger").Level);
@@ -62,7 +62,7 @@ namespace Game.Tests
         public void UpgradingACardWithoutEnoughGemsOffersGemsAndKeepsTheCard()
         {
             var game = WithGems(5, Owned("Gravedigger", 1, 3));
-            game.Do("tap MenuView SwitchCardsView", "wait 0.5", "tap InteractableCardPanel(Clone) ShowCardInfo", "wait 0.5", "tap CardInfoScreen(Clone) UpgradeCard", "wait 0.5");
+            game.Do("tap CardsButton SwitchCardsView", "wait 0.5", "tap InteractableCardPanel(Clone)/ShowInfoButton ShowCardInfo", "wait 0.5", "tap CardInfoScreen(Clone)/InfoPanel/UpgradeButton UpgradeCard", "wait 0.5");
 
             Assert.Contains("[NoHardCurrencyScreen(Clone)]", game.Do("show"));
             Assert.Equal(1, Card("Gravedigger").Level);
@@ -74,10 +74,10 @@ namespace Game.Tests
         public void BuyingACardPackShowsItsGuaranteesOpensItAndSavesTheCards()
         {
             var game = WithGems(300);
-            game.Do("tap MenuView SwitchStoreView", "wait 0.5", "tap GoldenPack Purchase", "wait 0.5");
+            game.Do("tap StoreButton SwitchStoreView", "wait 0.5", "tap GoldenButton Purchase", "wait 0.5");
             Assert.Contains("[CardsPackConfirmPurchaseScreen(Clone)] CardsPack.Golden.Name | CardsPacks.Quantity | x2 | Rarity.Rare.Name | x1 | Rarity.Epic.Name | x1 | Rarity.Legendary.Name | <sprite name=HardCurrency>200", game.Do("show"));
 
-            game.Do("tap CardsPackConfirmPurchaseScreen(Clone) Confirm", "wait 1");
+            game.Do("tap CardsPackConfirmPurchaseScreen(Clone)/Panel/ConfirmButton Confirm", "wait 1");
             Assert.Contains("[OpenCardsPacksScreen(Clone)] CardsPack.Golden.Name | CardsPacks.TapToContinue | 4", game.Do("show"));
             Assert.DoesNotContain("[CardsPackConfirmPurchaseScreen(Clone)]", game.Do("show"));
             Assert.Equal(100, HostGame.Hard.Value);
@@ -95,7 +95,7 @@ namespace Game.Tests
         public void BuyingACardPackWithoutEnoughGemsOffersGemsAndOpensNothing()
         {
             var game = WithGems(100);
-            game.Do("tap MenuView SwitchStoreView", "wait 0.5", "tap GoldenPack Purchase", "wait 0.5", "tap CardsPackConfirmPurchaseScreen(Clone) Confirm", "wait 0.5");
+            game.Do("tap StoreButton SwitchStoreView", "wait 0.5", "tap GoldenButton Purchase", "wait 0.5", "tap CardsPackConfirmPurchaseScreen(Clone)/Panel/ConfirmButton Confirm", "wait 0.5");
 
             string screen = game.Do("show");
             Assert.Contains("[NoHardCurrencyScreen(Clone)]", screen);

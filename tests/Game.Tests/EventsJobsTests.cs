@@ -41,7 +41,7 @@ namespace Game.Tests
 
             game.Do("tap TapEventsView Show", "wait 1");
             Assert.Contains($"[StartTapEventScreen(Clone)] <size=70><color=#F7DA00FF>TapEvent.{key}.Name", game.Do("show"));
-            game.Do("tap StartTapEventScreen(Clone) Confirm", "wait 0.5");
+            game.Do("tap StartTapEventScreen(Clone)/_confirmButton Confirm", "wait 0.5");
             Assert.Contains($"[{key}(Clone)]", game.Do("show"));
             game.Do(Enumerable.Repeat($"tap {key}(Clone) Tap", 4).ToArray());
             Assert.Equal(4, tapEvent.TapsCounter);
@@ -54,7 +54,7 @@ namespace Game.Tests
             Assert.Contains("[EndTapEventScreen(Clone)]", game.Do("show"));
             Assert.Equal(4, game.Load<TapEventsSaveData>("TapEventsModule").GetTapEventDataByKey(key).Record);
 
-            game.Do("tap EndTapEventScreen(Clone) WatchVideo", "wait 3");
+            game.Do("tap EndTapEventScreen(Clone)/_watchVideoButton WatchVideo", "wait 3");
             Assert.Equal(soft ? 1000 + 2 * reward : 1000, HostGame.Soft.Value);
             Assert.Equal(soft ? 0 : 2 * reward, HostGame.Hard.Value);
             Assert.DoesNotContain("EndTapEventScreen", game.Do("show"));
@@ -66,19 +66,19 @@ namespace Game.Tests
         {
             var game = HostGame.PastFirstRun(1000, 1, 0, 0);
             SaveMissions(game, TimeHelper.GetTimestamp() + 3600, false, ("Improvements", 2, 0), ("Prestiges", 1, 1), ("FlyingMonsters", 1, 1));
-            game.Start().Do("wait 1.5", "tap MenuView SwitchUpgradesView", "wait 1", "tap ImprovePanel(Clone) Purchase");
+            game.Start().Do("wait 1.5", "tap ImprovesButton SwitchUpgradesView", "wait 1", "tap ImprovePanel(Clone)/_purchaseButton Purchase");
             Assert.False(Missions.CurrentMissions[0].Completed);
             Assert.Equal(1u, game.Load<DailyMissionsSaveData>("DailyMissionsModule").CurrentMissions[0].Progress);
 
-            game.Do("tap ImprovesScreen(Clone) ImproveAll", "tap ImprovesScreen(Clone) Hide", "wait 1");
+            game.Do("tap ImprovesScreen(Clone)/_improveAllButton ImproveAll", "tap ImprovesScreen(Clone) Hide", "wait 1");
             Assert.True(Missions.CurrentMissions[0].Completed);
             Assert.True(Missions.AllDailyMissionsCompleted);
 
-            game.Do("tap SidePanel ShowDailyMissions", "wait 1");
+            game.Do("tap SidePanel/_dailyMissionsButton ShowDailyMissions", "wait 1");
             string shown = game.Do("show");
             Assert.Contains("[DailyMissionsScreen(Clone)]", shown);
             Assert.Equal(3, shown.Split("| Completed").Length + shown.Split("] Completed").Length - 2);
-            game.Do("tap DailyMissionsScreen(Clone) ClaimReward", "wait 1");
+            game.Do("tap DailyMissionsScreen(Clone)/_claimRewardButton ClaimReward", "wait 1");
             Assert.True(game.Load<DailyMissionsSaveData>("DailyMissionsModule").RewardClaimed);
             game.Do("quit");
 
@@ -93,7 +93,7 @@ namespace Game.Tests
             Assert.Equal(3, saved.CurrentMissions.Select(m => m.ModelKey).Distinct().Count());
             Assert.All(saved.CurrentMissions, m => Assert.False(m.Cycled));
 
-            game.Do("tap SidePanel ShowDailyMissions", "wait 1", "tap MissionPanel1 Cycle", "wait 2");
+            game.Do("tap SidePanel/_dailyMissionsButton ShowDailyMissions", "wait 1", "tap MissionPanel1 Cycle", "wait 2");
             saved = game.Load<DailyMissionsSaveData>("DailyMissionsModule");
             Assert.True(saved.CurrentMissions[0].Cycled);
             Assert.Equal(3, saved.CurrentMissions.Select(m => m.ModelKey).Distinct().Count());
@@ -121,7 +121,7 @@ namespace Game.Tests
             Assert.Equal(before + reward, soft ? HostGame.Soft.Value : HostGame.Hard.Value);
             Assert.Contains($"[DynamicInteractiveElementRewardScreen(Clone)] DynamicInteractiveElement.Reward.Title", game.Do("show"));
 
-            game.Do("tap DynamicInteractiveElementRewardScreen(Clone) WatchVideo", "wait 3");
+            game.Do("tap DynamicInteractiveElementRewardScreen(Clone)/_watchVideoButton WatchVideo", "wait 3");
             Assert.Equal(before + 2 * reward, soft ? HostGame.Soft.Value : HostGame.Hard.Value);
             Assert.DoesNotContain("DynamicInteractiveElementRewardScreen", game.Do("show"));
         }
@@ -150,7 +150,7 @@ namespace Game.Tests
             game.Do("tap TapEventNoticePanel GoToTapEvent", "wait 0.5");
             Assert.DoesNotContain("[TapEventNoticePanel]", game.Do("show"));
 
-            game.Do("tap MenuView SwitchUpgradesView", "wait 1", "tap ImprovePanel(Clone) Purchase");
+            game.Do("tap ImprovesButton SwitchUpgradesView", "wait 1", "tap ImprovePanel(Clone)/_purchaseButton Purchase");
             Assert.Contains("[DailyMissionsNoticePanel] Mission.Notice", game.Do("show"));
             game.Do("tap DailyMissionsNoticePanel GoToDailyMissions", "wait 1");
             string shown = game.Do("show");
@@ -237,18 +237,18 @@ namespace Game.Tests
             Assert.Equal(2, income.CompleteValue);
             Assert.Equal(HostGame.Find<com.RalleVel.GameFramework.Generators.GeneratorsModule>().Controller.TotalPowerPerSecond, income.Progress);
 
-            game.Do("tap GeneratorPanel(Clone) Upgrade");
+            game.Do("tap UpgradeButton Upgrade");
             Assert.Equal(HostGame.Find<com.RalleVel.GameFramework.Generators.GeneratorsModule>().Controller.TotalPowerPerSecond, income.Progress);
             Assert.True(income.Check());
             income.Reset();
             Assert.Equal(0, income.Progress);
             Assert.False(income.Check());
 
-            game.Do("tap MenuView SwitchUpgradesView", "wait 1", "tap ImprovePanel(Clone) Purchase");
+            game.Do("tap ImprovesButton SwitchUpgradesView", "wait 1", "tap ImprovePanel(Clone)/_purchaseButton Purchase");
             Assert.Equal(1, improvements.Progress);
             Assert.True(improvements.Check());
             improvements.Dispose();
-            game.Do("tap ImprovesScreen(Clone) ImproveAll");
+            game.Do("tap ImprovesScreen(Clone)/_improveAllButton ImproveAll");
             Assert.Equal(1, improvements.Progress);
             Assert.True(HostGame.Soft.Value < 900);
             income.Dispose();

@@ -10,7 +10,7 @@ namespace Game.Tests
         public void BuyingAGeneratorTakesItsCostAndGivesLevelOne()
         {
             var game = HostGame.PastFirstRun(10, 0, 0, 0);
-            game.Do("wait 1.5", "tap GeneratorPanel(Clone) Upgrade");
+            game.Do("wait 1.5", "tap PurchaseButton Upgrade");
 
             Assert.Equal(1u, HostGame.Generator(0).Level);
             Assert.Equal(6, HostGame.Soft.Value);
@@ -21,15 +21,17 @@ namespace Game.Tests
         public void UpgradingByOneByTenAndByTheMaxTheBalanceAllows()
         {
             var game = HostGame.PastFirstRun(1000, 1, 0, 0);
-            game.Do("wait 1.5", "tap GeneratorPanel(Clone) Upgrade");
+            game.Do("wait 1.5", "tap UpgradeButton Upgrade");
             Assert.Equal(2u, HostGame.Generator(0).Level);
 
-            game.Do("tap LevelsUpgrade NextLevelsUpgrade", "tap GeneratorPanel(Clone) Upgrade");
+            game.Do("tap LevelsUpgrade NextLevelsUpgrade", "tap UpgradeButton Upgrade");
             Assert.Equal(12u, HostGame.Generator(0).Level);
 
-            game.Do("tap LevelsUpgrade NextLevelsUpgrade", "wait 0.1");
+            // Level 10 brings the expansion: its button stands in for the upgrade buttons until it is expanded.
+            Assert.StartsWith("refused", game.Do("tap UpgradeButton Upgrade"));
+            game.Do("tap ExpandButton Expand", "wait 2", "tap LevelsUpgrade NextLevelsUpgrade", "wait 0.1");
             uint max = HostGame.Generator(0).NextUpgradeLevels;
-            game.Do("tap GeneratorPanel(Clone) Upgrade");
+            game.Do("tap BoostUpgradeButton Upgrade");
             Assert.True(max > 1);
             Assert.Equal(12u + max, HostGame.Generator(0).Level);
             Assert.True(HostGame.Soft.Value < GeneratorCostAt(HostGame.Generator(0).Level));
@@ -72,7 +74,7 @@ namespace Game.Tests
             Assert.True(reward >= 3600 * 5);
             Assert.Contains("[OfflineRewardScreen(Clone)]", game.Do("show"));
 
-            game.Do("tap OfflineRewardScreen(Clone) WatchVideo", "wait 4");
+            game.Do("tap OfflineRewardScreen(Clone)/_watchVideoButton WatchVideo", "wait 4");
             Assert.Equal(2 * reward, HostGame.Soft.Value, 0);
             Assert.DoesNotContain("OfflineRewardScreen", game.Do("show"));
         }
@@ -81,17 +83,17 @@ namespace Game.Tests
         public void BuyingOneImprovementThenAllThatAreAffordable()
         {
             var game = HostGame.PastFirstRun(1000, 1, 1, 1);
-            game.Do("wait 1.5", "tap MenuView SwitchUpgradesView", "wait 1");
+            game.Do("wait 1.5", "tap ImprovesButton SwitchUpgradesView", "wait 1");
             Assert.Contains("[ImprovesScreen(Clone)]", game.Do("show"));
             var improves = HostGame.Find<ImproveGeneratorsModule>().Progression;
             double power = HostGame.Generator(0).Power;
 
-            game.Do("tap ImprovePanel(Clone) Purchase");
+            game.Do("tap ImprovePanel(Clone)/_purchaseButton Purchase");
             Assert.Equal(950, HostGame.Soft.Value);
             Assert.Equal(2 * power, HostGame.Generator(0).Power, 3);
             Assert.Equal(1, improves.CurrentImprovements[0].GlobalIndex);
 
-            game.Do("tap ImprovesScreen(Clone) ImproveAll");
+            game.Do("tap ImprovesScreen(Clone)/_improveAllButton ImproveAll");
             Assert.Equal(4, improves.CurrentImprovements[0].GlobalIndex);
             Assert.Equal(950 - 100 - 200 - 400, HostGame.Soft.Value);
             Assert.Equal(new[] { 4, 5, 6, 7 }, game.Load<ImproveGeneratorsSaveData>("ImproveGeneratorsModule").CurrentGlobalIndexes);

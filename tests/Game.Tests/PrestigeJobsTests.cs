@@ -30,14 +30,14 @@ namespace Game.Tests
             game.Do("wait 1.5", "tap LevelsUpgrade NextLevelsUpgrade", "tap LevelsUpgrade NextLevelsUpgrade", "wait 0.1");
             var prestige = HostGame.Find<PrestigeModule>().Controller;
             double before = HostGame.Soft.Value;
-            game.Do("tap GeneratorPanel(Clone) Upgrade");
+            game.Do("tap BoostUpgradeButton Upgrade");
             double earned = Math.Sqrt((before - HostGame.Soft.Value) / 1000);
             Assert.Equal(earned, prestige.CurrentPrestigeCurrency, 6);
             Assert.True(prestige.PrestigeAvailable);
 
-            game.Do("tap SidePanel ShowPrestige", "wait 1", "tap PrestigeScreen(Clone) ShowConfirmReset", "wait 1.5");
+            game.Do("tap SidePanel/_prestigeButton ShowPrestige", "wait 1", "tap PrestigeScreen(Clone)/_resetButton ShowConfirmReset", "wait 1.5");
             Assert.Contains("Reset.Confirm.ChangeLocationTitle", game.Do("show"));
-            game.Do("tap PrestigeScreen(Clone) Prestige", "wait 12");
+            game.Do("tap PrestigeScreen(Clone)/ConfirmResetButton Prestige", "wait 12");
 
             Assert.Contains("scene GameScene\nloaded\n[PrestigeSuccessfullScreen(Clone)]", game.Do("show"));
             Assert.Equal(3, game.Load<PrestigeSaveData>("PrestigeModule").PrestigeCount);
@@ -64,7 +64,7 @@ namespace Game.Tests
             Assert.False(expansions[1].CanExpand);
             double power = HostGame.Generator(0).Power;
 
-            game.Do("tap GeneratorPanel(Clone) Expand", "wait 2");
+            game.Do("tap ExpandButton Expand", "wait 2");
 
             Assert.False(expansions[0].CanExpand);
             Assert.Equal(2 * power, HostGame.Generator(0).Power, 6);
@@ -81,10 +81,10 @@ namespace Game.Tests
             {
                 GeneratorExpansionData = new[] { new GeneratorExpansionData(1, 1), new GeneratorExpansionData(-1, 0), new GeneratorExpansionData(-1, 0) }
             }), 0, 10, 0, 0);
-            game.Do("wait 1.5", "tap SidePanel ShowExpansions", "wait 1", "tap ExpandGeneratorButton(Clone) ShowBuildingExpansions", "wait 0.5");
+            game.Do("wait 1.5", "tap SidePanel/_expansionRewardsButton ShowExpansions", "wait 1", "tap ExpandGeneratorButton(Clone)/_buildingButton ShowBuildingExpansions", "wait 0.5");
             Assert.Contains("[ExpansionsScreen(Clone)]", game.Do("show"));
 
-            game.Do("tap ExpandGeneratorPanel(Clone)#1 Claim", "wait 1");
+            game.Do("tap ExpandGeneratorPanel(Clone)/_claimButton#1 Claim", "wait 1");
 
             Assert.Equal(5, HostGame.Find<EconomyModule>().HardCurrency.Value);
             Assert.Equal(2, game.Load<ExpandGeneratorsSaveData>("ExpandGeneratorsModule").GeneratorExpansionData[0].CurrentRewardIndex);
@@ -95,14 +95,14 @@ namespace Game.Tests
         public void GeneratorObjectiveRewardsPayCurrencyThenACardPack()
         {
             var game = HostGame.PastFirstRun(0, 10, 1, 1);
-            game.Do("wait 1.5", "tap SidePanel ShowObjectives", "wait 1");
+            game.Do("wait 1.5", "tap SidePanel/_objectivesButton ShowObjectives", "wait 1");
             Assert.Contains("[ObjectivesScreen(Clone)]", game.Do("show"));
 
-            game.Do("tap ObjectivePanel(Clone) ClaimReward", "wait 0.5");
+            game.Do("tap ObjectivePanel(Clone)/_completeButton ClaimReward", "wait 0.5");
             Assert.Equal(5, HostGame.Find<EconomyModule>().HardCurrency.Value);
             Assert.Null(HostGame.Find<OpenCardsPacksScreen>());
 
-            game.Do("tap ObjectivePanel(Clone)#1 ClaimReward", "wait 0.5");
+            game.Do("tap ObjectivePanel(Clone)/_completeButton#1 ClaimReward", "wait 0.5");
             var opened = HostGame.Find<OpenCardsPacksScreen>();
             Assert.True(opened.IsVisible);
             Assert.Contains(opened.GetComponentsInChildren<TMPro.TMP_Text>(), t => t.text == "CardsPack.Objective.Name");

@@ -95,7 +95,7 @@ namespace Game.Tests
             Assert.True(File.Exists(Path.Combine(game.Dir, "SavedGames", "death-tycoon.bin")));
             Assert.Contains("[CloudScreen(Clone)] Saved game: ", game.Do("show"));
 
-            game.Do("tap GeneratorPanel(Clone) Upgrade");
+            game.Do("tap UpgradeButton Upgrade");
             Assert.Equal(2u, HostGame.Generator(0).Level);
             game.Do("tap CloudScreen(Clone) LoadGame", "wait 2");
             Assert.Contains("scene GameScene\nloaded", game.Do("show"));
@@ -126,7 +126,7 @@ namespace Game.Tests
         private static void Prestige(HostGame game)
         {
             Assert.True(HostGame.Find<PrestigeModule>().Controller.PrestigeAvailable);
-            game.Do("tap SidePanel ShowPrestige", "wait 1", "tap PrestigeScreen(Clone) ShowConfirmReset", "wait 0.5", "tap PrestigeScreen(Clone) Prestige", "wait 0.2");
+            game.Do("tap SidePanel/_prestigeButton ShowPrestige", "wait 1", "tap PrestigeScreen(Clone)/_resetButton ShowConfirmReset", "wait 0.5", "tap PrestigeScreen(Clone)/ConfirmResetButton Prestige", "wait 0.2");
         }
 
         [Fact]
@@ -158,7 +158,7 @@ namespace Game.Tests
             int before = recorded.Count;
             game.Do("tap SettingsScreen(Clone) SetMusicOff", "tap SettingsScreen(Clone) ShowNotificationsSettings", "wait 0.5",
                 "tap NotificationsScreen(Clone) SetOfflineNotificationsOff", "tap NotificationsScreen(Clone) Hide", "tap SettingsScreen(Clone) Hide",
-                "wait 0.5", "tap MenuView SwitchUpgradesView", "wait 1", "tap ImprovePanel(Clone) Purchase");
+                "wait 0.5", "tap ImprovesButton SwitchUpgradesView", "wait 1", "tap ImprovePanel(Clone)/_purchaseButton Purchase");
             Prestige(game);
             var events = recorded.Skip(before).ToList();
 
@@ -188,9 +188,9 @@ namespace Game.Tests
             HostGame.Find<ZoomCamera>().SetZoom(20);
             Assert.Equal(10, camera.Camera.orthographicSize);
 
-            game.Do("tap MenuView SwitchUpgradesView", "wait 1");
+            game.Do("tap ImprovesButton SwitchUpgradesView", "wait 1");
             Assert.False(camera.EnableDrag);
-            game.Do("tap MenuView SwitchUpgradesView", "wait 1");
+            game.Do("tap ImprovesButton SwitchUpgradesView", "wait 1");
             Assert.True(camera.EnableDrag);
         }
     }

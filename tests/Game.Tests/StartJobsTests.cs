@@ -74,7 +74,7 @@ namespace Game.Tests
             game.Do("wait 2", "tap IntroScreen(Clone) SkipIntro", "wait 2.5");
             Assert.Contains("Map.Tutorial.1", game.Do("show"));
 
-            game.Do("tap MapStory Next", "wait 1", "tap MapStory Next", "tap PrestigeScreen(Clone) Prestige", "wait 6");
+            game.Do("tap MapStory Next", "wait 1", "tap MapStory Next", "tap PrestigeScreen(Clone)/ConfirmResetButton Prestige", "wait 6");
 
             Assert.Contains("[PrestigeSuccessfullScreen(Clone)]", game.Do("show"));
             Assert.Equal(0, game.Load<PrestigeSaveData>("PrestigeModule").PrestigeCount);
@@ -90,7 +90,7 @@ namespace Game.Tests
             game.Do("wait 1.5");
             Assert.Contains("scene GameScene\nloaded", game.Do("show"));
             Assert.Contains("Soft=100", game.Do("show"));
-            game.Do("tap GeneratorPanel(Clone) Upgrade", "quit");
+            game.Do("tap UpgradeButton Upgrade", "quit");
 
             game.Start().Do("wait 1.5");
             Assert.Equal(4u, HostGame.Generator(0).Level);

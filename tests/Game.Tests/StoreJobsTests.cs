@@ -12,7 +12,7 @@ namespace Game.Tests
         private static HostGame InStore(double gems, uint level, bool premiumTab)
         {
             var game = HostGame.Seeded(1000, gems, HostGame.Tutorials, level, 0, 0);
-            game.Start().Do("wait 1.5", "tap MenuView SwitchStoreView", "wait 1");
+            game.Start().Do("wait 1.5", "tap StoreButton SwitchStoreView", "wait 1");
             if (premiumTab)
             {
                 game.Do("tap StoreScreen(Clone) ShowPremiumTab", "wait 0.5");
@@ -46,9 +46,12 @@ namespace Game.Tests
             Assert.Contains("Store.Free", game.Do("show"));
             Assert.Contains("$0.99", game.Do("show"));
 
-            game.Do("tap CurrencyPackPanel(Clone) Purchase", "wait 0.2");
+            game.Do("tap CurrencyPackPanel(Clone)/_purchaseButton Purchase", "wait 0.2");
             Assert.Equal(20, HostGame.Hard.Value);
             Assert.Contains("Store.TimeLeft", game.Do("show"));
+            // During its countdown the pack's button is disabled: a second claim is refused.
+            Assert.StartsWith("refused", game.Do("tap CurrencyPackPanel(Clone)/_purchaseButton Purchase"));
+            Assert.Equal(20, HostGame.Hard.Value);
             CurrencyPackData timer = game.Load<CurrencyPacksSaveData>("HardCurrencyPacksModule").CurrencyPacksTimers[0];
             Assert.Equal("Free", timer.Key);
             Assert.InRange(timer.EndTimestamp - Now, 55, 61);
@@ -57,15 +60,15 @@ namespace Game.Tests
             game.Do("quit");
             timer.EndTimestamp = Now + 1;
             game.Save("HardCurrencyPacksModule", new CurrencyPacksSaveData { CurrencyPacksTimers = new[] { timer } });
-            game.Start().Do("wait 2.5", "tap MenuView SwitchStoreView", "wait 1", "tap StoreScreen(Clone) ShowPremiumTab", "wait 0.5");
+            game.Start().Do("wait 2.5", "tap StoreButton SwitchStoreView", "wait 1", "tap StoreScreen(Clone) ShowPremiumTab", "wait 0.5");
             Assert.Contains("Store.Free", game.Do("show"));
-            game.Do("tap CurrencyPackPanel(Clone) Purchase", "wait 0.2");
+            game.Do("tap CurrencyPackPanel(Clone)/_purchaseButton Purchase", "wait 0.2");
             Assert.Equal(40, HostGame.Hard.Value);
             Assert.InRange(game.Load<CurrencyPacksSaveData>("HardCurrencyPacksModule").CurrencyPacksTimers[0].EndTimestamp - Now, 55, 61);
 
-            game.Do("tap CurrencyPackPanel(Clone)#1 Purchase");
+            game.Do("tap CurrencyPackPanel(Clone)/_purchaseButton#1 Purchase");
             Assert.Equal(40, HostGame.Hard.Value);
-            Paid(() => game.Do("tap CurrencyPackPanel(Clone)#1 Purchase"));
+            Paid(() => game.Do("tap CurrencyPackPanel(Clone)/_purchaseButton#1 Purchase"));
             Assert.Equal(140, HostGame.Hard.Value);
         }
 
@@ -76,7 +79,7 @@ namespace Game.Tests
             var deals = HostGame.Find<DealsModule>().Controller;
             Assert.Equal("Starter", deals.CurrentDeal.Key);
             Assert.Contains("$1.99", game.Do("show"));
-            game.Do("tap DealPanel(Clone) Purchase");
+            game.Do("tap DealPanel(Clone)/_purchaseButton Purchase");
             Assert.Equal("Starter", deals.CurrentDeal.Key);
             Assert.Equal(0, HostGame.Hard.Value);
 
@@ -86,7 +89,7 @@ namespace Game.Tests
             Assert.Equal("Starter", saved.CurrentDealKey);
             saved.CurrendDealEndTimestamp = Now - 20;
             game.Save("DealsModule", saved);
-            game.Start().Do("wait 1.5", "tap MenuView SwitchStoreView", "wait 1", "tap StoreScreen(Clone) ShowPremiumTab", "wait 0.5");
+            game.Start().Do("wait 1.5", "tap StoreButton SwitchStoreView", "wait 1", "tap StoreScreen(Clone) ShowPremiumTab", "wait 0.5");
             Deal deal = HostGame.Find<DealsModule>().Controller.CurrentDeal;
             Assert.Contains(deal.Key, new[] { "GemsAndBoost", "JumpAndBoost" });
             Assert.Equal(deal.Key, game.Load<DealSaveData>("DealsModule").CurrentDealKey);
@@ -94,7 +97,7 @@ namespace Game.Tests
 
             double soft = HostGame.Soft.Value;
             double jump = deal.TimeJumpReward == null ? 0 : IncomePerSecond * deal.TimeJumpReward.TimeReward;
-            Paid(() => game.Do("tap DealPanel(Clone) Purchase", "wait 0.2"));
+            Paid(() => game.Do("tap DealPanel(Clone)/_purchaseButton Purchase", "wait 0.2"));
             Assert.Null(HostGame.Find<DealsModule>().Controller.CurrentDeal);
             Assert.Null(game.Load<DealSaveData>("DealsModule").CurrentDealKey);
             Assert.Equal(deal.CurrencyReward, HostGame.Hard.Value);
@@ -107,10 +110,10 @@ namespace Game.Tests
         {
             var game = InStore(50, 5, false);
             double income = IncomePerSecond;
-            game.Do("tap TimeJumpPanel(Clone) Purchase", "wait 0.5");
+            game.Do("tap TimeJumpPanel(Clone)/_purchaseButton Purchase", "wait 0.5");
             Assert.Contains("[ConfirmPurchaseScreen(Clone)]", game.Do("show"));
 
-            game.Do("tap ConfirmPurchaseScreen(Clone) Confirm");
+            game.Do("tap ConfirmPurchaseScreen(Clone)/_confirmButton Confirm");
             Assert.Equal(1000 + 3600 * income, HostGame.Soft.Value, 3);
             Assert.Equal(40, HostGame.Hard.Value);
         }
@@ -120,7 +123,7 @@ namespace Game.Tests
         {
             var game = InStore(50, 5, false);
             double income = IncomePerSecond;
-            game.Do("tap TemporaryBoostPanel(Clone) Purchase", "tap ConfirmPurchaseScreen(Clone) Confirm", "wait 0.2");
+            game.Do("tap TemporaryBoostPanel(Clone)/_purchaseButton Purchase", "wait 0.5", "tap ConfirmPurchaseScreen(Clone)/_confirmButton Confirm", "wait 0.2");
             Assert.Equal(2 * income, IncomePerSecond, 3);
             Assert.Equal(40, HostGame.Hard.Value);
             Assert.InRange(game.Load<TemporaryBoostSaveData>("TemporaryBoostModule").ActiveBoostEndTimestamp - Now, 55, 61);
@@ -146,20 +149,21 @@ namespace Game.Tests
             var piggy = HostGame.Find<PiggyBankModule>().Controller;
             Assert.Equal(0, piggy.CurrencyValue);
 
-            game.Do("tap MenuView SwitchStoreView", "wait 1", "tap GeneratorPanel(Clone) Upgrade", "tap GeneratorPanel(Clone) Upgrade", "wait 0.2");
+            // The expansion and then an upgrade each raise the income past the figure.
+            game.Do("tap StoreButton SwitchStoreView", "wait 1", "tap ExpandButton Expand", "wait 2", "tap UpgradeButton Upgrade", "wait 0.2");
             Assert.Equal(2, piggy.CurrencyValue);
             Assert.Equal(2, game.Load<PiggyBankSaveData>("PiggyBankModule").CurrencyValue);
 
-            game.Do("tap MenuView SwitchStoreView", "wait 1", "tap StoreScreen(Clone) ShowPremiumTab", "wait 0.5");
+            game.Do("tap StoreButton SwitchStoreView", "wait 1", "tap StoreScreen(Clone) ShowPremiumTab", "wait 0.5");
             Assert.DoesNotContain("PiggyBank.NextLevelBonus", game.Do("show"));
             game.Do("tap PiggyBankPanel ShowInfo");
             Assert.Contains("PiggyBank.NextLevelBonus", game.Do("show"));
             game.Do("tap PiggyBankPanel HideInfo");
 
-            game.Do("tap PiggyBankPanel Purchase");
+            game.Do("tap PiggyBankPanel/_purchaseButton Purchase");
             Assert.Equal(2, piggy.CurrencyValue);
             Assert.Equal(0, HostGame.Hard.Value);
-            Paid(() => game.Do("tap PiggyBankPanel Purchase", "wait 0.2"));
+            Paid(() => game.Do("tap PiggyBankPanel/_purchaseButton Purchase", "wait 0.2"));
             Assert.Equal(2, HostGame.Hard.Value);
             var saved = game.Load<PiggyBankSaveData>("PiggyBankModule");
             Assert.Equal(0, saved.CurrencyValue);
@@ -172,15 +176,15 @@ namespace Game.Tests
         {
             var game = InStore(5, 5, false);
             double income = IncomePerSecond;
-            game.Do("tap TimeJumpPanel(Clone) Purchase", "tap ConfirmPurchaseScreen(Clone) Confirm", "wait 0.5");
+            game.Do("tap TimeJumpPanel(Clone)/_purchaseButton Purchase", "wait 0.5", "tap ConfirmPurchaseScreen(Clone)/_confirmButton Confirm", "wait 0.5");
             Assert.Contains("[NoHardCurrencyScreen(Clone)]", game.Do("show"));
             Assert.Contains("$1.99", game.Do("show"));
             Assert.Equal(5, HostGame.Hard.Value);
             Assert.Equal(1000, HostGame.Soft.Value);
 
-            game.Do("tap NoHardCurrencyScreen(Clone) Purchase");
+            game.Do("tap NoHardCurrencyScreen(Clone)/_purchaseButton Purchase");
             Assert.Equal(5, HostGame.Hard.Value);
-            Paid(() => game.Do("tap NoHardCurrencyScreen(Clone) Purchase", "wait 1"));
+            Paid(() => game.Do("tap NoHardCurrencyScreen(Clone)/_purchaseButton Purchase", "wait 1"));
             Assert.Equal(105, HostGame.Hard.Value);
             Assert.Equal(1000 + 3600 * income, HostGame.Soft.Value, 3);
             Assert.DoesNotContain("NoHardCurrencyScreen", game.Do("show"));

@@ -26,7 +26,7 @@ namespace Game.Tests
             Assert.Equal(4, HostGame.Soft.Value);
             Assert.Contains("[TutorialView] Tutorial.PurchaseGenerator.1", game.Do("show"));
 
-            game.Do("wait 1.5", "tap StoryTextPanel(Clone) Next", "wait 1", "tap GeneratorPanel(Clone) Upgrade", "wait 2");
+            game.Do("wait 1.5", "tap StoryTextPanel(Clone) Next", "wait 1", "tap PurchaseButton Upgrade", "wait 2");
             Assert.True(Complete(game, "PurchaseGenerator"));
             Assert.Contains("[TutorialView] Tutorial.Collect.Action", game.Do("show"));
 
@@ -44,24 +44,29 @@ namespace Game.Tests
             var game = AfterFirstPrestige(1000, 1, "PurchaseGenerator", "Collect");
             game.Do("wait 1.5");
             Assert.Contains("[TutorialView] Tutorial.UpgradeGenerator.Action", game.Do("show"));
+            // The improvements tab stays locked until its tutorial: a tap gives only its warning.
+            Assert.StartsWith("refused", game.Do("tap ImprovesButton SwitchUpgradesView"));
+            game.Do("tap ImprovesButton ShowImprovesLockedWarning");
+            Assert.Contains("[ImprovesWarning] Menu.ImprovesLocked", game.Do("show"));
+            Assert.DoesNotContain("[ImprovesScreen(Clone)]", game.Do("show"));
 
-            game.Do("tap GeneratorPanel(Clone) Upgrade", "wait 1");
+            game.Do("tap UpgradeButton Upgrade", "wait 1");
             Assert.Contains("[TutorialView] Tutorial.UpgradeGenerator.1", game.Do("show"));
             game.Do("wait 1.5", "tap StoryTextPanel(Clone) Next", "wait 1");
             Assert.True(Complete(game, "UpgradeGenerator"));
 
-            game.Do("tap LevelsUpgrade NextLevelsUpgrade", "tap GeneratorPanel(Clone) Upgrade", "wait 1");
+            game.Do("tap LevelsUpgrade NextLevelsUpgrade", "tap UpgradeButton Upgrade", "wait 1");
             Assert.Contains("[TutorialView] Tutorial.AutoCollect.1", game.Do("show"));
             game.Do("wait 1.5", "tap StoryTextPanel(Clone) Next", "wait 1");
             Assert.True(Complete(game, "AutoCollect"));
 
-            game.Do("tap MenuView SwitchUpgradesView", "wait 1.5");
+            game.Do("tap ImprovesButton SwitchUpgradesView", "wait 1.5");
             Assert.Contains("[TutorialView] Tutorial.ImproveGenerators.1", game.Do("show"));
             game.Do("tap StoryTextPanel(Clone) Next", "wait 1");
             Assert.Contains("[TutorialView] Tutorial.ImproveGenerators.Action", game.Do("show"));
-            game.Do("tap ImprovePanel(Clone) Purchase", "wait 0.5");
+            game.Do("tap ImprovePanel(Clone)/_purchaseButton Purchase", "wait 0.5");
             Assert.True(Complete(game, "ImproveGenerators"));
-            game.Do("tap MenuView SwitchUpgradesView", "wait 1", "quit");
+            game.Do("tap ImprovesButton SwitchUpgradesView", "wait 1", "quit");
 
             game.Start().Do("wait 2");
             Assert.DoesNotContain("Tutorial.", game.Do("show"));
@@ -76,7 +81,7 @@ namespace Game.Tests
             game.Do("tap StoryTextPanel(Clone) Next", "wait 1");
             Assert.Contains("[TutorialView] Tutorial.TapEvents.Action", game.Do("show"));
 
-            game.Do("tap TapEventsView Show", "wait 1", "tap StartTapEventScreen(Clone) Confirm", "wait 0.5", "tap BoxingBag(Clone) Tap", "wait 7");
+            game.Do("tap TapEventsView Show", "wait 1", "tap StartTapEventScreen(Clone)/_confirmButton Confirm", "wait 0.5", "tap BoxingBag(Clone) Tap", "wait 7");
             game.Do("tap EndTapEventScreen(Clone) Hide", "wait 3");
             Assert.Contains("[TutorialView] Tutorial.TapEvents.End", game.Do("show"));
             Assert.False(Complete(game, "TapEvents"));
@@ -92,16 +97,16 @@ namespace Game.Tests
         public void ThePurchaseCardsTutorialGiftsThePackCostGuidesItsPurchaseAndIsNotShownAgain()
         {
             var game = AfterFirstPrestige(1000, 1, "PurchaseGenerator", "Collect", "UpgradeGenerator", "AutoCollect", "ImproveGenerators", "TapEvents");
-            game.Do("wait 1.5", "tap MenuView SwitchCardsView", "wait 1.5");
+            game.Do("wait 1.5", "tap CardsButton SwitchCardsView", "wait 1.5");
             Assert.Contains("[TutorialView] Tutorial.PurchaseCards.1", game.Do("show"));
-            game.Do("tap StoryTextPanel(Clone) Next", "wait 0.5", "tap MenuView SwitchStoreView", "wait 1.5");
+            game.Do("tap StoryTextPanel(Clone) Next", "wait 0.5", "tap StoreButton SwitchStoreView", "wait 1.5");
             Assert.Contains("[TutorialView] Tutorial.GetHardCurrency.1", game.Do("show"));
 
             game.Do("tap StoryTextPanel(Clone) Next", "wait 1", "tap CurrencyGift(Clone) OnPointerClick", "wait 2");
             Assert.Equal(50, HostGame.Find<EconomyModule>().HardCurrency.Value);
             Assert.Contains("[TutorialView] Tutorial.PurchaseCardsPack.Action", game.Do("show"));
 
-            game.Do("tap WoodenPack Purchase", "wait 0.5", "tap CardsPackConfirmPurchaseScreen(Clone) Confirm", "wait 1");
+            game.Do("tap WoodenButton Purchase", "wait 0.5", "tap CardsPackConfirmPurchaseScreen(Clone)/Panel/ConfirmButton Confirm", "wait 1");
             Assert.Equal(0, HostGame.Find<EconomyModule>().HardCurrency.Value);
             // The stand-in has no touches: each tap on the opened pack is its screen's update with the touch flag up.
             var input = typeof(PointerInputController).GetField("_touchedDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
@@ -118,7 +123,7 @@ namespace Game.Tests
             Assert.True(Complete(game, "PurchaseCards"));
             game.Do("quit");
 
-            game.Start().Do("wait 1.5", "tap MenuView SwitchCardsView", "wait 1.5");
+            game.Start().Do("wait 1.5", "tap CardsButton SwitchCardsView", "wait 1.5");
             Assert.DoesNotContain("Tutorial.", game.Do("show"));
         }
     }
