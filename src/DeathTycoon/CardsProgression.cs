@@ -62,20 +62,20 @@ namespace com.RalleVel.DeathTycoon
             return (int)(_levelUpgradeCardsQuantityCostEquation.Calc(cardLevel));
         }
 
-        public double GetUpgradeHardCurrencyCost(CardModel.CardRarity rarity, int cardLevel)
+        public double GetUpgradeHardCurrencyCost(CardRarity rarity, int cardLevel)
         {
-            switch (rarity)
+            switch (rarity.Key)
             {
-                case CardModel.CardRarity.Common:
+                case "Common":
                     return _commonLevelUpgradeHardCurrencyCostEquation.Calc(cardLevel);
 
-                case CardModel.CardRarity.Rare:
+                case "Rare":
                     return _rareLevelUpgradeHardCurrencyCostEquation.Calc(cardLevel);
 
-                case CardModel.CardRarity.Epic:
+                case "Epic":
                     return _epicLevelUpgradeHardCurrencyCostEquation.Calc(cardLevel);
 
-                case CardModel.CardRarity.Legendary:
+                case "Legendary":
                     return _legendaryLevelUpgradeHardCurrencyCostEquation.Calc(cardLevel);
             }
 

@@ -1,3 +1,5 @@
+using com.RalleVel.GameFramework;
+using com.RalleVel.GameFramework.Ads;
 using System;
 using DG.Tweening;
 using I2.Loc;
@@ -13,7 +15,7 @@ namespace com.RalleVel.DeathTycoon
     /// End screen: shows the earned reward and offers a rewarded video that multiplies it, or
     /// collects the base reward on dismiss.
     /// </summary>
-    public class TapEventEndPanel : BetterBehaviour, IView
+    public class TapEventEndPanel : ScreenBehaviour
     {
         #region Serialized Fields
         [SerializeField]
@@ -44,8 +46,8 @@ namespace com.RalleVel.DeathTycoon
         #endregion
 
         #region Properties
-        public event System.Action OnShow;
-        public event System.Action OnHide;
+        public override event System.Action OnShow;
+        public override event System.Action OnHide;
 
         #endregion
 
@@ -56,16 +58,16 @@ namespace com.RalleVel.DeathTycoon
 
         #region Methods
         /// <summary>
-        /// Ad events are static-lifetime on the locator, so handlers must be removed here or the
-        /// locator would call into a destroyed panel.
+        /// The ads module's controller can outlive this panel, so handlers must be removed here or
+        /// it would call into a destroyed panel.
         /// </summary>
         private void OnDestroy()
         {
-            if (AdsLocator.HasInstance)
+            if (FindObjectOfType<AdsModule>() != null)
             {
-                AdsLocator.Instance.OnRewardedAdStart -= AdsLocator_OnRewardedAdStart;
-                AdsLocator.Instance.OnRewardedAdIsReadyChange -= AdsLocator_OnRewardedAdIsReadyChange;
-                AdsLocator.Instance.OnRewardedAdClose -= AdsLocator_OnRewardedAdClose;
+                FindObjectOfType<AdsModule>().Controller.OnRewardedAdStart -= AdsLocator_OnRewardedAdStart;
+                FindObjectOfType<AdsModule>().Controller.OnRewardedAdIsReadyChange -= AdsLocator_OnRewardedAdIsReadyChange;
+                FindObjectOfType<AdsModule>().Controller.OnRewardedAdClose -= AdsLocator_OnRewardedAdClose;
             }
         }
 
@@ -91,7 +93,7 @@ namespace com.RalleVel.DeathTycoon
 
         private void SetWatchVideoButton()
         {
-            _watchVideoButton.Interactable = AdsLocator.Instance.IsRewardedAdReady;
+            _watchVideoButton.Interactable = FindObjectOfType<AdsModule>().Controller.IsRewardedAdReady;
         }
 
         protected void Close(bool rewarded)
@@ -129,7 +131,7 @@ namespace com.RalleVel.DeathTycoon
                     }
 
                     ClearTapEventValues();
-                    TapEventsView.Instance.Clear();
+                    FindObjectOfType<TapEventsView>().TapEventHide();
 
                     if (OnHide != null) OnHide();
                 });
@@ -142,13 +144,13 @@ namespace com.RalleVel.DeathTycoon
         /// </summary>
         protected void AdsLocator_OnRewardedAdStart()
         {
-            AdsLocator.Instance.OnRewardedAdStart -= AdsLocator_OnRewardedAdStart;
-            AdsLocator.Instance.OnRewardedAdClose += AdsLocator_OnRewardedAdClose;
+            FindObjectOfType<AdsModule>().Controller.OnRewardedAdStart -= AdsLocator_OnRewardedAdStart;
+            FindObjectOfType<AdsModule>().Controller.OnRewardedAdClose += AdsLocator_OnRewardedAdClose;
         }
 
         protected void AdsLocator_OnRewardedAdClose(bool rewarded)
         {
-            AdsLocator.Instance.OnRewardedAdClose -= AdsLocator_OnRewardedAdClose;
+            FindObjectOfType<AdsModule>().Controller.OnRewardedAdClose -= AdsLocator_OnRewardedAdClose;
 
             if (rewarded)
             {
@@ -158,7 +160,7 @@ namespace com.RalleVel.DeathTycoon
 
                 _watchVideoButton.Interactable = false;
 
-                AdsLocator.Instance.OnRewardedAdIsReadyChange -= AdsLocator_OnRewardedAdIsReadyChange;
+                FindObjectOfType<AdsModule>().Controller.OnRewardedAdIsReadyChange -= AdsLocator_OnRewardedAdIsReadyChange;
 
                 // Closing with true plays the reward burst at screen centre once the exit
                 // animation ends.
@@ -188,7 +190,7 @@ namespace com.RalleVel.DeathTycoon
 
             // Subscribed on every Setup and removed only after a rewarded video or on destroy, so
             // repeated Setup calls without a reward can stack handlers.
-            AdsLocator.Instance.OnRewardedAdIsReadyChange += AdsLocator_OnRewardedAdIsReadyChange;
+            FindObjectOfType<AdsModule>().Controller.OnRewardedAdIsReadyChange += AdsLocator_OnRewardedAdIsReadyChange;
             SetWatchVideoButton();
         }
 
@@ -199,7 +201,7 @@ namespace com.RalleVel.DeathTycoon
             Show();
         }
 
-        public void Show()
+        public override bool Show()
         {
             if (!_isVisible)
             {
@@ -211,7 +213,7 @@ namespace com.RalleVel.DeathTycoon
 
                 // Reads the multiplier from the controller's current event rather than _tapEvent;
                 // the two are expected to be the same event.
-                _watchVideoButtonText.text = string.Format(ScriptLocalization.Get("AdReward.MultiplierInfo"), TapEventsController.Instance.CurrentEvent.Model.VideoRewardMultiplier);
+                _watchVideoButtonText.text = string.Format(ScriptLocalization.Get("AdReward.MultiplierInfo"), FindObjectOfType<TapEventsController>().CurrentEvent.Model.VideoRewardMultiplier);
 
                 // Character Panel
                 _tapEventEndPanel.anchoredPosition = new Vector2(-1380f, 200f);
@@ -238,15 +240,17 @@ namespace com.RalleVel.DeathTycoon
                 });
 
                 if (OnShow != null) OnShow();
+                return true;
             }
+            return false;
         }
 
-        public void Hide()
+        public override void Hide()
         {
             // Locking the button and dropping the close handler first keeps a late ad result from
             // applying a reward after the player has collected.
             _watchVideoButton.Interactable = false;
-            AdsLocator.Instance.OnRewardedAdClose -= AdsLocator_OnRewardedAdClose;
+            FindObjectOfType<AdsModule>().Controller.OnRewardedAdClose -= AdsLocator_OnRewardedAdClose;
 
             GameAudioController.Instance.PlayCloseButtonSound();
 
@@ -272,17 +276,11 @@ namespace com.RalleVel.DeathTycoon
         {
             GameAudioController.Instance.PlayGenericButtonSound();
 
-            AdsLocator.Instance.OnRewardedAdStart += AdsLocator_OnRewardedAdStart;
-            RequestAdView.Instance.Show();
+            FindObjectOfType<AdsModule>().Controller.OnRewardedAdStart += AdsLocator_OnRewardedAdStart;
+            FindObjectOfType<RequestAdView>().Show();
 
-            // Game data is saved and dropped from memory before the ad plays, and a collection is
-            // forced to free memory for the ad.
-            byte[] rawData;
-            GlobalSingleton<PersistenceManager>.Instance.SaveData(out rawData);
-            GlobalSingleton<PersistenceManager>.Instance.Data.Clear();
+            // A collection is forced to free memory for the ad.
             System.GC.Collect();
-
-            GlobalSingleton<GameStateManager>.Instance.IsAdActive = true;
 
             // Only the extra part is granted here: with TapsReward 1000 and multiplier 3 the ad
             // reward is 1000 × (3 − 1) = 2000, which is added to the 1000 already earned.
@@ -290,7 +288,7 @@ namespace com.RalleVel.DeathTycoon
 
             // The placement name encodes the event key and multiplier, for example
             // "tapEvent_<key>_x3".
-            AdsLocator.Instance.ShowRewardedAd("tapEvent_" + _tapEvent.Model.Key + "_x" + _tapEvent.Model.VideoRewardMultiplier, reward);
+            FindObjectOfType<AdsModule>().Controller.ShowRewardedAd("tapEvent_" + _tapEvent.Model.Key + "_x" + _tapEvent.Model.VideoRewardMultiplier, reward);
         }
 
         public void VideoNotAvailable()
