@@ -1,7 +1,7 @@
 using UnityEngine;
 using TMPro;
 using com.RalleVel.GameFramework.Economy;
-using com.RalleVel.GameFramework.IdleGenerators.Improves;
+using com.RalleVel.GameFramework.Generators.Improves;
 
 namespace com.RalleVel.GameFramework.Demo
 {
@@ -11,7 +11,7 @@ namespace com.RalleVel.GameFramework.Demo
     public class ImprovePanel : MonoBehaviour
     {
         [SerializeField] private TMP_Text _targetNameText;
-        [SerializeField] private Button _purchaseButton;
+        [SerializeField] private DeathTycoon.Button _purchaseButton;
         [SerializeField] private TMP_Text _multiplierText;
         [SerializeField] private TMP_Text _purchaseCostText;
 
@@ -24,15 +24,15 @@ namespace com.RalleVel.GameFramework.Demo
             if (_improvement != null)
             {
                 SetButtonInteractable();
-                Singleton<EconomyController>.Instance.OnSoftCurrencyChange += EconomyController_OnMoneyChange;
+                FindObjectOfType<EconomyModule>().SoftCurrency.OnChange += EconomyController_OnMoneyChange;
             }
         }
 
         private void OnDisable()
         {
-            if (Singleton<EconomyController>.HasInstance)
+            if (FindObjectOfType<EconomyModule>() != null)
             {
-                Singleton<EconomyController>.Instance.OnSoftCurrencyChange -= EconomyController_OnMoneyChange;
+                FindObjectOfType<EconomyModule>().SoftCurrency.OnChange -= EconomyController_OnMoneyChange;
             }
         }
 
@@ -43,9 +43,9 @@ namespace com.RalleVel.GameFramework.Demo
                 _improvement.OnImprovementApplied -= ImproveInfo_OnImprovementApplied;
             }
 
-            if (Singleton<EconomyController>.HasInstance)
+            if (FindObjectOfType<EconomyModule>() != null)
             {
-                Singleton<EconomyController>.Instance.OnSoftCurrencyChange -= EconomyController_OnMoneyChange;
+                FindObjectOfType<EconomyModule>().SoftCurrency.OnChange -= EconomyController_OnMoneyChange;
             }
         }
 
@@ -60,7 +60,7 @@ namespace com.RalleVel.GameFramework.Demo
             SetButtonInteractable();
 
             _improvement.OnImprovementApplied += ImproveInfo_OnImprovementApplied;
-            Singleton<EconomyController>.Instance.OnSoftCurrencyChange += EconomyController_OnMoneyChange;
+            FindObjectOfType<EconomyModule>().SoftCurrency.OnChange += EconomyController_OnMoneyChange;
         }
 
         void ImproveInfo_OnImprovementApplied(int listIndex)
@@ -78,13 +78,13 @@ namespace com.RalleVel.GameFramework.Demo
         private void SetButtonInteractable()
         {
             // The button is enabled only when the player can afford the full cost.
-            _purchaseButton.Interactable = Singleton<EconomyController>.Instance.SoftCurrency >= _improvement.PurchaseCost;
+            _purchaseButton.Interactable = FindObjectOfType<EconomyModule>().SoftCurrency.Value >= _improvement.PurchaseCost;
         }
 
         public void Purchase()
         {
             // The purchase is addressed by GlobalIndex, not by the panel's position.
-            Singleton<IdleGenerators.Improves.ImproveGeneratorsController>.Instance.PurchaseImprovement(_improvement.GlobalIndex);
+            FindObjectOfType<ImproveGeneratorsModule>().Controller.PurchaseImprovement(_improvement.GlobalIndex);
         }
     }
 }

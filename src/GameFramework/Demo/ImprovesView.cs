@@ -3,8 +3,11 @@ using UnityEngine.UI.Extensions;
 
 namespace com.RalleVel.GameFramework.Demo
 {
-    public class ImprovesView : Singleton<ImprovesView>, IView
+    public class ImprovesView : DeathTycoon.ScreenBehaviour
     {
+        public override event System.Action OnShow;
+        public override event System.Action OnHide;
+
         [SerializeField] private RectTransform _improvesPanel;
         [SerializeField] private RectTransform _improvesPanelsContent;
 
@@ -12,16 +15,18 @@ namespace com.RalleVel.GameFramework.Demo
 
         private bool _isVisible;
 
-        public void Show()
+        public override bool Show()
         {
             if (!_isVisible)
             {
                 _isVisible = true;
                 _improvesPanel.gameObject.SetActive(true);
+                return true;
             }
+            return false;
         }
 
-        public void Hide()
+        public override void Hide()
         {
             if (_isVisible)
             {
@@ -32,20 +37,23 @@ namespace com.RalleVel.GameFramework.Demo
 
         void OnDestroy()
         {
-            com.RalleVel.GameFramework.IdleGenerators.Improves.ImproveGeneratorsProgression.OnImprovementApplied -= ImproveGeneratorsProgression_OnImprovementCreated;
+            if (FindObjectOfType<com.RalleVel.GameFramework.Generators.Improves.ImproveGeneratorsModule>() != null)
+            {
+                FindObjectOfType<com.RalleVel.GameFramework.Generators.Improves.ImproveGeneratorsModule>().Progression.OnImprovementApplied -= ImproveGeneratorsProgression_OnImprovementCreated;
+            }
         }
 
         public void Initialize()
         {
             // One panel is created per current improvement. Later ones are added through the
             // event.
-            for (int i = 0; i < com.RalleVel.GameFramework.IdleGenerators.Improves.ImproveGeneratorsProgression.Instance.CurrentImprovements.Length; i++)
+            for (int i = 0; i < FindObjectOfType<com.RalleVel.GameFramework.Generators.Improves.ImproveGeneratorsModule>().Progression.CurrentImprovements.Length; i++)
             {
                 var panel= Instantiate(_improvePanelPrefab, _improvesPanelsContent);
-                panel.Initialize(com.RalleVel.GameFramework.IdleGenerators.Improves.ImproveGeneratorsProgression.Instance.CurrentImprovements[i]);
+                panel.Initialize(FindObjectOfType<com.RalleVel.GameFramework.Generators.Improves.ImproveGeneratorsModule>().Progression.CurrentImprovements[i]);
             }
 
-            com.RalleVel.GameFramework.IdleGenerators.Improves.ImproveGeneratorsProgression.OnImprovementApplied += ImproveGeneratorsProgression_OnImprovementCreated;
+            FindObjectOfType<com.RalleVel.GameFramework.Generators.Improves.ImproveGeneratorsModule>().Progression.OnImprovementApplied += ImproveGeneratorsProgression_OnImprovementCreated;
         }
 
         /// <summary>
@@ -53,8 +61,8 @@ namespace com.RalleVel.GameFramework.Demo
         /// itself.
         /// </summary>
         private void ImproveGeneratorsProgression_OnImprovementCreated(
-            com.RalleVel.GameFramework.IdleGenerators.Improves.Improve improve,
-            com.RalleVel.GameFramework.IdleGenerators.Improves.Improve createdImprove)
+            com.RalleVel.GameFramework.Generators.Improves.Improve improve,
+            com.RalleVel.GameFramework.Generators.Improves.Improve createdImprove)
         {
             var panel = Instantiate(_improvePanelPrefab, _improvesPanelsContent);
             panel.Initialize(createdImprove);
