@@ -114,7 +114,7 @@ namespace DG.Tweening
                 }
                 return;
             }
-            Render(loopsDone, total - loopsDone * _duration);
+            Render(loopsDone, loopsDone == 0 ? total : total - loopsDone * _duration);
         }
 
         private void Render(int loop, float pos)
