@@ -35,6 +35,9 @@ namespace UnityEngine
         public static string ResourcesPath { get; set; }
         public static string[] SceneNames { get; set; } = new string[0];
         public static bool IsQuitting { get; private set; }
+        // The player's fingers (screen points, finger i is fingerId i) and held keys, read by Input at each frame's start.
+        public static Vector2[] Fingers { get; set; } = new Vector2[0];
+        public static KeyCode[] Keys { get; set; } = new KeyCode[0];
         public static event Action OnUpdate;
         public static event Action OnLateUpdate;
         public static event Action OnReset;
@@ -68,6 +71,7 @@ namespace UnityEngine
         public static void Frame(float deltaTime)
         {
             Time.Advance(deltaTime);
+            Input.Advance(Fingers, Keys);
             MonoBehaviour[] list = Behaviours.ToArray();
             foreach (MonoBehaviour b in list)
             {
@@ -125,6 +129,9 @@ namespace UnityEngine
             IsQuitting = false;
             Resources.Clear();
             Time.Reset();
+            Fingers = new Vector2[0];
+            Keys = new KeyCode[0];
+            Input.Clear();
             PlayerPrefs.Reload();
             Application.OpenedURL = null;
             Raise(OnReset);
