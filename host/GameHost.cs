@@ -44,6 +44,14 @@ public static class GameHost
                     return Tap(words[1], words[2], words.Length > 3 ? words[3] : null);
                 case "show":
                     return Show();
+                case "touch":
+                    return Touch(words.Length > 1 ? words[1] : null);
+                case "drag":
+                    return Drag(new Vector2(Number(words[1]), Number(words[2])), new Vector2(Number(words[3]), Number(words[4])), Number(words[5]));
+                case "pinch":
+                    return Pinch(Number(words[1]), Number(words[2]), Number(words[3]));
+                case "key":
+                    return Key(Enum.Parse<KeyCode>(words[1], true));
                 case "quit":
                     Engine.Pause(true);
                     Engine.Quit();
@@ -55,7 +63,7 @@ public static class GameHost
             Console.Error.WriteLine(e);
             return "error: " + e.Message;
         }
-        return "commands: wait SECONDS | tap OBJECT METHOD [ARG] | show | quit";
+        return "commands: wait SECONDS | tap OBJECT METHOD [ARG] | touch [OBJECT] | drag X1 Y1 X2 Y2 SECONDS | pinch FROM TO SECONDS | key escape | show | quit";
     }
 
     // Frames at 30 a second, paced on the real clock: the game measures time with DateTime too.
@@ -64,10 +72,78 @@ public static class GameHost
         var clock = Stopwatch.StartNew();
         for (double done = 0; done < seconds - 1e-6; done += 1.0 / 30)
         {
-            Engine.Frame((float)Math.Min(1.0 / 30, seconds - done));
-            Thread.Sleep(Math.Max(0, (int)((done + 1.0 / 30) * 1000 - clock.ElapsedMilliseconds)));
+            Frame(clock, done, Math.Min(1.0 / 30, seconds - done));
         }
     }
+
+    // One frame of that length, then sleep until the real clock is a 30th of a second past DONE.
+    private static void Frame(Stopwatch clock, double done, double length)
+    {
+        Engine.Frame((float)length);
+        Thread.Sleep(Math.Max(0, (int)((done + 1.0 / 30) * 1000 - clock.ElapsedMilliseconds)));
+    }
+
+    // Fingers down for SECONDS at the points AT gives for the share of the time gone (0 on the first frame, 1 on the last),
+    // then lifted for a frame: the game sees Began, Moved or Stationary, then Ended.
+    private static void Fingers(double seconds, Func<float, Vector2[]> at)
+    {
+        var clock = Stopwatch.StartNew();
+        int frames = (int)Math.Round(seconds * 30);
+        for (int i = 0; i <= frames + 1; i++)
+        {
+            Engine.Fingers = i > frames ? new Vector2[0] : at(frames == 0 ? 1f : (float)i / frames);
+            Frame(clock, i / 30.0, 1.0 / 30);
+        }
+    }
+
+    // One finger down then up, at the first live object of that name (or path) seen through the main camera, or the screen's middle.
+    private static string Touch(string path)
+    {
+        Vector2 point = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
+        if (path != null)
+        {
+            Transform target = Object.FindObjectsOfType<Transform>().FirstOrDefault(t => ("/" + PathOf(t)).EndsWith("/" + path));
+            if (target == null)
+            {
+                return $"no live object '{path}'";
+            }
+            point = Camera.main.WorldToScreenPoint(target.position);
+        }
+        Fingers(0, _ => new[] { point });
+        return $"touch {point.x:0} {point.y:0}";
+    }
+
+    // One finger from one screen point to another.
+    private static string Drag(Vector2 from, Vector2 to, float seconds)
+    {
+        Fingers(seconds, share => new[] { Vector2.Lerp(from, to, share) });
+        return "";
+    }
+
+    // Two fingers level across the screen's middle, the distance between them going from FROM to TO pixels.
+    private static string Pinch(float from, float to, float seconds)
+    {
+        Vector2 middle = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
+        Fingers(seconds, share =>
+        {
+            Vector2 half = new Vector2(Mathf.Lerp(from, to, share) / 2f, 0f);
+            return new[] { middle - half, middle + half };
+        });
+        return "";
+    }
+
+    // The key down on a frame and up on the next (escape: Android's back key).
+    private static string Key(KeyCode key)
+    {
+        var clock = Stopwatch.StartNew();
+        Engine.Keys = new[] { key };
+        Frame(clock, 0, 1.0 / 30);
+        Engine.Keys = new KeyCode[0];
+        Frame(clock, 1.0 / 30, 1.0 / 30);
+        return "";
+    }
+
+    private static float Number(string word) => float.Parse(word, CultureInfo.InvariantCulture);
 
     // The first live object named so (or ending in the path "A/B"; "NAME#2" is the third of that name) with a public
     // method of that name on a component; a one-parameter method tapped without ARG gets the parameter's default.
@@ -124,6 +200,12 @@ public static class GameHost
             {
                 lines.Add($"[{mark.name}] " + texts);
             }
+        }
+        // The flying elements (until a touch blows their graphic up): their name and point on the screen, to touch them.
+        foreach (DynamicInteractiveElement element in Object.FindObjectsOfType<DynamicInteractiveElement>().Where(e => e.GetComponentInChildren<Collider2D>() != null))
+        {
+            Vector3 point = Camera.main.WorldToScreenPoint(element.Transform.position);
+            lines.Add($"({element.name}) {element.Name} at {point.x:0} {point.y:0}");
         }
         EconomyModule economy = Object.FindObjectOfType<EconomyModule>();
         if (economy != null && economy.IsInitialized)
