@@ -115,7 +115,7 @@ namespace Game.Tests
             bool soft = element.Model.RewardType == DynamicInteractiveElementModel.ERewardType.SoftCurrency;
             double before = soft ? HostGame.Soft.Value : HostGame.Hard.Value;
 
-            game.Do($"tap {element.name} Interact", "wait 1.5");
+            game.Do($"touch {element.name}", "wait 1.5");
             double reward = element.Reward;
             Assert.True(reward > 0);
             Assert.Equal(before + reward, soft ? HostGame.Soft.Value : HostGame.Hard.Value);

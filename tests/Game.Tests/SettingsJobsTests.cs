@@ -177,15 +177,15 @@ namespace Game.Tests
             var camera = HostGame.Find<VerticalDraggableCamera>();
             Assert.True(camera.MinPosition < camera.MaxPosition);
 
-            // A drag ends in Move: clamped to the generators' span less the camera's half height.
+            // A drag is clamped to the generators' span less the camera's half height.
             float halfHeight = camera.Camera.orthographicSize;
-            camera.Move(new UnityEngine.Vector3(0, 1000, 0));
-            Assert.Equal(camera.MaxPosition - halfHeight, camera.Transform.position.y, 3);
-            camera.Move(new UnityEngine.Vector3(0, -1000, 0));
+            game.Do("drag 540 200 540 1800 0.3", "wait 2");
             Assert.Equal(camera.MinPosition + halfHeight, camera.Transform.position.y, 3);
+            game.Do("drag 540 1800 540 200 0.3", "wait 2");
+            Assert.Equal(camera.MaxPosition - halfHeight, camera.Transform.position.y, 3);
 
-            // A pinch ends in SetZoom: clamped to the zoom range.
-            HostGame.Find<ZoomCamera>().SetZoom(20);
+            // A pinch is clamped to the zoom range.
+            game.Do("pinch 1000 100 0.5");
             Assert.Equal(10, camera.Camera.orthographicSize);
 
             game.Do("tap MenuView SwitchUpgradesView", "wait 1");

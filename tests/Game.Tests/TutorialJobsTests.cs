@@ -1,5 +1,4 @@
 using System.Linq;
-using com.RalleVel;
 using com.RalleVel.DeathTycoon;
 using com.RalleVel.GameFramework.Economy;
 using com.RalleVel.GameFramework.Generators;
@@ -103,14 +102,10 @@ namespace Game.Tests
 
             game.Do("tap WoodenPack Purchase", "wait 0.5", "tap CardsPackConfirmPurchaseScreen(Clone) Confirm", "wait 1");
             Assert.Equal(0, HostGame.Find<EconomyModule>().HardCurrency.Value);
-            // The stand-in has no touches: each tap on the opened pack is its screen's update with the touch flag up.
-            var input = typeof(PointerInputController).GetField("_touchedDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            // Each touch takes the opened pack one step on.
             for (int i = 0; i < 30 && HostGame.Find<OpenCardsPacksScreen>().IsVisible; i++)
             {
-                input.SetValue(Singleton<PointerInputController>.Instance, true);
-                HostGame.Find<OpenCardsPacksScreen>().OnUpdate();
-                input.SetValue(Singleton<PointerInputController>.Instance, false);
-                game.Do("wait 0.5");
+                game.Do("touch", "wait 0.5");
             }
             game.Do("wait 1.5");
             Assert.Contains("[TutorialView] Tutorial.PurchaseCards.End", game.Do("show"));
