@@ -75,7 +75,7 @@ namespace Game.Tests
         {
             var game = WithGems(300);
             game.Do("tap MenuView SwitchStoreView", "wait 0.5", "tap GoldenPack Purchase", "wait 0.5");
-            Assert.Contains("[CardsPackConfirmPurchaseScreen(Clone)] CardsPack.Golden.Name | CardsPacks.Quantity | x2 | Rarity.Rare.Name | x1 | Rarity.Epic.Name | x1 | Rarity.Legendary.Name | <sprite name=HardCurrency>200", game.Do("show"));
+            Assert.Contains("[CardsPackConfirmPurchaseScreen(Clone)] CardsPack.Golden.Name | 20 cards | x2 | Rarity.Rare.Name | x1 | Rarity.Epic.Name | x1 | Rarity.Legendary.Name | <sprite name=HardCurrency>200", game.Do("show"));
 
             game.Do("tap CardsPackConfirmPurchaseScreen(Clone) Confirm", "wait 1");
             Assert.Contains("[OpenCardsPacksScreen(Clone)] CardsPack.Golden.Name | CardsPacks.TapToContinue | 4", game.Do("show"));

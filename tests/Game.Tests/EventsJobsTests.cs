@@ -119,7 +119,7 @@ namespace Game.Tests
             double reward = element.Reward;
             Assert.True(reward > 0);
             Assert.Equal(before + reward, soft ? HostGame.Soft.Value : HostGame.Hard.Value);
-            Assert.Contains($"[DynamicInteractiveElementRewardScreen(Clone)] DynamicInteractiveElement.Reward.Title", game.Do("show"));
+            Assert.Contains("[DynamicInteractiveElementRewardScreen(Clone)] You caught ", game.Do("show"));
 
             game.Do("tap DynamicInteractiveElementRewardScreen(Clone) WatchVideo", "wait 3");
             Assert.Equal(before + 2 * reward, soft ? HostGame.Soft.Value : HostGame.Hard.Value);

@@ -48,7 +48,7 @@ namespace Game.Tests
 
             game.Do("tap CurrencyPackPanel(Clone) Purchase", "wait 0.2");
             Assert.Equal(20, HostGame.Hard.Value);
-            Assert.Contains("Store.TimeLeft", game.Do("show"));
+            Assert.Contains("Free in ", game.Do("show"));
             CurrencyPackData timer = game.Load<CurrencyPacksSaveData>("HardCurrencyPacksModule").CurrencyPacksTimers[0];
             Assert.Equal("Free", timer.Key);
             Assert.InRange(timer.EndTimestamp - Now, 55, 61);
