@@ -161,6 +161,28 @@ namespace Game.Tests
             Assert.DoesNotContain("[DailyMissionsNotification]", game.Do("show"));
         }
 
+        [Fact]
+        public void TheFirstGeneratorBringsTheObjectiveNoticeAndBadgesAndIncomeUnlocksTheMissionsButtonWithItsNotice()
+        {
+            var game = HostGame.PastFirstRun(1000, 0, 0, 0);
+            game.Do("wait 1.5", "tap GeneratorPanel(Clone) Upgrade", "wait 0.5");
+            string shown = game.Do("show");
+            Assert.Contains("[ObjectiveNoticePanel] Objectives.Notice", shown);
+            Assert.Contains("[ObjectivesNotification]", shown);
+            Assert.Contains("[ExpandGeneratorNotification]", shown);
+            game.Do("tap ObjectiveNoticePanel GoToObjectives", "wait 1");
+            Assert.Contains("[ObjectivesScreen(Clone)]", game.Do("show"));
+
+            // Income reaches 10 a second: the missions' side button unlocks and its notice opens them.
+            var button = HostGame.Find<SidePanel>().transform.Find("Panel/DailyMissionsButton").gameObject;
+            Assert.False(button.activeSelf);
+            game.Do("tap ObjectivesScreen(Clone) Hide", "tap LevelsUpgrade NextLevelsUpgrade", "tap GeneratorPanel(Clone) Upgrade", "wait 0.5");
+            Assert.True(button.activeSelf);
+            Assert.Contains("[DailyMissionsUnlockedNoticePanel] Mission.Unlocked.Notice", game.Do("show"));
+            game.Do("tap DailyMissionsUnlockedNoticePanel GoToDailyMissions", "wait 1");
+            Assert.Contains("[DailyMissionsScreen(Clone)]", game.Do("show"));
+        }
+
         // Rules of the condition controllers behind the missions and the unlocks, on a started game.
 
         private static IConditionController MissionCondition(string key) =>

@@ -16,8 +16,13 @@ namespace Game.Tests
         private static readonly DeathTycoonPersistenceProvider Provider = new DeathTycoonPersistenceProvider();
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 
+        // A collected objectives controller gives back its share of a static count (its finalizer): the games started
+        // before, let go of by a first start, are collected before the second, so that none gives one back in this game.
         public HostGame Start()
         {
+            GameHost.Start(Dir);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             GameHost.Start(Dir);
             return this;
         }
