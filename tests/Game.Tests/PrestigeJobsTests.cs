@@ -75,20 +75,22 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnExpansionRewardIsClaimedFromTheExpansionsScreen()
+        public void EachExpansionRewardIsClaimedInTurnFromTheExpansionsScreen()
         {
             var game = Restarted(g => g.Save("ExpandGeneratorsModule", new ExpandGeneratorsSaveData
             {
-                GeneratorExpansionData = new[] { new GeneratorExpansionData(1, 1), new GeneratorExpansionData(-1, 0), new GeneratorExpansionData(-1, 0) }
+                GeneratorExpansionData = new[] { new GeneratorExpansionData(1, 0), new GeneratorExpansionData(-1, 0), new GeneratorExpansionData(-1, 0) }
             }), 0, 10, 0, 0);
             game.Do("wait 1.5", "tap SidePanel ShowExpansions", "wait 1", "tap ExpandGeneratorButton(Clone) ShowBuildingExpansions", "wait 0.5");
             Assert.Contains("[ExpansionsScreen(Clone)]", game.Do("show"));
 
+            game.Do("tap ExpandGeneratorPanel(Clone) Claim", "wait 1.5");
+            Assert.Equal(2, HostGame.Find<EconomyModule>().HardCurrency.Value);
             game.Do("tap ExpandGeneratorPanel(Clone)#1 Claim", "wait 1");
 
-            Assert.Equal(5, HostGame.Find<EconomyModule>().HardCurrency.Value);
+            Assert.Equal(7, HostGame.Find<EconomyModule>().HardCurrency.Value);
             Assert.Equal(2, game.Load<ExpandGeneratorsSaveData>("ExpandGeneratorsModule").GeneratorExpansionData[0].CurrentRewardIndex);
-            Assert.Equal(5, game.Load<EconomySaveData>("EconomyModule").CurrenciesValues[1]);
+            Assert.Equal(7, game.Load<EconomySaveData>("EconomyModule").CurrenciesValues[1]);
         }
 
         [Fact]
