@@ -88,6 +88,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheIntroReadToItsEndWithNextSavesEachOfItsFirstRunSteps()
+        {
+            var game = new HostGame().Start();
+            game.Do("wait 2");
+            for (int i = 0; i < 30 && HostGame.Find<IntroScreen>() != null; i++)
+            {
+                game.Do("tap IntroScreen(Clone) Next", "wait 0.6");
+            }
+            game.Do("wait 2.5");
+            Assert.Contains("Map.Tutorial.1", game.Do("show"));
+            Assert.Equal(FtueStateController.EFirstTimeFlowStep.Show_popUp_2, game.Load<GameStateSaveData>("GameStateModule").CurrentFirstTimeFlowStep);
+        }
+
+        [Fact]
         public void LoadingSavesAndASecondStartLoadsWhatTheFirstSaved()
         {
             var game = HostGame.PastFirstRun(100, 3, 0, 0);
