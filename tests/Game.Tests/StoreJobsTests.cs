@@ -150,10 +150,11 @@ namespace Game.Tests
             Assert.Equal(2, piggy.CurrencyValue);
             Assert.Equal(2, game.Load<PiggyBankSaveData>("PiggyBankModule").CurrencyValue);
 
-            game.Do("tap MenuView SwitchStoreView", "wait 1", "tap StoreScreen(Clone) ShowPremiumTab", "wait 0.5");
-            Assert.DoesNotContain("PiggyBank.NextLevelBonus", game.Do("show"));
+            // The notice that came with the gems lands on the premium tab, where the piggy bank is.
+            game.Do("tap PiggyBankNoticePanel GoToPiggyBank", "wait 1");
+            Assert.DoesNotContain("Next level: +50% bonus", game.Do("show"));
             game.Do("tap PiggyBankPanel ShowInfo");
-            Assert.Contains("PiggyBank.NextLevelBonus", game.Do("show"));
+            Assert.Contains("Next level: +50% bonus", game.Do("show"));
             game.Do("tap PiggyBankPanel HideInfo");
 
             game.Do("tap PiggyBankPanel Purchase");
