@@ -1,4 +1,5 @@
-// Stand-in for Unity's PlayerPrefs: a JSON file in Engine.DataPath, written on every change.
+// Stand-in for Unity's PlayerPrefs: a JSON file in a folder of its own under Engine.DataPath (kept apart from the
+// game's files, as on the phone), written on every change.
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
@@ -41,7 +42,7 @@ namespace UnityEngine
         {
             get
             {
-                string file = Path.Combine(Engine.DataPath, "PlayerPrefs.json");
+                string file = Path.Combine(Engine.DataPath, "PlayerPrefs", "PlayerPrefs.json");
                 if (_store == null || file != _file)
                 {
                     _file = file;
@@ -61,7 +62,7 @@ namespace UnityEngine
                 store.Strings.Remove(key);
             }
             change(store);
-            Directory.CreateDirectory(Engine.DataPath);
+            Directory.CreateDirectory(Path.GetDirectoryName(_file));
             File.WriteAllText(_file, JsonSerializer.Serialize(store, new JsonSerializerOptions { WriteIndented = true }));
         }
 
