@@ -1,5 +1,9 @@
-// Stand-in for the DeltaDNA analytics SDK: records the events it is given in a public list, sends nothing.
+// Stand-in for the DeltaDNA analytics SDK: records the events it is given in a public list and writes each, with its
+// parameters, as one line on standard error (as Debug.Log does); sends nothing.
+using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 
 namespace DeltaDNA
 {
@@ -45,6 +49,17 @@ namespace DeltaDNA
         public void RecordEvent<T>(T gameEvent) where T : GameEvent<T>
         {
             RecordedEvents.Add(gameEvent);
+            Console.Error.WriteLine("[DDNA] " + gameEvent.Name + string.Concat(gameEvent.Parameters.Select(p => $" {p.Key}={Text(p.Value)}")));
+        }
+
+        private static string Text(object value)
+        {
+            if (value is Product product)
+            {
+                IEnumerable<string> parts = product.VirtualCurrencies.Select(c => $"{c.Name} {c.Amount}").Concat(product.Items.Select(i => $"{i.Name} {i.Amount}"));
+                return "{" + string.Join(", ", product.RealCurrencyType == null ? parts : parts.Prepend($"{product.RealCurrencyType} {product.RealCurrencyAmount}")) + "}";
+            }
+            return Convert.ToString(value, CultureInfo.InvariantCulture);
         }
     }
 
