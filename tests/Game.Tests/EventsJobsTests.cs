@@ -64,7 +64,7 @@ namespace Game.Tests
         [Fact]
         public void DailyMissionsProgressFromPlayTheirRewardIsClaimedTheyResetAfterTheResetTimeAndAnAdSwapsOne()
         {
-            var game = HostGame.PastFirstRun(1000, 1, 0, 0);
+            var game = HostGame.PastFirstRun(1000, 1, 1, 0);
             SaveMissions(game, TimeHelper.GetTimestamp() + 3600, false, ("Improvements", 2, 0), ("Prestiges", 1, 1), ("FlyingMonsters", 1, 1));
             game.Start().Do("wait 1.5", "tap ImprovesButton SwitchUpgradesView", "wait 1", "tap ImprovePanel(Clone)/_purchaseButton Purchase");
             Assert.False(Missions.CurrentMissions[0].Completed);
@@ -74,7 +74,7 @@ namespace Game.Tests
             Assert.True(Missions.CurrentMissions[0].Completed);
             Assert.True(Missions.AllDailyMissionsCompleted);
 
-            game.Do("tap SidePanel/_dailyMissionsButton ShowDailyMissions", "wait 1");
+            game.Do("tap DailyMissionsButton ShowDailyMissions", "wait 1");
             string shown = game.Do("show");
             Assert.Contains("[DailyMissionsScreen(Clone)]", shown);
             Assert.Equal(3, shown.Split("| Completed").Length + shown.Split("] Completed").Length - 2);
@@ -93,7 +93,7 @@ namespace Game.Tests
             Assert.Equal(3, saved.CurrentMissions.Select(m => m.ModelKey).Distinct().Count());
             Assert.All(saved.CurrentMissions, m => Assert.False(m.Cycled));
 
-            game.Do("tap SidePanel/_dailyMissionsButton ShowDailyMissions", "wait 1", "tap MissionPanel1 Cycle", "wait 2");
+            game.Do("tap DailyMissionsButton ShowDailyMissions", "wait 1", "tap MissionPanel1 Cycle", "wait 2");
             saved = game.Load<DailyMissionsSaveData>("DailyMissionsModule");
             Assert.True(saved.CurrentMissions[0].Cycled);
             Assert.Equal(3, saved.CurrentMissions.Select(m => m.ModelKey).Distinct().Count());
@@ -119,7 +119,7 @@ namespace Game.Tests
             double reward = element.Reward;
             Assert.True(reward > 0);
             Assert.Equal(before + reward, soft ? HostGame.Soft.Value : HostGame.Hard.Value);
-            Assert.Contains($"[DynamicInteractiveElementRewardScreen(Clone)] DynamicInteractiveElement.Reward.Title", game.Do("show"));
+            Assert.Contains("[DynamicInteractiveElementRewardScreen(Clone)] You caught ", game.Do("show"));
 
             game.Do("tap DynamicInteractiveElementRewardScreen(Clone)/_watchVideoButton WatchVideo", "wait 3");
             Assert.Equal(before + 2 * reward, soft ? HostGame.Soft.Value : HostGame.Hard.Value);
@@ -159,6 +159,28 @@ namespace Game.Tests
             game.Do("tap DailyMissionsScreen(Clone) Hide", "wait 1");
             // Back from the missions with some still to do: the badge goes off.
             Assert.DoesNotContain("[DailyMissionsNotification]", game.Do("show"));
+        }
+
+        [Fact]
+        public void TheFirstGeneratorBringsTheObjectiveNoticeAndBadgesAndIncomeUnlocksTheMissionsButtonWithItsNotice()
+        {
+            var game = HostGame.PastFirstRun(1000, 0, 0, 0);
+            game.Do("wait 1.5", "tap GeneratorPanel(Clone) Upgrade", "wait 0.5");
+            string shown = game.Do("show");
+            Assert.Contains("[ObjectiveNoticePanel] Objectives.Notice", shown);
+            Assert.Contains("[ObjectivesNotification]", shown);
+            Assert.Contains("[ExpandGeneratorNotification]", shown);
+            game.Do("tap ObjectiveNoticePanel GoToObjectives", "wait 1");
+            Assert.Contains("[ObjectivesScreen(Clone)]", game.Do("show"));
+
+            // Income reaches 10 a second: the missions' side button unlocks and its notice opens them.
+            var button = HostGame.Find<SidePanel>().transform.Find("Panel/DailyMissionsButton").gameObject;
+            Assert.False(button.activeSelf);
+            game.Do("tap ObjectivesScreen(Clone) Hide", "tap LevelsUpgrade NextLevelsUpgrade", "tap GeneratorPanel(Clone) Upgrade", "wait 0.5");
+            Assert.True(button.activeSelf);
+            Assert.Contains("[DailyMissionsUnlockedNoticePanel] Mission.Unlocked.Notice", game.Do("show"));
+            game.Do("tap DailyMissionsUnlockedNoticePanel GoToDailyMissions", "wait 1");
+            Assert.Contains("[DailyMissionsScreen(Clone)]", game.Do("show"));
         }
 
         // Rules of the condition controllers behind the missions and the unlocks, on a started game.

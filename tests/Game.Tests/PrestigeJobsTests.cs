@@ -35,7 +35,7 @@ namespace Game.Tests
             Assert.Equal(earned, prestige.CurrentPrestigeCurrency, 6);
             Assert.True(prestige.PrestigeAvailable);
 
-            game.Do("tap SidePanel/_prestigeButton ShowPrestige", "wait 1", "tap PrestigeScreen(Clone)/_resetButton ShowConfirmReset", "wait 1.5");
+            game.Do("tap PrestigeButton ShowPrestige", "wait 1", "tap PrestigeScreen(Clone)/_resetButton ShowConfirmReset", "wait 1.5");
             Assert.Contains("Reset.Confirm.ChangeLocationTitle", game.Do("show"));
             game.Do("tap PrestigeScreen(Clone)/ConfirmResetButton Prestige", "wait 12");
 
@@ -75,27 +75,29 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AnExpansionRewardIsClaimedFromTheExpansionsScreen()
+        public void EachExpansionRewardIsClaimedInTurnFromTheExpansionsScreen()
         {
             var game = Restarted(g => g.Save("ExpandGeneratorsModule", new ExpandGeneratorsSaveData
             {
-                GeneratorExpansionData = new[] { new GeneratorExpansionData(1, 1), new GeneratorExpansionData(-1, 0), new GeneratorExpansionData(-1, 0) }
+                GeneratorExpansionData = new[] { new GeneratorExpansionData(1, 0), new GeneratorExpansionData(-1, 0), new GeneratorExpansionData(-1, 0) }
             }), 0, 10, 0, 0);
-            game.Do("wait 1.5", "tap SidePanel/_expansionRewardsButton ShowExpansions", "wait 1", "tap ExpandGeneratorButton(Clone)/_buildingButton ShowBuildingExpansions", "wait 0.5");
+            game.Do("wait 1.5", "tap ExpansionRewardsButton ShowExpansions", "wait 1", "tap ExpandGeneratorButton(Clone)/_buildingButton ShowBuildingExpansions", "wait 0.5");
             Assert.Contains("[ExpansionsScreen(Clone)]", game.Do("show"));
 
+            game.Do("tap ExpandGeneratorPanel(Clone)/_claimButton Claim", "wait 1.5");
+            Assert.Equal(2, HostGame.Find<EconomyModule>().HardCurrency.Value);
             game.Do("tap ExpandGeneratorPanel(Clone)/_claimButton#1 Claim", "wait 1");
 
-            Assert.Equal(5, HostGame.Find<EconomyModule>().HardCurrency.Value);
+            Assert.Equal(7, HostGame.Find<EconomyModule>().HardCurrency.Value);
             Assert.Equal(2, game.Load<ExpandGeneratorsSaveData>("ExpandGeneratorsModule").GeneratorExpansionData[0].CurrentRewardIndex);
-            Assert.Equal(5, game.Load<EconomySaveData>("EconomyModule").CurrenciesValues[1]);
+            Assert.Equal(7, game.Load<EconomySaveData>("EconomyModule").CurrenciesValues[1]);
         }
 
         [Fact]
         public void GeneratorObjectiveRewardsPayCurrencyThenACardPack()
         {
             var game = HostGame.PastFirstRun(0, 10, 1, 1);
-            game.Do("wait 1.5", "tap SidePanel/_objectivesButton ShowObjectives", "wait 1");
+            game.Do("wait 1.5", "tap ObjectivesButton ShowObjectives", "wait 1");
             Assert.Contains("[ObjectivesScreen(Clone)]", game.Do("show"));
 
             game.Do("tap ObjectivePanel(Clone)/_completeButton ClaimReward", "wait 0.5");

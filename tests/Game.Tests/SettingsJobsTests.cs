@@ -126,7 +126,7 @@ namespace Game.Tests
         private static void Prestige(HostGame game)
         {
             Assert.True(HostGame.Find<PrestigeModule>().Controller.PrestigeAvailable);
-            game.Do("tap SidePanel/_prestigeButton ShowPrestige", "wait 1", "tap PrestigeScreen(Clone)/_resetButton ShowConfirmReset", "wait 0.5", "tap PrestigeScreen(Clone)/ConfirmResetButton Prestige", "wait 0.2");
+            game.Do("tap PrestigeButton ShowPrestige", "wait 1", "tap PrestigeScreen(Clone)/_resetButton ShowConfirmReset", "wait 0.5", "tap PrestigeScreen(Clone)/ConfirmResetButton Prestige", "wait 0.2");
         }
 
         [Fact]

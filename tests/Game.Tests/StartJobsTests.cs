@@ -16,8 +16,13 @@ namespace Game.Tests
         private static readonly DeathTycoonPersistenceProvider Provider = new DeathTycoonPersistenceProvider();
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 
+        // A collected objectives controller gives back its share of a static count (its finalizer): the games started
+        // before, let go of by a first start, are collected before the second, so that none gives one back in this game.
         public HostGame Start()
         {
+            GameHost.Start(Dir);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             GameHost.Start(Dir);
             return this;
         }
@@ -80,6 +85,20 @@ namespace Game.Tests
             Assert.Equal(0, game.Load<PrestigeSaveData>("PrestigeModule").PrestigeCount);
             Assert.Equal("Graveyard", HostGame.Find<PrestigeLocationsModule>().Manager.CurrentLocation.Key);
             Assert.Equal(3, HostGame.Find<GeneratorsView>().GeneratorsPanels.Length);
+        }
+
+        [Fact]
+        public void TheIntroReadToItsEndWithNextSavesEachOfItsFirstRunSteps()
+        {
+            var game = new HostGame().Start();
+            game.Do("wait 2");
+            for (int i = 0; i < 30 && HostGame.Find<IntroScreen>() != null; i++)
+            {
+                game.Do("tap IntroScreen(Clone) Next", "wait 0.6");
+            }
+            game.Do("wait 2.5");
+            Assert.Contains("Map.Tutorial.1", game.Do("show"));
+            Assert.Equal(FtueStateController.EFirstTimeFlowStep.Show_popUp_2, game.Load<GameStateSaveData>("GameStateModule").CurrentFirstTimeFlowStep);
         }
 
         [Fact]

@@ -46,7 +46,7 @@ namespace Game.Tests
             // The improvements tab stays locked until its tutorial: a tap gives only its warning.
             Assert.StartsWith("refused", game.Do("tap ImprovesButton SwitchUpgradesView"));
             game.Do("tap ImprovesButton ShowImprovesLockedWarning");
-            Assert.Contains("[ImprovesWarning] Menu.ImprovesLocked", game.Do("show"));
+            Assert.Contains("[ImprovesWarning] Improvements unlock later", game.Do("show"));
             Assert.DoesNotContain("[ImprovesScreen(Clone)]", game.Do("show"));
 
             game.Do("tap UpgradeButton Upgrade", "wait 1");
