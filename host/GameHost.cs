@@ -20,11 +20,13 @@ using Object = UnityEngine.Object;
 public static class GameHost
 {
     private static List<KeyValuePair<FieldInfo, object>> _statics;
+    private static float _lastTap;
 
     public static void Start(string dataPath)
     {
         Engine.Reset();
         FreshStatics();
+        _lastTap = float.MinValue;
         Engine.DataPath = Path.GetFullPath(dataPath);
         Engine.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
         Engine.SceneNames = new[] { "LoadingScene", "GameScene" };
@@ -150,9 +152,11 @@ public static class GameHost
     // method of that name on a component; a one-parameter method tapped without ARG gets the parameter's default.
     // A game button, hidden ones counted too, is tapped as a finger would: refused while hidden or not interactable,
     // only its disabled handler (...Warning) while disabled; its method is on it or on a parent, then on the parents
-    // it was placed under. The tap lands in a frame.
+    // it was placed under. The tap lands in a frame, and no sooner than a finger can lift and land again (0.4 s).
     private static string Tap(string path, string method, string arg)
     {
+        Wait(Math.Max(0, 0.4 - (Time.time - _lastTap)));
+        _lastTap = Time.time;
         int hash = path.LastIndexOf('#');
         int skip = hash > 0 ? int.Parse(path.Substring(hash + 1)) : 0;
         path = hash > 0 ? path.Substring(0, hash) : path;

@@ -29,7 +29,7 @@ namespace Game.Tests
 
             // Level 10 brings the expansion: its button stands in for the upgrade buttons until it is expanded.
             Assert.StartsWith("refused", game.Do("tap UpgradeButton Upgrade"));
-            game.Do("tap ExpandButton Expand", "wait 2", "tap LevelsUpgrade NextLevelsUpgrade", "wait 0.1");
+            game.Do("tap ExpandButton Expand", "wait 2", "tap LevelsUpgrade NextLevelsUpgrade", "wait 0.5");
             uint max = HostGame.Generator(0).NextUpgradeLevels;
             game.Do("tap BoostUpgradeButton Upgrade");
             Assert.True(max > 1);

@@ -12,11 +12,9 @@ namespace Game.Tests
         private static HostGame InStore(double gems, uint level, bool premiumTab)
         {
             var game = HostGame.Seeded(1000, gems, HostGame.Tutorials, level, 0, 0);
-            game.Start().Do("wait 1.5", "tap StoreButton SwitchStoreView", "wait 1");
-            if (premiumTab)
-            {
-                game.Do("tap StoreScreen(Clone) ShowPremiumTab", "wait 0.5");
-            }
+            game.Start().Do("wait 1.5", "tap StoreButton SwitchStoreView");
+            // The premium tab's tap straight after lands as a finger's would, once the store has set up its panels.
+            game.Do(premiumTab ? "tap StoreScreen(Clone)/_gemsButton ShowPremiumTab" : "wait 0.5", "wait 0.5");
             return game;
         }
 
@@ -60,7 +58,7 @@ namespace Game.Tests
             game.Do("quit");
             timer.EndTimestamp = Now + 1;
             game.Save("HardCurrencyPacksModule", new CurrencyPacksSaveData { CurrencyPacksTimers = new[] { timer } });
-            game.Start().Do("wait 2.5", "tap StoreButton SwitchStoreView", "wait 1", "tap StoreScreen(Clone) ShowPremiumTab", "wait 0.5");
+            game.Start().Do("wait 2.5", "tap StoreButton SwitchStoreView", "wait 1", "tap StoreScreen(Clone)/_gemsButton ShowPremiumTab", "wait 0.5");
             Assert.Contains("Store.Free", game.Do("show"));
             game.Do("tap CurrencyPackPanel(Clone)/_purchaseButton Purchase", "wait 0.2");
             Assert.Equal(40, HostGame.Hard.Value);
@@ -89,7 +87,7 @@ namespace Game.Tests
             Assert.Equal("Starter", saved.CurrentDealKey);
             saved.CurrendDealEndTimestamp = Now - 20;
             game.Save("DealsModule", saved);
-            game.Start().Do("wait 1.5", "tap StoreButton SwitchStoreView", "wait 1", "tap StoreScreen(Clone) ShowPremiumTab", "wait 0.5");
+            game.Start().Do("wait 1.5", "tap StoreButton SwitchStoreView", "wait 1", "tap StoreScreen(Clone)/_gemsButton ShowPremiumTab", "wait 0.5");
             Deal deal = HostGame.Find<DealsModule>().Controller.CurrentDeal;
             Assert.Contains(deal.Key, new[] { "GemsAndBoost", "JumpAndBoost" });
             Assert.Equal(deal.Key, game.Load<DealSaveData>("DealsModule").CurrentDealKey);
