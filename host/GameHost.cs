@@ -211,13 +211,9 @@ public static class GameHost
             lines.Add($"[{panel.name}] {panel.Generator?.Model?.Key}");
             lines.AddRange(Buttons(panel));
         }
-        foreach (Warning warning in Object.FindObjectsOfType<Warning>().Where(w => Texts(w).Length > 0))
-        {
-            lines.Add($"[{warning.name}] " + Texts(warning));
-        }
-        // The intro, the tutorials' stories and prompts and the card packs' opening are not screens.
-        foreach (Component overlay in Object.FindObjectsOfType<IntroScreen>().Concat<Component>(Object.FindObjectsOfType<TutorialView>())
-            .Concat(Object.FindObjectsOfType<OpenCardsPacksScreen>()))
+        // The warnings, the intro, the tutorials' stories and prompts and the card packs' opening are not screens.
+        foreach (Component overlay in Object.FindObjectsOfType<Warning>().Concat<Component>(Object.FindObjectsOfType<IntroScreen>())
+            .Concat(Object.FindObjectsOfType<TutorialView>()).Concat(Object.FindObjectsOfType<OpenCardsPacksScreen>()))
         {
             string texts = Texts(overlay);
             if (texts.Length > 0)
