@@ -129,17 +129,20 @@ namespace Game.Tests
             old.TapEvents.TapEventsRecords = new V1.TapEventData[0];
             old.Cards.Cards = new System.Collections.Generic.List<V1.CardData>();
             old.GemsPacks.GemsPacksTimers = new V1.GemsPackData[0];
-            old.GeneratorsObjectives.GeneratorObjectiveData = new V1.GeneratorObjectiveData[0];
+            // One objectives record for each generator and one for all of them, as the old game wrote it.
+            old.GeneratorsObjectives.GeneratorObjectiveData = new[] { new V1.GeneratorObjectiveData(1), new V1.GeneratorObjectiveData(), new V1.GeneratorObjectiveData(), new V1.GeneratorObjectiveData() };
             var game = new HostGame();
             Directory.CreateDirectory(game.Dir);
             new DeathTycoonPersistenceProvider().SaveData(old, Path.Combine(game.Dir, "savedata.gd"));
 
             game.Start().Do("wait 1.5");
 
+            Assert.Contains("scene GameScene\nloaded", game.Do("show"));
             Assert.True(File.Exists(Path.Combine(game.Dir, "v1", "savedata.gd.bak")));
             Assert.False(File.Exists(Path.Combine(game.Dir, "savedata.gd")));
             Assert.Equal(321, game.Load<EconomySaveData>("EconomyModule").CurrenciesValues[0]);
             Assert.Equal(2u, HostGame.Generator(0).Level);
+            Assert.Equal(1, HostGame.Find<ObjectivesController>().GeneratorObjectives[0].CurrentRewardIndex);
         }
     }
 }
