@@ -11,6 +11,7 @@ using com.RalleVel.GameFramework;
 using com.RalleVel.GameFramework.Economy;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Button = com.RalleVel.DeathTycoon.Button;
@@ -36,6 +37,10 @@ public static class GameHost
     public static string Execute(string commandLine)
     {
         string[] words = commandLine.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (Engine.IsQuitting)
+        {
+            return "the game has quit";
+        }
         try
         {
             switch (words.FirstOrDefault())
@@ -152,7 +157,7 @@ public static class GameHost
     // method of that name on a component; a one-parameter method tapped without ARG gets the parameter's default.
     // A game button, hidden ones counted too, is tapped as a finger would: refused while hidden or not interactable,
     // only its disabled handler (...Warning) while disabled; its method is on it or on a parent, then on the parents
-    // it was placed under. The tap lands in a frame, and no sooner than a finger can lift and land again (0.4 s).
+    // it was placed under. So is an event trigger (the tap event's start): refused while hidden or not enabled. The tap lands in a frame, and no sooner than a finger can lift and land again (0.4 s).
     private static string Tap(string path, string method, string arg)
     {
         Wait(Math.Max(0, 0.4 - (Time.time - _lastTap)));
@@ -161,9 +166,14 @@ public static class GameHost
         int skip = hash > 0 ? int.Parse(path.Substring(hash + 1)) : 0;
         path = hash > 0 ? path.Substring(0, hash) : path;
         IEnumerable<Transform> all = Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).SelectMany(t => t.GetComponentsInChildren<Transform>(true));
-        foreach (Transform t in all.Where(t => (t.gameObject.activeInHierarchy || t.GetComponent<Button>() != null) && ("/" + PathOf(t)).EndsWith("/" + path)).Skip(skip))
+        foreach (Transform t in all.Where(t => (t.gameObject.activeInHierarchy || t.GetComponent<Button>() != null || t.GetComponent<EventTrigger>() != null) && ("/" + PathOf(t)).EndsWith("/" + path)).Skip(skip))
         {
             Button button = t.GetComponent<Button>();
+            EventTrigger trigger = t.GetComponent<EventTrigger>();
+            if (trigger != null && (!trigger.gameObject.activeInHierarchy || !trigger.enabled))
+            {
+                return $"refused: the trigger {PathOf(t)} is " + (trigger.gameObject.activeInHierarchy ? "not enabled" : "hidden");
+            }
             if (button != null && (!button.gameObject.activeInHierarchy || !button.Interactable))
             {
                 return $"refused: the button {PathOf(t)} is " + (button.gameObject.activeInHierarchy ? "not interactable" : "hidden");
@@ -173,7 +183,7 @@ public static class GameHost
                 return $"refused: the button {PathOf(t)} is " + (button.Enabled ? "enabled: its disabled handler doesn't run" : "disabled: only its ...Warning handler runs");
             }
             // A button that the game moved (a tutorial lifts it above its overlay) is still wired to where it was placed.
-            foreach (Transform owner in button == null ? new[] { t } : Chain(t).Concat(Chain(Engine.HomeOf(t))))
+            foreach (Transform owner in button == null && trigger == null ? new[] { t } : Chain(t).Concat(Chain(Engine.HomeOf(t))))
             {
                 foreach (Component c in owner.gameObject.GetComponents<Component>())
                 {

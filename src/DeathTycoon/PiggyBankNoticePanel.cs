@@ -180,7 +180,7 @@ namespace com.RalleVel.DeathTycoon
                 _menuView.SwitchStoreView();
                 // The store is switched to in the menu before being shown; true is passed to the
                 // store view.
-                _storeView.Show(true).ShowPremiumTab(false);
+                _storeView.Show(true);
                 Hide();
             }
         }

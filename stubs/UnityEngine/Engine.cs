@@ -68,8 +68,13 @@ namespace UnityEngine
             }
         }
 
+        // No frame runs once the game has quit (Application.Quit): the app has ended.
         public static void Frame(float deltaTime)
         {
+            if (IsQuitting)
+            {
+                return;
+            }
             Time.Advance(deltaTime);
             Input.Advance(Fingers, Keys);
             MonoBehaviour[] list = Behaviours.ToArray();

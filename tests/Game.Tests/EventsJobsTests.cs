@@ -39,7 +39,7 @@ namespace Game.Tests
             string key = tapEvent.Model.Key;
             bool soft = tapEvent.Model.Type == TapEventModel.ETapEventType.SoftCurrencyIncome;
 
-            game.Do("tap TapEventsView Show", "wait 1");
+            game.Do("tap TapEventStartTrigger Show", "wait 1");
             Assert.Contains($"[StartTapEventScreen(Clone)] <size=70><color=#F7DA00FF>TapEvent.{key}.Name", game.Do("show"));
             game.Do("tap StartTapEventScreen(Clone)/_confirmButton Confirm", "wait 0.5");
             Assert.Contains($"[{key}(Clone)]", game.Do("show"));

@@ -148,6 +148,10 @@ namespace Game.Tests
             Assert.Contains("[ExitScreen(Clone)]", game.Do("show"));
             game.Do("tap ExitScreen(Clone) Confirm");
             Assert.True(UnityEngine.Engine.IsQuitting);
+            // The game has ended: no frame runs after it.
+            float time = UnityEngine.Time.time;
+            Assert.Equal("the game has quit", game.Do("wait 1"));
+            Assert.Equal(time, UnityEngine.Time.time);
         }
 
         [Fact]

@@ -152,8 +152,8 @@ namespace Game.Tests
             Assert.Equal(2, piggy.CurrencyValue);
             Assert.Equal(2, game.Load<PiggyBankSaveData>("PiggyBankModule").CurrencyValue);
 
-            // The notice that came with the gems lands on the premium tab, where the piggy bank is.
-            game.Do("tap PiggyBankNoticePanel GoToPiggyBank", "wait 1");
+            // The notice that came with the gems opens the store as the menu shows it; the premium tab holds the piggy bank.
+            game.Do("tap PiggyBankNoticePanel GoToPiggyBank", "wait 1", "tap StoreScreen(Clone)/_gemsButton ShowPremiumTab", "wait 0.5");
             Assert.DoesNotContain("Next level: +50% bonus", game.Do("show"));
             game.Do("tap PiggyBankPanel ShowInfo");
             Assert.Contains("Next level: +50% bonus", game.Do("show"));

@@ -77,10 +77,12 @@ namespace Game.Tests
             var game = AfterFirstPrestige(1000, 1, "PurchaseGenerator", "Collect", "UpgradeGenerator", "AutoCollect", "ImproveGenerators");
             game.Do("wait 6.5");
             Assert.Contains("[TutorialView] Tutorial.TapEvents.1", game.Do("show"));
+            // The start trigger is held until the story ends.
+            Assert.StartsWith("refused: the trigger", game.Do("tap TapEventStartTrigger Show"));
             game.Do("tap StoryTextPanel(Clone) Next", "wait 1");
             Assert.Contains("[TutorialView] Tutorial.TapEvents.Action", game.Do("show"));
 
-            game.Do("tap TapEventsView Show", "wait 1", "tap StartTapEventScreen(Clone)/_confirmButton Confirm", "wait 0.5", "tap BoxingBag(Clone) Tap", "wait 7");
+            game.Do("tap TapEventStartTrigger Show", "wait 1", "tap StartTapEventScreen(Clone)/_confirmButton Confirm", "wait 0.5", "tap BoxingBag(Clone) Tap", "wait 7");
             game.Do("tap EndTapEventScreen(Clone) Hide", "wait 3");
             Assert.Contains("[TutorialView] Tutorial.TapEvents.End", game.Do("show"));
             Assert.False(Complete(game, "TapEvents"));
