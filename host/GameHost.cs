@@ -36,11 +36,11 @@ public static class GameHost
 
     public static string Execute(string commandLine)
     {
-        string[] words = commandLine.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         if (Engine.IsQuitting)
         {
             return "the game has quit";
         }
+        string[] words = commandLine.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         try
         {
             switch (words.FirstOrDefault())
@@ -157,7 +157,8 @@ public static class GameHost
     // method of that name on a component; a one-parameter method tapped without ARG gets the parameter's default.
     // A game button, hidden ones counted too, is tapped as a finger would: refused while hidden or not interactable,
     // only its disabled handler (...Warning) while disabled; its method is on it or on a parent, then on the parents
-    // it was placed under. So is an event trigger (the tap event's start): refused while hidden or not enabled. The tap lands in a frame, and no sooner than a finger can lift and land again (0.4 s).
+    // it was placed under. So is an event trigger (the tap event's start): refused while hidden or not enabled.
+    // The tap lands in a frame, and no sooner than a finger can lift and land again (0.4 s).
     private static string Tap(string path, string method, string arg)
     {
         Wait(Math.Max(0, 0.4 - (Time.time - _lastTap)));

@@ -10,7 +10,5 @@ while (!Engine.IsQuitting && (line = Console.ReadLine()) != null)
 {
     Console.WriteLine(GameHost.Execute(line));
 }
-if (!Engine.IsQuitting)
-{
-    GameHost.Execute("quit");
-}
+// Where the game has quit itself, this does nothing: it does not quit a second time.
+GameHost.Execute("quit");
