@@ -219,6 +219,7 @@ namespace com.RalleVel
 					if (OnRewardedAdRequestFail != null)
 						OnRewardedAdRequestFail("Test rewarded ad failed!");
 
+					_showRewardedAdOnReady = false;
 					_currentRewardedAdKey = string.Empty;
 
 					// Retries only after a simulated failure, every _adLoadRetryTime seconds.
