@@ -78,9 +78,8 @@ namespace com.RalleVel
 
         public void Play()
         {
-            // This delayed call is not stored in _handler, so Stop does not cancel it; it is tied
-            // only to the gameObject's lifetime.
-            if (_delay > 0) Timing.CallDelayed(_delay, Translate, gameObject);
+            _repetitions = 0;
+            if (_delay > 0) _handler = Timing.CallDelayed(_delay, Translate, gameObject);
             else Translate();
         }
 
@@ -193,11 +192,11 @@ namespace com.RalleVel
                 {
                     if (inverse && _delay > 0)
                     {
-                        Timing.CallDelayed(_delay, Translate, gameObject);
+                        _handler = Timing.CallDelayed(_delay, Translate, gameObject);
                     }
                     else if (!inverse && _inverseDelay > 0)
                     {
-                        Timing.CallDelayed(_inverseDelay, () => Translate(true), gameObject);
+                        _handler = Timing.CallDelayed(_inverseDelay, () => Translate(true), gameObject);
                     }
                     else
                     {
@@ -211,7 +210,7 @@ namespace com.RalleVel
                     Transform.localPosition = _startPosition;
                     if (_delay > 0)
                     {
-                        Timing.CallDelayed(_delay, Translate, gameObject);
+                        _handler = Timing.CallDelayed(_delay, Translate, gameObject);
                     }
                     else
                     {
