@@ -67,7 +67,8 @@ namespace com.RalleVel
 
         public void Play()
         {
-            if (_delay > 0f) Timing.CallDelayed(_delay, Rotate, gameObject);            
+            _repetitions = 0;
+            if (_delay > 0f) _handler = Timing.CallDelayed(_delay, Rotate, gameObject);            
             else Rotate();   
         }
 
@@ -100,12 +101,12 @@ namespace com.RalleVel
             }
             else
             {
-                targetRotation = Transform.rotation.eulerAngles + _rotation;
+                targetRotation = Transform.localRotation.eulerAngles + _rotation;
                 duration = _duration;
                 curve = _curve;
             }
             
-            _tweener = Transform.DOLocalRotate(targetRotation, duration, RotateMode.Fast).SetEase(curve);
+            _tweener = Transform.DOLocalRotate(targetRotation, duration, RotateMode.FastBeyond360).SetEase(curve);
             
             _handler = Timing.CallDelayed(duration + _sleep, () =>
             {                
@@ -121,14 +122,14 @@ namespace com.RalleVel
                 
                 if (_inverseLoop)
                 {
-                    if (inverse && _delay > 0f) Timing.CallDelayed(_delay, Rotate, gameObject);
-                    else if (!inverse && _inverseDelay > 0) Timing.CallDelayed(_inverseDelay, () => Rotate(true), gameObject);
+                    if (inverse && _delay > 0f) _handler = Timing.CallDelayed(_delay, Rotate, gameObject);
+                    else if (!inverse && _inverseDelay > 0) _handler = Timing.CallDelayed(_inverseDelay, () => Rotate(true), gameObject);
                     else Rotate(!inverse);                    
                 }
                 else
                 {
                     Transform.localRotation = _startRotation;
-                    if (_delay > 0f) Timing.CallDelayed(_delay, Rotate, gameObject);
+                    if (_delay > 0f) _handler = Timing.CallDelayed(_delay, Rotate, gameObject);
                     else Rotate();
                 }                
 
