@@ -245,7 +245,7 @@ namespace com.RalleVel.DeathTycoon
             }
 
             // Level 0 means nothing is built, so every component is hidden.
-            if (_generator.Level > 0)
+            if (_generator.Level > 0 && _currentExpansionIndex >= 0)
             {
                 SetExpansionComponents();
             }
@@ -266,13 +266,18 @@ namespace com.RalleVel.DeathTycoon
 
         public void Open(SpriteRenderer curtainRenderer, SpriteRenderer curtainIconRenderer)
         {
-            // The first expansion, index 0, is opened behind the curtain animation.
+            // The first expansion, index 0, is opened behind the curtain animation. Its power
+            // multiplier is applied on the first opening only; a kept step is applied on load.
+            bool firstOpen = _currentExpansionIndex < 0;
             CurrentExpansionIndex = 0;
 
             if (_currentExpansionIndex == _allowedExpansionIndex)
             {
                 OnCanExpandChange?.Invoke(false);
             }
+
+            if (firstOpen)
+                _generator.ImprovePowerMultiplier(_expansions[0].GeneratorPowerMultiplicator);
 
             Transform curtainTransform = curtainRenderer.transform.parent;
             PrepareExpandComponents();
