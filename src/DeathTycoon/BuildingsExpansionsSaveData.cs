@@ -20,9 +20,13 @@ namespace com.RalleVel.DeathTycoon
 			{
 				if (_buildingExpansionData == null)
 				{
-					// The array is created only once, sized by the panel count, and is not resized
-					// when that count changes later.
+					// The array is created once, sized by the panel count, and grown when that
+					// count increases later.
 					_buildingExpansionData = new BuildingExpansionData[Singleton<GeneratorsView>.Instance.GeneratorsPanels.Length];
+				}
+				else if (_buildingExpansionData.Length < Singleton<GeneratorsView>.Instance.GeneratorsPanels.Length)
+				{
+					Array.Resize (ref _buildingExpansionData, Singleton<GeneratorsView>.Instance.GeneratorsPanels.Length);
 				}
 
 				for (int i = 0; i < Singleton<GeneratorsView>.Instance.GeneratorsPanels.Length; i++)
