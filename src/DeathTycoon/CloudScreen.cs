@@ -76,8 +76,8 @@ namespace com.RalleVel.DeathTycoon
         }
 
         /// <summary>
-        /// Unlike the load handler, this subscription is never removed here, so each save adds it
-        /// again; it is only cleared in OnDestroy.
+        /// Unlike the load handler, this subscription is never removed here; each save keeps a single
+        /// copy of it, and it is only cleared in OnDestroy.
         /// </summary>
         private void CloudPersistenceManager_OnSaveCompleted(bool result, string title, string description)
         {
@@ -149,6 +149,7 @@ namespace com.RalleVel.DeathTycoon
                     fileStream.Read(data, 0, data.Length);
                 }
 
+                CloudPersistenceManager.OnSaveCompleted -= CloudPersistenceManager_OnSaveCompleted;
                 CloudPersistenceManager.OnSaveCompleted += CloudPersistenceManager_OnSaveCompleted;
                 // The timestamp becomes the description shown on the load screen.
                 string description = TimeHelper.GetDateTime().ToString("MM\\/dd\\/yyyy - HH:mm:ss");
