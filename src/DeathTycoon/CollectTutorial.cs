@@ -21,7 +21,7 @@ namespace com.RalleVel.DeathTycoon
 
     private void BeginTutorial()
     {
-      // Camera movement is locked here, but nothing shown unlocks it when the tutorial ends.
+      // Camera movement is locked here; EndTutorial unlocks it.
       Camera.main.GetComponent<VerticalDraggableCamera>().MovementLocked = true;
       GlobalSingleton<GameStateManager>.Instance.IsTutorialActive = true;
 
@@ -65,6 +65,7 @@ namespace com.RalleVel.DeathTycoon
 
       Singleton<TutorialView>.Instance.HideAction();
 
+      Camera.main.GetComponent<VerticalDraggableCamera>().MovementLocked = false;
       GlobalSingleton<GameStateManager>.Instance.IsTutorialActive = false;
 
       Clean();

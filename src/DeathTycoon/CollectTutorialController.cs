@@ -74,6 +74,8 @@ namespace com.RalleVel.DeathTycoon
             _tutorialView.HideUiHand();
             _tutorialView.HideAction();
 
+            _context.TutorialView.DraggableCamera.MovementLocked = false;
+
             // Cleared before Complete so the game is no longer in tutorial mode when OnComplete
             // listeners run.
             GameStateManager.IsTutorialActive = false;

@@ -1,4 +1,5 @@
 using System.Linq;
+using com.RalleVel;
 using com.RalleVel.DeathTycoon;
 using com.RalleVel.GameFramework.Economy;
 using com.RalleVel.GameFramework.Generators;
@@ -31,6 +32,7 @@ namespace Game.Tests
 
             game.Do("tap GeneratorPanel(Clone) Collect", "wait 0.5");
             Assert.True(Complete(game, "Collect"));
+            Assert.False(HostGame.Find<VerticalDraggableCamera>().MovementLocked);
             game.Do("quit");
 
             game.Start().Do("wait 5");
