@@ -95,6 +95,7 @@ namespace com.RalleVel.DeathTycoon
         private void OnDestroy()
         {
             Mission.OnComplete -= Mission_OnMissionComplete;
+            Timing.KillCoroutines(_checkDailyMissionsResetCoroutine);
         }
 
         /// <summary>

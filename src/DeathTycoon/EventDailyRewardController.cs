@@ -72,6 +72,11 @@ namespace com.RalleVel.DeathTycoon
 			}
 		}
 
+		private void OnDestroy()
+		{
+			Timing.KillCoroutines(_checkDailyRewardResetCoroutine);
+		}
+
 		/// <summary>
 		/// Runs once per second. Past the deadline it grants inside the window, or stops polling
 		/// once the window has ended.
