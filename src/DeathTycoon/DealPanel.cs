@@ -194,6 +194,8 @@ namespace com.RalleVel.DeathTycoon
 
 		private void OpenCardsPacksView_OnHide()
 		{
+			_screen.Context.OpenCardsPacksView.OnHide -= OpenCardsPacksView_OnHide;
+
 			if(_deal.CurrencyReward > 0)
 			{
 				_screen.Context.EconomyView.HardCurrencyExplossion(_deal.CurrencyReward, _hardCurrencyText.transform.position);
