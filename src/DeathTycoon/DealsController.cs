@@ -156,7 +156,7 @@ namespace com.RalleVel.DeathTycoon
                 {
                     _currentDeal = GetDealByKey(saveData.CurrentDealKey);
 
-                    if (_currentDealEndTime > _currentDeal.DealDuration)
+                    if (_currentDeal != null && _currentDealEndTime > _currentDeal.DealDuration)
                     {
                         _currentDealEndTime = _currentDeal.DealDuration;
                     }
