@@ -253,6 +253,7 @@ namespace com.RalleVel.DeathTycoon
             {
                 return;
             }
+            _hideTrigger.gameObject.SetActive(false);
             Singleton<GameAudioController>.Instance.PlayCloseButtonSound();
             switch (this._tapEvent.Model.Type)
             {

@@ -252,6 +252,7 @@ namespace com.RalleVel.DeathTycoon
             _watchVideoButton.Interactable = false;
             FindObjectOfType<AdsModule>().Controller.OnRewardedAdClose -= AdsLocator_OnRewardedAdClose;
 
+            _hideTrigger.gameObject.SetActive(false);
             GameAudioController.Instance.PlayCloseButtonSound();
 
             switch (_tapEvent.Model.Type)
