@@ -110,7 +110,8 @@ namespace com.RalleVel.DeathTycoon
 		}
 
 		/// <summary>
-		/// Hides instantly with no tween. HideEnd destroys this object, so nothing may follow it.
+		/// Hides instantly with no tween. HideEnd destroys this object at the end of the frame;
+		/// OnHide is raised after it, as the other screens do.
 		/// </summary>
 		public override void Hide()
 		{
@@ -123,6 +124,11 @@ namespace com.RalleVel.DeathTycoon
 				_eventDailyRewardPanel.gameObject.SetActive(false);
 
                 _context.HideEnd();
+
+                if (OnHide != null)
+                {
+                    OnHide();
+                }
 			}
 		}
 	}
