@@ -178,9 +178,8 @@ namespace com.RalleVel.DeathTycoon
 		{
 			_openScreen.OnHide -= CurrentView_OnHide;
 			_openScreen = null;
-			// Goes through Screen.Show, not Show, so ViewManager.Add and the camera lock are
-			// skipped on this path.
-			Screen.Show();
+			// Goes through Show, so ViewManager.Add and the camera lock also apply on this path.
+			Show();
 		}
 
 		public EventDailyRewardScreen Show()
