@@ -45,6 +45,8 @@ namespace com.RalleVel.DeathTycoon
             if (!_isVisible)
             {
                 _isVisible = true;
+                _contentPanel.DOKill();
+                _overlayImage.DOKill();
                 // Starts flattened on Y so the OutBack tween appears to unfold vertically.
                 _contentPanel.localScale = new Vector3(1f, 0f, 1f);
                 _confirmButton.gameObject.SetActive(false);

@@ -333,6 +333,21 @@ namespace DG.Tweening
             _tweens.Remove(tween);
         }
 
+        // Kills the live top-level tweens made on `target`; returns how many.
+        public static int Kill(object target, bool complete)
+        {
+            int killed = 0;
+            foreach (Tween tween in _tweens.ToArray())
+            {
+                if (tween._active && !tween._sequenced && ReferenceEquals(tween._target, target))
+                {
+                    tween.Kill(complete);
+                    killed++;
+                }
+            }
+            return killed;
+        }
+
         private static void Update()
         {
             float deltaTime = Time.deltaTime;

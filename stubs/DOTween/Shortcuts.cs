@@ -64,6 +64,8 @@ namespace DG.Tweening
 
     public static class ShortcutExtensions
     {
+        public static int DOKill(this Component target, bool complete = false) => TweenRunner.Kill(target, complete);
+
         public static Tweener DOMove(this Transform t, Vector3 endValue, float duration) =>
             Make.Vec3(t, () => t.position, v => t.position = v, endValue, duration);
 

@@ -146,6 +146,9 @@ namespace Game.Tests
 
             game.Do("tap ExitView Show", "wait 0.5");
             Assert.Contains("[ExitScreen(Clone)]", game.Do("show"));
+            // The back key while it closes opens it again; the close under way does not end it.
+            game.Do("tap ExitScreen(Clone)/_closeButton Hide", "key escape", "wait 1");
+            Assert.Contains("[ExitScreen(Clone)]", game.Do("show"));
             game.Do("tap ExitScreen(Clone) Confirm");
             Assert.True(UnityEngine.Engine.IsQuitting);
             // The game has ended: no frame runs after it.
