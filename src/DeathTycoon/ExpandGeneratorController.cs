@@ -266,7 +266,7 @@ namespace com.RalleVel.DeathTycoon
             }
            
             // A generator still at level 0 shows no expansion parts at all.
-            if (_generator.Level > 0u)
+            if (_generator.Level > 0u && _currentExpansionIndex >= 0)
             {
                 SetCurrentExpansionComponents();
             }
@@ -285,12 +285,16 @@ namespace com.RalleVel.DeathTycoon
         }
         
         /// <summary>
-        /// Takes the first step: it shows step 0 and raises the curtain over the new parts. It does
-        /// not apply step 0's power multiplier, unlike Expand.
+        /// Takes the first step: it shows step 0 and raises the curtain over the new parts. Like
+        /// Expand, it applies the step's power multiplier, once: a step kept over a prestige is
+        /// applied on load.
         /// </summary>
         public void Open(SpriteRenderer curtainRenderer, SpriteRenderer curtainIconRenderer)
         {
+            bool firstOpen = _currentExpansionIndex < 0;
             CurrentExpansionIndex = 0;
+            if (firstOpen)
+                _generator.ImprovePowerMultiplier(_expansions[0].GeneratorPowerMultiplicator);
             if (_currentExpansionIndex == _allowedExpansionIndex)
             {
                 OnCanExpandChange?.Invoke(false);
