@@ -22,6 +22,7 @@ namespace com.RalleVel.DeathTycoon
         private Image _iconImage;
 
         private ExpandGeneratorController _building;
+        private ExpandGeneratorController _pendingBuilding;
         private bool _isVisible;
         private Tweener _panelTweener;
 
@@ -43,8 +44,6 @@ namespace com.RalleVel.DeathTycoon
 
         private void Building_OnCanClaimRewardChange(ExpandGeneratorController building)
         {
-            Setup(building);
-
             // Only buildings whose generator is above level 1 trigger the notice.
             if (building.CanClaimReward && building.Generator.Level > 1)
             {
@@ -52,10 +51,12 @@ namespace com.RalleVel.DeathTycoon
                 // another screen.
                 if (ViewManager.CurrentScreen == ViewManager.EScreen.boxing_bag || ViewManager.CurrentScreen == ViewManager.EScreen.drum)
                 {
+                    _pendingBuilding = building;
                     ViewManager.OnScreenBeforeChange += ViewManager_OnScreenBeforeChange;
                 }
                 else
                 {
+                    Setup(building);
                     Show();
                 }
             }
@@ -66,6 +67,7 @@ namespace com.RalleVel.DeathTycoon
             if (nextScreen != ViewManager.EScreen.boxing_bag && nextScreen != ViewManager.EScreen.drum)
             {
                 ViewManager.OnScreenBeforeChange -= ViewManager_OnScreenBeforeChange;
+                Setup(_pendingBuilding);
                 Show();
             }
         }

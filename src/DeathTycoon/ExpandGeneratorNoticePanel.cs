@@ -40,6 +40,7 @@ namespace com.RalleVel.DeathTycoon
 
         #region Private Fields
         private ExpandGeneratorController _building;
+        private ExpandGeneratorController _pendingBuilding;
         private bool _isVisible = false;
         private Tweener _panelTweener = null;
         #endregion
@@ -171,12 +172,10 @@ namespace com.RalleVel.DeathTycoon
             Init();
         }
         /// <summary>
-        /// Setup runs before the check, so the stored building changes even when no notice is
-        /// shown.
+        /// Setup runs only when the notice is shown, so the stored building changes only with it.
         /// </summary>
         private void Building_OnCanClaimRewardChange(ExpandGeneratorController building)
         {
-            Setup(building);
             // Buildings whose generator is still at level 1 never raise this notice.
             if (building.CanClaimReward && building.Generator.Level > 1)
             {
@@ -185,10 +184,12 @@ namespace com.RalleVel.DeathTycoon
                     // While a mini-game screen is open, the notice waits until the player leaves
                     // for a non-mini-game screen. Several changes during one mini-game add the
                     // handler several times.
+                    _pendingBuilding = building;
                     ViewManager.OnScreenBeforeChange += ViewManager_OnScreenBeforeChange;
                 }
                 else
                 {
+                    Setup(building);
                     Show();
                 }
             }
@@ -199,6 +200,7 @@ namespace com.RalleVel.DeathTycoon
             if (nextScreen != ViewManager.EScreen.boxing_bag && nextScreen != ViewManager.EScreen.drum)
             {
                 ViewManager.OnScreenBeforeChange -= ViewManager_OnScreenBeforeChange;
+                Setup(_pendingBuilding);
                 Show();
             }
         }
