@@ -235,7 +235,7 @@ namespace com.RalleVel.DeathTycoon
             }
 
             var persistenceData = _context.Persistence.Data;
-            if (persistenceData.GeneratorExpansionData != null)
+            if (persistenceData.GeneratorExpansionData != null && _generator.Index < persistenceData.GeneratorExpansionData.Length)
             {
                 _currentExpansionIndex = persistenceData.GeneratorExpansionData[_generator.Index].CurrentExpansionIndex;
                 _currentRewardIndex = persistenceData.GeneratorExpansionData[_generator.Index].CurrentRewardIndex;

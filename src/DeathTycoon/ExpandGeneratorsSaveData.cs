@@ -24,10 +24,10 @@ namespace com.RalleVel.DeathTycoon
         {
             if (context.Controllers != null)
             {
-                if (_generatorExpansionData == null)
+                if (_generatorExpansionData == null || _generatorExpansionData.Length < context.Controllers.Length)
                 {
-                    // The array is sized once from the controller count and then filled with fresh
-                    // entries.
+                    // The array is sized from the controller count when missing or too short, and then
+                    // filled with fresh entries.
                     _generatorExpansionData = new GeneratorExpansionData[context.Controllers.Length];
                 }
                 for (int i = 0; i < context.Controllers.Length; i++)
