@@ -71,11 +71,10 @@ namespace com.RalleVel.DeathTycoon
           _canClaimRewardCount++;
         }
 
-        // This handler shows or hides the badge from this one building alone, so it can clear the
-        // badge while another building still has a claimable reward.
+        // This handler refreshes the badge from the claimable count across all buildings.
         generatorPanel.Building.OnCanExpandChange += canExpand =>
         {
-          _notifyIcon.gameObject.SetActive(generatorPanel.Building.CanClaimReward);
+          _notifyIcon.gameObject.SetActive(_canClaimRewardCount > 0);
         };
       }
 
