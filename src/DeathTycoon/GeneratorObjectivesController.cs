@@ -255,6 +255,7 @@ namespace com.RalleVel.DeathTycoon
             // Reconciles saved indices with current levels, which may already be past the saved
             // objective.
             SetNextGeneratorObjective();
+            CanClaimReward = _currentRewardIndex <= _currentObjectiveIndex;
         }
         /// <summary>
         /// Must run after Setup. The aggregate controller listens to every generator so that any
