@@ -28,9 +28,9 @@ namespace com.RalleVel.DeathTycoon
       // Nothing is written until the generators view has its panels.
       if (Singleton<GeneratorsView>.Instance.GeneratorsPanels != null)
       {
-        // The array is sized once from the objectives count; a non-null array loaded with a
-        // different length is reused as is.
-        if (_generatorObjectiveData is null)
+        // The array is sized from the objectives count; an array loaded shorter than that is
+        // replaced.
+        if (_generatorObjectiveData is null || _generatorObjectiveData.Length < Singleton<ObjectivesController>.Instance.GeneratorObjectives.Length)
         {
           _generatorObjectiveData = new GeneratorObjectiveData[Singleton<ObjectivesController>.Instance.GeneratorObjectives.Length];
         }
