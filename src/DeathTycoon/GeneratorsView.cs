@@ -142,7 +142,7 @@ namespace com.RalleVel.DeathTycoon
 					minLevel = GeneratorsModule.Controller.Generators[i].Level;
 
 			// If no key in a table is above minLevel this stays the default pair with key 0, and
-			// Mathf.Min below then gives 0.
+			// that table is then left out when choosing the nearer breakpoint below.
 			KeyValuePair<int, float> nextRateBroken = new KeyValuePair<int, float>();
 			// Takes the first key above minLevel, so the table must be enumerated in ascending key
 			// order. The cast throws if the equation is of another type.
@@ -167,7 +167,9 @@ namespace com.RalleVel.DeathTycoon
 
 			// The nearer of the two breakpoints wins. With rate breakpoints at 25 and power
 			// breakpoints at 10 and minLevel 7, nextBroken is 10.
-			int nextBroken = Mathf.Min(nextRateBroken.Key, nextPowerBroken.Key);
+			int nextBroken = nextRateBroken.Key == 0 ? nextPowerBroken.Key
+				: nextPowerBroken.Key == 0 ? nextRateBroken.Key
+				: Mathf.Min(nextRateBroken.Key, nextPowerBroken.Key);
 
 			int remainigLevelsUntilBroken = 0;
 
