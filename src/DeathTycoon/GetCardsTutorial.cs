@@ -69,7 +69,7 @@ namespace com.RalleVel.DeathTycoon
 
             if (CardsView.Instance.IsVisible)
             {
-                ShowTutorial();
+                CardsView_OnShow();
             }
         }
 
