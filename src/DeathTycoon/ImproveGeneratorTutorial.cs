@@ -134,7 +134,13 @@ namespace com.RalleVel.DeathTycoon
         _hand = null;
       }
 
+      Singleton<TutorialView>.Instance.HideStory();
+
       Singleton<TutorialView>.Instance.HideAction();
+
+      _scrollRect.enabled = true;
+
+      GlobalSingleton<GameStateManager>.Instance.IsTutorialActive = false;
     }
 
     private void EndTutorial()
