@@ -97,8 +97,13 @@ namespace com.RalleVel.DeathTycoon {
       _isActive = false;
 
       _improvesButton.Enabled = false;
+      if(_context.ImprovesView.IsVisible) {
+        _context.ImprovesView.Screen.ImprovesScrollRect.enabled = true;
+      }
+      GameStateManager.IsTutorialActive = false;
       _context.ImprovesView.OnShow -= ImprovesView_OnShow;
       _context.ImprovesView.OnHide -= ImprovesView_OnHide;
+      _context.TutorialView.HideStory();
       _context.TutorialView.HideUiHand();
       _context.TutorialView.HideAction();
     }
