@@ -87,6 +87,9 @@ namespace com.RalleVel.DeathTycoon
 			_completeValue = completeValue;
 			_progress = progress;
 
+			if (_condition.DiscardTemporaryBoost)
+				_temporaryBoostModule = gameManager.GetModule<TemporaryBoostModule>();
+
 			Generator.OnPowerPerSecondDirty += Generator_OnPowerPerSecondDirty;
 		}
 
