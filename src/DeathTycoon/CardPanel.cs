@@ -260,9 +260,13 @@ namespace com.RalleVel.DeathTycoon
 				_fillImage.gameObject.SetActive(true);
 				_strokeImage.gameObject.SetActive(true);
 				SetCardLevelValues();
-				_card.OnLevelChange += Card_OnLevelChange;
-				_card.OnQuantityChange += Card_OnQuantityChange;
-				_card.OnViewed += Card_OnViewed;
+				// OnEnable subscribes once an inactive panel is activated.
+				if (isActiveAndEnabled)
+				{
+					_card.OnLevelChange += Card_OnLevelChange;
+					_card.OnQuantityChange += Card_OnQuantityChange;
+					_card.OnViewed += Card_OnViewed;
+				}
 			}
 			else
 			{

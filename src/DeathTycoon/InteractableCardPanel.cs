@@ -118,11 +118,14 @@ namespace com.RalleVel.DeathTycoon
                 _notifyIcon.gameObject.SetActive(canUpgradeNotify);
             }
 
-            // Setup subscribes directly, while OnEnable also subscribes if a card is set. Panels
-            // are built inactive before Setup, so the handlers are only attached once.
-            _card.OnEnable += Card_OnEnable;
-            _card.OnQuantityChange += Card_OnQuantityChange;
-            _card.OnLevelChange += Card_OnLevelChange;
+            // Setup subscribes directly only when the panel is already active; otherwise OnEnable
+            // subscribes once the panel is activated, so the handlers are only attached once.
+            if (isActiveAndEnabled)
+            {
+                _card.OnEnable += Card_OnEnable;
+                _card.OnQuantityChange += Card_OnQuantityChange;
+                _card.OnLevelChange += Card_OnLevelChange;
+            }
         }
 
         private void Card_OnEnable(Card card)
