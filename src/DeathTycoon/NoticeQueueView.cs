@@ -60,6 +60,7 @@ namespace com.RalleVel.DeathTycoon
             // keeps the notice up about 2.2 s after it starts moving.
             _panelTweener = _noticePanel.DOAnchorPosX(0, 0.2f).OnComplete(() =>
             {
+                _panelTweener = null;
                 // Passing the panel object ties the delayed call to it, so the call stops if that
                 // object goes away.
                 _panelCoroutine = Timing.CallDelayed(_currentNotice.MinDuration, ExtraDuration, _noticePanel.gameObject);
