@@ -134,6 +134,7 @@ namespace com.RalleVel.DeathTycoon
 			// Only on pause, not resume, and only once the module exists and is initialized.
 			if (_context != null && _context.IsInitialized && pause)
 			{
+				_context.Manager.CancelAllNotifications();
 				SetAllNotifications();
 			}
 		}
@@ -220,7 +221,7 @@ namespace com.RalleVel.DeathTycoon
 				_context.Deals != null &&
 				_context.Deals.Controller.CurrentDeal != null)
 			{
-				_context.Manager.ScheduleNotification((int)(_context.Deals.Controller.CurrentDealEndTime - _dealOverSoonNotificationDelay),
+				_context.Manager.ScheduleNotification((int)(_context.Deals.Controller.CurrentDealEndTime - Time.time - _dealOverSoonNotificationDelay),
 					ScriptLocalization.Get("Notification.DealOverSoon.Title"),
 					ScriptLocalization.Get("Notification.DealOverSoon.Message"),
 					DEAL_OVER_SOON_NOTIFICATION_ID);
