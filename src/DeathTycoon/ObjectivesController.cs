@@ -29,11 +29,11 @@ namespace com.RalleVel.DeathTycoon
                 _generatorObjectives[i] = new GeneratorObjectivesController(_context.Generators.Controller.Generators[i], _context);
                 // Saved entries are matched by position, so the generator order must stay stable
                 // between sessions.
-                _generatorObjectives[i].Setup(data.GeneratorObjectiveData == null ? null : data.GeneratorObjectiveData[i]);
+                _generatorObjectives[i].Setup(data.GeneratorObjectiveData == null || i >= data.GeneratorObjectiveData.Length ? null : data.GeneratorObjectiveData[i]);
             }
 
             _generatorObjectives[generatorsCount] = new GeneratorObjectivesController(null, _context);
-            _generatorObjectives[generatorsCount].Setup(data.GeneratorObjectiveData == null ? null : data.GeneratorObjectiveData[generatorsCount]);
+            _generatorObjectives[generatorsCount].Setup(data.GeneratorObjectiveData == null || generatorsCount >= data.GeneratorObjectiveData.Length ? null : data.GeneratorObjectiveData[generatorsCount]);
         }
 
         /// <summary>

@@ -23,9 +23,8 @@ namespace com.RalleVel.DeathTycoon
         {
             if (context.Controller.GeneratorObjectives != null)
             {
-                // The array is allocated only once, so a generator count that changes later keeps
-                // the old length.
-                if (_generatorObjectiveData == null)
+                // The array is allocated when missing or shorter than the generator count.
+                if (_generatorObjectiveData == null || _generatorObjectiveData.Length < context.Controller.GeneratorObjectives.Length)
                     _generatorObjectiveData = new GeneratorObjectivesData[context.Controller.GeneratorObjectives.Length];
 
                 for (int i = 0; i < context.Controller.GeneratorObjectives.Length; i++)
