@@ -34,7 +34,10 @@ namespace com.RalleVel.DeathTycoon.Persistence.Deprecated.v1
         /// </summary>
         double _timeSinceLastUpdate = -1;
 
-        public IdleGameSaveData() { }
+        public IdleGameSaveData()
+        {
+            _loadTimestamp = TimeHelper.GetTimestamp();
+        }
 
         [Key(0)]
         public double Timestamp { get => _timestamp; set => _timestamp = value; }
