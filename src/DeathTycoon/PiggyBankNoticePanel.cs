@@ -233,9 +233,12 @@ namespace com.RalleVel.DeathTycoon
         }
         private void PiggyBankController_OnCurrencyChange(double currencyChange)
         {
-            // Each event resets the base to the balance before this gain. For example, a balance
-            // of 150 after a gain of 50 gives a base of 100, so the panel counts up 100 → 150.
-            _hardCurrency = _piggyBankModule.Controller.CurrencyValue - currencyChange;
+            // When nothing is queued, the base resets to the balance before this gain. For example,
+            // a balance of 150 after a gain of 50 gives a base of 100, so the panel counts up 100 → 150.
+            if (_hardCurrencyChangesQueue.Count == 0)
+            {
+                _hardCurrency = _piggyBankModule.Controller.CurrencyValue - currencyChange;
+            }
             // Queued even while a mini-game is open, so gains collected there play back once the
             // notice appears.
             _hardCurrencyChangesQueue.Add(currencyChange);
