@@ -70,7 +70,7 @@ namespace com.RalleVel.DeathTycoon
             _context.CardsView.OnShow += CardsView_OnShow;
             if(_context.CardsView.IsVisible)
             {
-                ShowTutorial();
+                CardsView_OnShow();
             }
         }
         private void ShowTutorial()
