@@ -78,7 +78,8 @@ namespace com.RalleVel.DeathTycoon
             // Failure ends this request, so the handler detaches at once; the overlay then stays
             // until the player dismisses it.
             _context.AdsModule.Controller.OnRewardedAdRequestFail -= AdsLocator_OnRewardedAdRequestFail;
-            _context.AdsModule.Controller.OnRewardedAdIsReadyChange -= AdsLocator_OnRewardedAdStart;
+            _context.AdsModule.Controller.OnRewardedAdStart -= AdsLocator_OnRewardedAdStart;
+            _context.AdsModule.Controller.OnRewardedAdClose -= AdsLocator_OnRewardedAdClose;
 
             ShowRequestFail();
         }
@@ -154,6 +155,10 @@ namespace com.RalleVel.DeathTycoon
                 {
                     _overlayImage.gameObject.SetActive(false);
                     _requestAdFailPanel.gameObject.SetActive(false);
+
+                    _context.HideEnd();
+
+                    OnHide?.Invoke();
                 });
             }
         }
