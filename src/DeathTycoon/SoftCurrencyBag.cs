@@ -62,6 +62,9 @@ namespace com.RalleVel.DeathTycoon
                 // is hidden.
                 MEC.Timing.CallDelayed(_particles.main.duration, () =>
                 {
+                    // A later Show may have brought the bag back; leave it visible then.
+                    if (_isVisible)
+                        return;
                     _particles.Stop();
                     gameObject.SetActive(false);
                 }, gameObject);
