@@ -150,6 +150,7 @@ namespace com.RalleVel.DeathTycoon
             // Text is hidden before it is assigned, so no frame shows the full line.
             _text.maxVisibleCharacters = 0;
             _text.text = _textsInfo[_currentTextIndex].Text;
+            _text.ForceMeshUpdate();
             // Line 0's sprite is set in Begin, so only later lines change it here.
             if(_characterImage != null && _currentTextIndex > 0)
             {
@@ -251,6 +252,8 @@ namespace com.RalleVel.DeathTycoon
             }        
 
             _currentTextIndex = 0;
+            // A zero-duration fade restores full alpha after a previous story's fade-out.
+            _text.DOFade(1, 0);
             _writeTextCoroutine = Timing.RunCoroutine(WriteText());
         }
 

@@ -34,6 +34,12 @@ namespace TMPro
                 return _textInfo;
             }
         }
+
+        // Lays the characters out now.
+        public void ForceMeshUpdate()
+        {
+            _textInfo = new TMP_TextInfo(_text);
+        }
     }
 
     public class TextMeshProUGUI : TMP_Text
