@@ -114,9 +114,9 @@ namespace com.RalleVel.DeathTycoon
                 prize = _tapValue;
             }
 
-            // This adds the tap value, not the prize, so for the chance type the total grows by
-            // the probability per tap: 10 taps at 0.05 give 0.5.
-            _tapsReward += _tapValue;
+            // This adds the prize, so for the chance type the total grows by
+            // the number of winning taps.
+            _tapsReward += prize;
             
             OnTap?.Invoke(this);
             

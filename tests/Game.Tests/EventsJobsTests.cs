@@ -47,8 +47,9 @@ namespace Game.Tests
             Assert.Equal(4, tapEvent.TapsCounter);
 
             game.Do("wait 7");
-            // No income without generators: a soft tap is worth 1, a hard tap adds its 0.5 chance.
-            double reward = soft ? 4 : 2;
+            // No income without generators: a soft tap is worth 1, a hard tap 1 gem when it wins its 0.5 chance.
+            double reward = soft ? 4 : tapEvent.TapsReward;
+            Assert.True(reward == System.Math.Floor(reward) && reward <= 4);
             Assert.Equal(soft ? 1000 + reward : 1000, HostGame.Soft.Value);
             Assert.Equal(soft ? 0 : reward, HostGame.Hard.Value);
             Assert.Contains("[EndTapEventScreen(Clone)]", game.Do("show"));
