@@ -96,6 +96,7 @@ namespace com.RalleVel.DeathTycoon
 		/// </summary>
 		private void AutoHide()
 		{
+			ViewManager.OnScreenBeforeChange -= ViewManager_OnScreenBeforeChange;
 			if (_isVisible)
 			{
 				OnNotice?.Invoke(_tapEvent, false);
