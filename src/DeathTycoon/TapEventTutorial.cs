@@ -103,6 +103,8 @@ namespace com.RalleVel.DeathTycoon
 
         private void CurrentView_OnHide()
         {
+            // The view keeps this handler, so later hides after the tutorial started are ignored.
+            if (_isActive || _isOver) return;
             BeginTutorial();
         }
 
