@@ -217,6 +217,11 @@ namespace com.RalleVel.DeathTycoon
             {
                 _lockedTapEvents = null;
             }
+
+            if (_currentEvent == null)
+            {
+                ChangeEvent();
+            }
         }
 
         /// <summary>
