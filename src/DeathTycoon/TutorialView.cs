@@ -246,6 +246,7 @@ namespace com.RalleVel.DeathTycoon
             if (!_isVisible)
             {
                 _isVisible = true;
+                _overlay.DOKill();
                 _overlay.gameObject.SetActive(true);
 
                 if (onComplete != null)
