@@ -125,7 +125,9 @@ namespace com.RalleVel.DeathTycoon {
       if(_generatorPurchaseCurrency.CanSpend(_context.GeneratorsModule.Controller.Generators[0].UpgradeCost)) {
         _generatorPurchaseCurrency.OnCurrencyChange -= GeneratorPurchaseCurrencyView_OnCurrencyChange;
         _context.GeneratorsModule.Controller.Generators[0].OnLevelChange += Generator0_OnLevelChange;
-        ShowTutorial();
+        if(_context.GeneratorsModule.Controller.Generators[0].Level > 0) {
+          ShowTutorial();
+        }
       }
     }
     #endregion
