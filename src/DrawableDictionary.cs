@@ -168,7 +168,8 @@ namespace com.RalleVel
         {
             if (_elements != null)
             {
-                // Uses _dict without a null check, so a null _dict would throw here.
+                // Creates _dict when deserialization left it null.
+                if (_dict == null) _dict = new Dictionary<TKey, TValue>();
                 _dict.Clear();
                 for (var i = 0; i < _elements.Length; i++)
                 {
@@ -182,9 +183,9 @@ namespace com.RalleVel
 
         void ISerializationCallbackReceiver.OnBeforeSerialize()
         {
-            // When the dictionary is empty, the old _elements array is kept as it was, so removing
-            // the last entry in code is not written back.
-            if (_dict.Count > 0)
+            // The array is rebuilt from the dictionary even when it is empty, so removing the last
+            // entry in code is written back.
+            if (_dict != null)
             {
                 var enumerator = _dict.GetEnumerator();
                 var list = new List<TKeyValuePair>();
@@ -200,9 +201,8 @@ namespace com.RalleVel
 
                 // Pads the array with blank pairs back toward the last deserialized length. For
                 // example, with 2 entries and a _count of 4, two blanks are appended, giving 4.
-                // With 2 entries and a _count of 3, the condition 2 < 2 fails and no blanks are
-                // added.
-                if (i < _count - 1)
+                // With 2 entries and a _count of 3, one blank is appended, giving 3.
+                if (i < _count)
                 {
                     for (var e = i; e < _count; e++)
                     {
