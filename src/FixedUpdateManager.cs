@@ -120,9 +120,12 @@ namespace com.RalleVel
             for (IFixedUpdatable item = _firstNode, next; item != null; item = next)
             {
                 // The next node is read before the call, so an item can remove itself during its
-                // own call without ending the walk.
+                // own call without ending the walk; if the item is still listed, the next node is
+                // read again after the call in case the following node was removed.
                 next = item.FixedUpdateNode.Next;
                 item.OnFixedUpdate();
+                if (item.FixedUpdateNode != null)
+                    next = item.FixedUpdateNode.Next;
             }
         }
     }

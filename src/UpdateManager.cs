@@ -115,9 +115,12 @@ namespace com.RalleVel
             for (IUpdatable item = _firstNode, next; item != null; item = next)
             {
                 // The next node is read first so an item can remove itself during OnUpdate without
-                // breaking the walk.
+                // breaking the walk; if the item is still listed, the next node is read again after
+                // the call in case the following node was removed.
                 next = item.UpdateNode.Next;
                 item.OnUpdate();
+                if (item.UpdateNode != null)
+                    next = item.UpdateNode.Next;
             }
         }
     }
