@@ -194,7 +194,7 @@ namespace com.RalleVel.GameFramework.Ads
                 var request = new AdRequest.Builder().Build();
                 // Rewarded loading takes the ad unit id with each request, while the interstitial
                 // received its id at construction.
-                _rewardedAd.LoadAd(request, _androidRewardedAdId);
+                _rewardedAd.LoadAd(request, Application.platform == RuntimePlatform.IPhonePlayer ? _iosRewardedAdId : _androidRewardedAdId);
 
                 if (_showRewardedAdOnReady && _loadAdTimeout > 0)
                 {
@@ -274,7 +274,10 @@ namespace com.RalleVel.GameFramework.Ads
         private void RewardedAd_OnAdFailedToLoad(object sender, AdFailedToLoadEventArgs e)
         {
             _rewardedAdIsLoading = false;
-            RewardAdFail(e.Message);
+            if (_showRewardedAdOnReady)
+                RewardAdFail(e.Message);
+            else
+                Debug.LogWarning(e.Message);
         }
 
         private void RewardedAd_OnAdOpening(object sender, EventArgs e)
@@ -318,11 +321,11 @@ namespace com.RalleVel.GameFramework.Ads
         public void Init()
         {
             // Must run before any ad object is created below.
-            MobileAds.Initialize(_androidAppId);
+            MobileAds.Initialize(Application.platform == RuntimePlatform.IPhonePlayer ? _iosAppId : _androidAppId);
 
             if (_interstitialAdsActive)
             {
-                _interstitialAd = new InterstitialAd(_androidInterstitialAdId);
+                _interstitialAd = new InterstitialAd(Application.platform == RuntimePlatform.IPhonePlayer ? _iosInterstitialAdId : _androidInterstitialAdId);
                 _interstitialAd.OnAdLoaded += InterstitialAd_OnAdLoaded;
                 _interstitialAd.OnAdFailedToLoad += InterstitialAd_OnAdFailedToLoad;
                 _interstitialAd.OnAdOpening += InterstitialAd_OnAdOpening;
