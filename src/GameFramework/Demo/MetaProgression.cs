@@ -199,8 +199,8 @@ namespace com.RalleVel.GameFramework.Demo
                 _tapUpgradeCostMultiplier = PersistenceManager.Instance.Get<DemoData>().Meta.TapUpgradeCostMultiplier;
                 _globalGeneratorPowerMultiplier = PersistenceManager.Instance.Get<DemoData>().Meta.GlobalGeneratorPowerMultiplier;
                 _globalGeneratorRateMultiplier = PersistenceManager.Instance.Get<DemoData>().Meta.GlobalGeneratorRateMultiplier;
-                // This reads the saved rate multiplier, not the saved upgrade cost multiplier.
-                _globalGeneratorUpgradeCostMultiplier = PersistenceManager.Instance.Get<DemoData>().Meta.GlobalGeneratorRateMultiplier;
+                // This reads the saved upgrade cost multiplier.
+                _globalGeneratorUpgradeCostMultiplier = PersistenceManager.Instance.Get<DemoData>().Meta.GlobalGeneratorUpgradeCostMultiplier;
 
                 // Saved per-generator multipliers are used only if their count matches the current
                 // generator count; otherwise the serialized defaults stay.

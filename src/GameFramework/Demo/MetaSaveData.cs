@@ -73,9 +73,7 @@ namespace com.RalleVel.GameFramework.Demo
             _tapUpgradeCostMultiplier = MetaProgression.Instance.TapUpgradeCostMultiplier;
             _globalGeneratorPowerMultiplier = MetaProgression.Instance.GlobalGeneratorPowerMultiplier;
             _globalGeneratorRateMultiplier = MetaProgression.Instance.GlobalGeneratorRateMultiplier;
-            // Copies the global rate multiplier into the upgrade cost slot, matching how
-            // Initialize reads it back.
-            _globalGeneratorUpgradeCostMultiplier = MetaProgression.Instance.GlobalGeneratorRateMultiplier;
+            _globalGeneratorUpgradeCostMultiplier = MetaProgression.Instance.GlobalGeneratorUpgradeCostMultiplier;
             // Stores the same array reference, not a copy; later edits to the live multipliers
             // also change this object until it is written.
             _generatorsMultipliers = MetaProgression.Instance.GeneratorsMultipliers;
