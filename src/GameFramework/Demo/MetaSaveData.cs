@@ -54,11 +54,14 @@ namespace com.RalleVel.GameFramework.Demo
         private float _globalGeneratorUpgradeCostMultiplier = 1;
 
         /// <summary>
-        /// Getter-only property; no setter exists here, so deserialization cannot restore this
-        /// value through it.
+        /// Keyed property with a setter so deserialization can restore this value through it.
         /// </summary>
         [Key(4)]
-        public float GlobalGeneratorUpgradeCostMultiplier => _globalGeneratorUpgradeCostMultiplier;
+        public float GlobalGeneratorUpgradeCostMultiplier
+        {
+            get => _globalGeneratorUpgradeCostMultiplier;
+            set => _globalGeneratorUpgradeCostMultiplier = value;
+        }
 
         [Key(5)]
         public MetaProgression.GeneratorMultipliers[] GeneratorsMultipliers
