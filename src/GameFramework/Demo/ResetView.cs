@@ -7,7 +7,7 @@ namespace com.RalleVel.GameFramework.Demo
     /// Resets progression, then reloads the game scene so that every view rebuilds from the reset
     /// state.
     /// </summary>
-    public class ResetView : Singleton<MoneyView>
+    public class ResetView : Singleton<ResetView>
     {
         public void Reset()
         {
