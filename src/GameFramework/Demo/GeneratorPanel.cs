@@ -303,7 +303,7 @@ namespace com.RalleVel.GameFramework.Demo
 
         private void SetButtonInteractable()
         {
-            _purchaseButton.Interactable = EconomyController.Instance.SoftCurrency >= _generator.UpgradeCost;
+            _purchaseButton.interactable = EconomyController.Instance.SoftCurrency >= _generator.UpgradeCost;
         }
     }
 }

@@ -87,25 +87,25 @@ namespace com.RalleVel.GameFramework.Demo
         {
             // The selected quantity's button is disabled to mark it as active; the other two stay
             // clickable.
-            _x1Button.Interactable = false;
-            _x10Button.Interactable = true;
-            _x100Button.Interactable = true;
+            _x1Button.interactable = false;
+            _x10Button.interactable = true;
+            _x100Button.interactable = true;
             SetUpgradeNextLevels(1);
         }
 
         public void SetUpgradeNextLevelsAs10()
         {
-            _x1Button.Interactable = true;
-            _x10Button.Interactable = false;
-            _x100Button.Interactable = true;
+            _x1Button.interactable = true;
+            _x10Button.interactable = false;
+            _x100Button.interactable = true;
             SetUpgradeNextLevels(10);
         }
 
         public void SetUpgradeNextLevelsAs100()
         {
-            _x1Button.Interactable = true;
-            _x10Button.Interactable = true;
-            _x100Button.Interactable = false;
+            _x1Button.interactable = true;
+            _x10Button.interactable = true;
+            _x100Button.interactable = false;
             SetUpgradeNextLevels(100);
         }
 
