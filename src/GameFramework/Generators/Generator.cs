@@ -320,9 +320,11 @@ namespace com.RalleVel.GameFramework.Generators
         private void SetRatePowerMultiplier()
         {
             float rate = Rate;
-            // Above MaxRate the old multiplier is left as it is.
+            // Above MaxRate no compensation is needed.
             if (rate <= _context.Controller.MaxRate)
                 _ratePowerMultiplier = _context.Controller.ConstantRate / rate;
+            else
+                _ratePowerMultiplier = 1;
 
             SetNextLevelRatePowerMultiplier();
         }
@@ -332,6 +334,8 @@ namespace com.RalleVel.GameFramework.Generators
             float rate = NextLevelRate;
             if (rate <= _context.Controller.MaxRate)
                 _nextLevelRatePowerMultiplier = _context.Controller.ConstantRate / rate;
+            else
+                _nextLevelRatePowerMultiplier = 1;
         }
 
         private void SetPower()
@@ -459,11 +463,16 @@ namespace com.RalleVel.GameFramework.Generators
             if (multiplier != 1)
             {
                 Rate *= multiplier;
+                _nextLevelRate *= multiplier;
+                float oldNextLevelRatePowerMultiplier = _nextLevelRatePowerMultiplier;
+                SetNextLevelRatePowerMultiplier();
+                _nextLevelPower *= _nextLevelRatePowerMultiplier / oldNextLevelRatePowerMultiplier;
                 // The time left is scaled the same way as the rate, so progress through the
                 // current cycle is kept.
                 NextGenerationTimeLeft *= multiplier;
 
                 //Set power multiplier
+                float oldRatePowerMultiplier = _ratePowerMultiplier;
                 if (Rate <= _context.Controller.MaxRate)
                 {
                     _ratePowerMultiplier = _context.Controller.ConstantRate / Rate;
@@ -472,6 +481,9 @@ namespace com.RalleVel.GameFramework.Generators
                     if (Double.IsInfinity(_ratePowerMultiplier))
                         Debug.Break();
                 }
+                else
+                    _ratePowerMultiplier = 1;
+                Power *= _ratePowerMultiplier / oldRatePowerMultiplier;
 
                 if (OnRateMultiplierChange != null)
                     OnRateMultiplierChange();
@@ -529,7 +541,10 @@ namespace com.RalleVel.GameFramework.Generators
         {
             // Counts only whole cycles. For example, 10s elapsed at a rate of 3 gives 3 × Power.
             if (_level > 0 && Rate > 0 && timeElapsed > 0)
-                return Mathf.FloorToInt(timeElapsed / Rate) * Power;
+            {
+                float baseRate = Rate > _context.Controller.MaxRate ? Rate : _context.Controller.ConstantRate;
+                return Mathf.FloorToInt(timeElapsed / baseRate) * Power;
+            }
             else return 0;
         }
 
@@ -558,9 +573,10 @@ namespace com.RalleVel.GameFramework.Generators
                 }
                 else
                 {
-                    // Keeps the part of the current cycle that was left over after the overdue
-                    // time. For example, 7s overdue at a rate of 3 leaves 1.
-                    nextGenTimeLeft = -nextGenTimeLeft % Rate;
+                    // Keeps the time still left in the current cycle after the overdue
+                    // time. For example, 7s overdue at a rate of 3 leaves 2.
+                    float baseRate = Rate > _context.Controller.MaxRate ? Rate : _context.Controller.ConstantRate;
+                    nextGenTimeLeft = baseRate - (-nextGenTimeLeft % baseRate);
                 }
             }
 

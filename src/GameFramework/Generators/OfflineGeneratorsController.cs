@@ -64,11 +64,11 @@ namespace com.RalleVel.GameFramework.Generators
                     var generator = _context.Controller.Generators[i];
                     
                     // Away time is capped at _maxOfflineTime, then the part of the cycle already
-                    // elapsed at save (Rate minus time left) is added. With rate 10, 4 s left and
-                    // 100 s away: 100 + 6 = 106 s. data.List must be in the same order as
-                    // Generators.
+                    // elapsed at save (the cycle, Rate or ConstantRate, minus time left) is added.
+                    // With rate 10, 4 s left and 100 s away: 100 + 6 = 106 s. data.List must be in
+                    // the same order as Generators.
                     finalOfflineReward += generator.GetTimeGeneration(Mathf.Min(timeSinceLastSave, _maxOfflineTime) +
-                                                                      (generator.Rate -
+                                                                      ((generator.Rate > _context.Controller.MaxRate ? generator.Rate : _context.Controller.ConstantRate) -
                                                                        data.List[i].NextGenerationTimeLeft));
                 }
 
