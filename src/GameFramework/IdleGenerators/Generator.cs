@@ -148,7 +148,7 @@ namespace com.RalleVel.GameFramework.IdleGenerators
                 {
                     // Rate is seconds per cycle, so Power 10 with Rate 2 gives 5 per second. Level
                     // zero yields 0 and avoids dividing by an unset rate.
-                    _powerPerSecond = _level > 0 ? Power / Rate : 0;
+                    _powerPerSecond = _level > 0 ? Power / (Rate > GeneratorsController.Instance.MaxRate ? Rate : GeneratorsController.Instance.ConstantRate) : 0;
                     _powerPerSecondDirty = false;
                 }
                 return _powerPerSecond;
@@ -307,10 +307,14 @@ namespace com.RalleVel.GameFramework.IdleGenerators
             float rate = Rate;
             // At or under MaxRate, cycles last ConstantRate seconds, so power is multiplied by
             // ConstantRate/Rate to keep income per second. For example, ConstantRate 1 and Rate
-            // 0.25 gives 4x. Above MaxRate the previous factor is kept.
+            // 0.25 gives 4x. Above MaxRate no compensation is needed.
             if (rate <= GeneratorsController.Instance.MaxRate)
             {
                 _ratePowerMultiplier = GeneratorsController.Instance.ConstantRate / rate;
+            }
+            else
+            {
+                _ratePowerMultiplier = 1;
             }
             SetNextLevelRatePowerMultiplier();
         }
@@ -321,6 +325,10 @@ namespace com.RalleVel.GameFramework.IdleGenerators
             if(nextLevelRate <= GeneratorsController.Instance.MaxRate)
             {
                 _nextLevelRatePowerMultiplier = GeneratorsController.Instance.ConstantRate / nextLevelRate;
+            }
+            else
+            {
+                _nextLevelRatePowerMultiplier = 1;
             }
         }
 
@@ -447,13 +455,15 @@ namespace com.RalleVel.GameFramework.IdleGenerators
             if(multiplier != 1)
             {
                 Rate *= multiplier;
+                _nextLevelRate *= multiplier;
                 // The remaining time is scaled with the rate so the fraction of the cycle already
                 // done stays the same.
                 NextGenerationTimeLeft *= multiplier;
-                if (Rate <= GeneratorsController.Instance.MaxRate)
-                {
-                    _ratePowerMultiplier = GeneratorsController.Instance.ConstantRate / Rate;
-                }
+                float oldRatePowerMultiplier = _ratePowerMultiplier;
+                float oldNextLevelRatePowerMultiplier = _nextLevelRatePowerMultiplier;
+                SetRatePowerMultiplier();
+                Power *= _ratePowerMultiplier / oldRatePowerMultiplier;
+                _nextLevelPower *= _nextLevelRatePowerMultiplier / oldNextLevelRatePowerMultiplier;
                 if (OnRateMultiplierChange != null)
                 {
                     OnRateMultiplierChange();
@@ -506,10 +516,11 @@ namespace com.RalleVel.GameFramework.IdleGenerators
                 }
                 else
                 {
-                    // For example, an overshoot of 7s with Rate 2 gives 3 generations and 1s left
+                    // For example, an overshoot of 7s with Rate 2 gives 4 generations and 1s left
                     // on the timer.
-                    _offlineGenerations = Mathf.FloorToInt(-_nextGenerationTimeLeft / Rate);
-                    NextGenerationTimeLeft = -_nextGenerationTimeLeft % Rate;
+                    float cycle = Rate > GeneratorsController.Instance.MaxRate ? Rate : GeneratorsController.Instance.ConstantRate;
+                    _offlineGenerations = Mathf.FloorToInt(-_nextGenerationTimeLeft / cycle) + 1;
+                    NextGenerationTimeLeft = cycle - (-_nextGenerationTimeLeft % cycle);
                 }
             }
         }
