@@ -102,10 +102,25 @@ namespace com.RalleVel.GameFramework.IdleGenerators
             SetEquations();
         }
 
+        private uint GetCurrentMinLevel()
+        {
+            uint minLevel = uint.MaxValue;
+            for (int i = 0; i < GeneratorsController.Instance.Generators.Length; i++)
+            {
+                if (GeneratorsController.Instance.Generators[i].Level < minLevel)
+                {
+                    minLevel = GeneratorsController.Instance.Generators[i].Level;
+                }
+            }
+            return minLevel == uint.MaxValue ? 0 : minLevel;
+        }
+
         public void Initialize()
         {
             _globalPowerMultiplier = GlobalSingleton<PersistenceManager>.Instance.Get<IdleGameSaveData_v1>().Generators.GlobalPowerMultiplier;
             _globalRateMultiplier = GlobalSingleton<PersistenceManager>.Instance.Get<IdleGameSaveData_v1>().Generators.GlobalRateMultiplier;
+            // The saved multipliers already include milestones up to the current minimum level.
+            _minLevel = GetCurrentMinLevel();
         }
 
         public void Reset()
