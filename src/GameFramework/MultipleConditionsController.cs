@@ -63,6 +63,7 @@ namespace com.RalleVel.GameFramework
         /// </summary>
         private void ConditionController_OnComplete(IConditionController conditionController)
         {
+            conditionController.OnComplete -= ConditionController_OnComplete;
             _progress++;
             OnProgress?.Invoke(this);
             
