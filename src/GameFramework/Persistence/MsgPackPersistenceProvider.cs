@@ -21,10 +21,11 @@ namespace com.RalleVel.GameFramework.Persistence
             {
                 Debug.LogNotice("File found! Reading...");
                 
-                var fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read);
+                FileStream fileStream = null;
 
                 try
                 {
+                    fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read);
                     var data = MessagePackSerializer.Deserialize<TSaveData>(fileStream);
 
                     if (data != null)
@@ -37,7 +38,8 @@ namespace com.RalleVel.GameFramework.Persistence
                 finally
                 {
                     // Closed in finally on both success and failure.
-                    fileStream.Close();
+                    if (fileStream != null)
+                        fileStream.Close();
                 }
             }
             
@@ -46,10 +48,11 @@ namespace com.RalleVel.GameFramework.Persistence
 
         public virtual bool SaveData<TSaveData>(TSaveData data, string filename)
         {
-            var fileStream = new FileStream(filename, FileMode.OpenOrCreate, FileAccess.Write);
+            FileStream fileStream = null;
 
             try
             {
+                fileStream = new FileStream(filename, FileMode.OpenOrCreate, FileAccess.Write);
                 Debug.LogNotice("Saving data to {0}", filename);
                 
                 MessagePackSerializer.Serialize(fileStream, data);
@@ -64,7 +67,8 @@ namespace com.RalleVel.GameFramework.Persistence
             }
             finally
             {
-                fileStream.Close();
+                if (fileStream != null)
+                    fileStream.Close();
             }
         }
 
