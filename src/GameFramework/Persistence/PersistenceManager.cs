@@ -18,6 +18,7 @@ namespace com.RalleVel.GameFramework.Persistence
         protected TModule _context;
         protected TSaveData _data;
         protected string _filename;
+        private readonly object _saveLock = new object();
 
         public TSaveData Data
         {
@@ -39,7 +40,8 @@ namespace com.RalleVel.GameFramework.Persistence
 
         public virtual TSaveData Load()
         {
-            _data = _persistenceProvider.LoadData<TSaveData>(_filename);
+            lock (_saveLock)
+                _data = _persistenceProvider.LoadData<TSaveData>(_filename);
             return _data;
         }
 
@@ -50,9 +52,12 @@ namespace com.RalleVel.GameFramework.Persistence
 
             // Every save refills from the module's current state. Without loaded data, it starts
             // from a fresh object.
-            _data.Fill(_context);
+            lock (_saveLock)
+            {
+                _data.Fill(_context);
 
-            return _persistenceProvider.SaveData(_data, _filename);
+                return _persistenceProvider.SaveData(_data, _filename);
+            }
         }
 
         public virtual void SaveAsync()
@@ -60,11 +65,23 @@ namespace com.RalleVel.GameFramework.Persistence
             if (_data == null)
                 _data = new TSaveData();
 
-            _data.Fill(_context);
+            TSaveData data = _data;
+            string filename = _filename;
+
+            lock (_saveLock)
+                data.Fill(_context);
 
             // Fill runs on the calling thread, and the write then uses this same object on a
             // background thread.
-            _persistenceProvider.SaveDataAsync(_data, _filename);
+            ThreadStart ts = delegate {
+                lock (_saveLock)
+                    _persistenceProvider.SaveData(data, filename);
+            };
+
+            Thread bgThread = new Thread(ts);
+            bgThread.IsBackground = true;
+            bgThread.Priority = System.Threading.ThreadPriority.BelowNormal;
+            bgThread.Start();
         }
 
         /// <summary>
