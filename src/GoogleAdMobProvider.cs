@@ -225,9 +225,8 @@ namespace com.RalleVel
                     _currentRewardedAdKey = PRELOADED_AD_KEY;
 
                 AdRequest request = new AdRequest.Builder().Build();
-                // The Android rewarded id is passed on every platform. The iOS ids are never read
-                // here.
-                _rewardedAd.LoadAd(request, _androidRewardedAdId);
+                // The rewarded id matching the running platform is passed.
+                _rewardedAd.LoadAd(request, Application.platform == RuntimePlatform.IPhonePlayer ? _iosRewardedAdId : _androidRewardedAdId);
 
                 if (_showRewardedAdOnReady && _loadAdTimeout > 0)
                 {
@@ -308,7 +307,10 @@ namespace com.RalleVel
         {
             _rewardedAdIsLoading = false;
 
-            RewardAdFail(e.Message);
+            if (_showRewardedAdOnReady)
+                RewardAdFail(e.Message);
+            else
+                Debug.LogWarning(e.Message);
 
             // Retries every _adLoadRetryTime seconds until a load succeeds. A retry arriving while
             // a load is in flight is ignored by the loading guard.
@@ -351,16 +353,16 @@ namespace com.RalleVel
 
         #region Public Methods
         /// <summary>
-        /// MobileAds is initialised with the Android app id only. Events are attached once per
+        /// MobileAds is initialised with the app id of the running platform. Events are attached once per
         /// call, so calling this twice would raise every callback twice.
         /// </summary>
         public void Initialize()
         {
-            MobileAds.Initialize(_androidAppId);
+            MobileAds.Initialize(Application.platform == RuntimePlatform.IPhonePlayer ? _iosAppId : _androidAppId);
 
             if (_interstitialAdsActive)
             {
-                _interstitialAd = new InterstitialAd(_androidInterstitialAdId);
+                _interstitialAd = new InterstitialAd(Application.platform == RuntimePlatform.IPhonePlayer ? _iosInterstitialAdId : _androidInterstitialAdId);
 
                 _interstitialAd.OnAdLoaded += InterstitialAd_OnAdLoaded;
                 _interstitialAd.OnAdFailedToLoad += InterstitialAd_OnAdFailedToLoad;
