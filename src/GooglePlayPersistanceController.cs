@@ -44,10 +44,12 @@ namespace com.RalleVel
             }
             else
             {
-                // This handler is added on every call and is never removed. Each later connection
-                // result runs every handler added so far, including ones from earlier calls.
-                GooglePlayConnection.ActionConnectionResultReceived += result =>
+                // This handler is added on every call and removes itself when the next connection
+                // result arrives, so it runs at most once.
+                Action<GooglePlayConnectionResult> handler = null;
+                handler = result =>
                 {
+                    GooglePlayConnection.ActionConnectionResultReceived -= handler;
                     if (result.IsSuccess)
                     {
                         SaveGameToGooglePlay(title, description, snapshot, saveData);
@@ -62,6 +64,7 @@ namespace com.RalleVel
                         _onSaveComplete = null;
                     }
                 };
+                GooglePlayConnection.ActionConnectionResultReceived += handler;
 
                 // Connect is only requested when no attempt is already in progress. When one is,
                 // this call waits for that attempt's result.
@@ -85,8 +88,10 @@ namespace com.RalleVel
             }
             else
             {
-                GooglePlayConnection.ActionConnectionResultReceived += result =>
+                Action<GooglePlayConnectionResult> handler = null;
+                handler = result =>
                 {
+                    GooglePlayConnection.ActionConnectionResultReceived -= handler;
                     if (result.IsSuccess)
                     {
                         LoadSaveGameFromGooglePlay(false);
@@ -101,6 +106,7 @@ namespace com.RalleVel
                         _onGameLoaded = null;
                     }
                 };
+                GooglePlayConnection.ActionConnectionResultReceived += handler;
 
                 if (GooglePlayConnection.State != GPConnectionState.STATE_CONNECTING)
                     GooglePlayConnection.Instance.Connect();
@@ -122,8 +128,10 @@ namespace com.RalleVel
             }
             else
             {
-                GooglePlayConnection.ActionConnectionResultReceived += result =>
+                Action<GooglePlayConnectionResult> handler = null;
+                handler = result =>
                 {
+                    GooglePlayConnection.ActionConnectionResultReceived -= handler;
                     if (result.IsSuccess)
                     {
                         GooglePlaySavedGamesManager.ActionGameSaveLoaded += GooglePlaySavedGamesManager_ActionGameSaveLoaded;
@@ -141,6 +149,7 @@ namespace com.RalleVel
                         _onLoadComplete = null;
                     }
                 };
+                GooglePlayConnection.ActionConnectionResultReceived += handler;
 
                 if (GooglePlayConnection.State != GPConnectionState.STATE_CONNECTING)
                     GooglePlayConnection.Instance.Connect();
@@ -162,8 +171,10 @@ namespace com.RalleVel
             }
             else
             {
-                GooglePlayConnection.ActionConnectionResultReceived += result =>
+                Action<GooglePlayConnectionResult> handler = null;
+                handler = result =>
                 {
+                    GooglePlayConnection.ActionConnectionResultReceived -= handler;
                     if (result.IsSuccess)
                     {
                         LoadSaveGameFromGooglePlay(true);
@@ -178,6 +189,7 @@ namespace com.RalleVel
                         _onLoadComplete = null;
                     }
                 };
+                GooglePlayConnection.ActionConnectionResultReceived += handler;
 
                 if (GooglePlayConnection.State != GPConnectionState.STATE_CONNECTING)
                     GooglePlayConnection.Instance.Connect();
@@ -195,12 +207,15 @@ namespace com.RalleVel
             }
             else
             {
-                GooglePlayConnection.ActionConnectionResultReceived += delegate (GooglePlayConnectionResult result) {
+                Action<GooglePlayConnectionResult> handler = null;
+                handler = delegate (GooglePlayConnectionResult result) {
+                    GooglePlayConnection.ActionConnectionResultReceived -= handler;
                     if (result.IsSuccess)
                     {
                         DeleteGameFromGooglePlay(title);
                     }
                 };
+                GooglePlayConnection.ActionConnectionResultReceived += handler;
 
                 if (GooglePlayConnection.State != GPConnectionState.STATE_CONNECTING)
                     GooglePlayConnection.Instance.Connect();
@@ -295,7 +310,10 @@ namespace com.RalleVel
                         }
                     }
 
-                    if (fileToLoad == null)
+                    if (_onGameLoaded == null)
+                    {
+                    }
+                    else if (fileToLoad == null)
                     {
                         _onGameLoaded(null, null);
                     }
@@ -308,7 +326,10 @@ namespace com.RalleVel
                 else
                 {
                     GP_SnapshotMeta meta = Singleton<GooglePlaySavedGamesManager>.Instance.AvailableGameSaves[0];
-                    _onGameLoaded(meta.Title, meta.Description);
+                    if (_onGameLoaded != null)
+                    {
+                        _onGameLoaded(meta.Title, meta.Description);
+                    }
                 }
             }
             else
