@@ -37,11 +37,13 @@ namespace com.RalleVel
         {
             _onSaveComplete = onSaveCompleted;
             // When not connected, the request is deferred to the connection result. The anonymous
-            // handler is never removed, so it also runs again on every later connection result.
+            // handler removes itself when it runs, so it answers only the next connection result.
             if (GooglePlayConnection.State != GPConnectionState.STATE_CONNECTED)
             {
-                GooglePlayConnection.ActionConnectionResultReceived += delegate(GooglePlayConnectionResult result)
+                Action<GooglePlayConnectionResult> onConnected = null;
+                GooglePlayConnection.ActionConnectionResultReceived += onConnected = delegate(GooglePlayConnectionResult result)
                 {
+                    GooglePlayConnection.ActionConnectionResultReceived -= onConnected;
                     if (result.IsSuccess)
                     {
                         SaveGameToGooglePlay(title, description, snapshot, saveData);
@@ -75,8 +77,10 @@ namespace com.RalleVel
 
             if (GooglePlayConnection.State != GPConnectionState.STATE_CONNECTED)
             {
-                GooglePlayConnection.ActionConnectionResultReceived += delegate(GooglePlayConnectionResult result)
+                Action<GooglePlayConnectionResult> onConnected = null;
+                GooglePlayConnection.ActionConnectionResultReceived += onConnected = delegate(GooglePlayConnectionResult result)
                 {
+                    GooglePlayConnection.ActionConnectionResultReceived -= onConnected;
                     if (result.IsSuccess)
                     {
                         LoadSaveGameFromGooglePlay(false);
@@ -106,8 +110,10 @@ namespace com.RalleVel
             _onLoadComplete = onLoadCompleted;
             if (GooglePlayConnection.State != GPConnectionState.STATE_CONNECTED)
             {
-                GooglePlayConnection.ActionConnectionResultReceived += delegate(GooglePlayConnectionResult result)
+                Action<GooglePlayConnectionResult> onConnected = null;
+                GooglePlayConnection.ActionConnectionResultReceived += onConnected = delegate(GooglePlayConnectionResult result)
                 {
+                    GooglePlayConnection.ActionConnectionResultReceived -= onConnected;
                     if (result.IsSuccess)
                     {
                         // Subscribe before starting the load so the result event cannot fire
@@ -143,8 +149,10 @@ namespace com.RalleVel
             _preferredTitle = preferredTitle;
             if (GooglePlayConnection.State != GPConnectionState.STATE_CONNECTED)
             {
-                GooglePlayConnection.ActionConnectionResultReceived += delegate(GooglePlayConnectionResult result)
+                Action<GooglePlayConnectionResult> onConnected = null;
+                GooglePlayConnection.ActionConnectionResultReceived += onConnected = delegate(GooglePlayConnectionResult result)
                 {
+                    GooglePlayConnection.ActionConnectionResultReceived -= onConnected;
                     if (result.IsSuccess)
                     {
                         LoadSaveGameFromGooglePlay(true);
@@ -173,8 +181,10 @@ namespace com.RalleVel
         {
             if (GooglePlayConnection.State != GPConnectionState.STATE_CONNECTED)
             {
-                GooglePlayConnection.ActionConnectionResultReceived += delegate(GooglePlayConnectionResult result)
+                Action<GooglePlayConnectionResult> onConnected = null;
+                GooglePlayConnection.ActionConnectionResultReceived += onConnected = delegate(GooglePlayConnectionResult result)
                 {
+                    GooglePlayConnection.ActionConnectionResultReceived -= onConnected;
                     if (result.IsSuccess)
                     {
                         DeleteGameFromGooglePlay(title);
@@ -277,17 +287,20 @@ namespace com.RalleVel
                     
                     // With more than one save, fileToLoad is always set by the first iteration, so
                     // the null branch is not reached.
-                    if (fileToLoad == null)
-                    _onGameLoaded(null, null);
-                    else
-                    _onGameLoaded(fileToLoad.Title, fileToLoad.Description);
+                    if (_onGameLoaded != null)
+                    {
+                        if (fileToLoad == null)
+                        _onGameLoaded(null, null);
+                        else
+                        _onGameLoaded(fileToLoad.Title, fileToLoad.Description);
+                    }
                 }
                 else
                 {
                     // With exactly one save, that save is returned even if its title differs from
                     // the preferred title.
                     GP_SnapshotMeta fileToLoad = SA.Common.Pattern.Singleton<GooglePlaySavedGamesManager>.Instance.AvailableGameSaves[0];
-                    _onGameLoaded(fileToLoad.Title, fileToLoad.Description);
+                    if (_onGameLoaded != null) _onGameLoaded(fileToLoad.Title, fileToLoad.Description);
                 }
             }
             else
