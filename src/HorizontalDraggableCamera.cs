@@ -119,8 +119,8 @@ namespace com.RalleVel
 
         private void Zoom_OnZoomChange(float zoomFactor)
         {
-            // Only the zoomFactor parameter is used here; _zoomFactor is never assigned in this
-            // class and stays 1 in the divisor and in the elasticity.
+            // The new factor is stored so the divisor and the elasticity follow the zoom.
+            _zoomFactor = zoomFactor;
             _minLimit = _minPosition + (_distanceToCenter - _cameraScreenMoveMargin) / _zoomFactor - (1f * zoomFactor);
             _maxLimit = _maxPosition - (_distanceToCenter - _cameraScreenMoveMargin) / _zoomFactor + (zoomFactor);
 
