@@ -111,13 +111,19 @@ namespace com.RalleVel
             // Real elapsed time from the system clock, independent of Time.timeScale.
             _realDeltaTime = (float)(DateTime.Now.Subtract(_lastUpdateDateTime)).TotalSeconds;
             _lastUpdateDateTime = DateTime.Now;
+        }
 
+        private void LateUpdate()
+        {
             for (ILateUpdatable item = _firstNode, next; item != null; item = next)
             {
                 // The next node is read first so an item can remove itself during OnLateUpdate
-                // without breaking the walk.
+                // without breaking the walk; if the item is still listed, the next node is read
+                // again after the call in case the following node was removed.
                 next = item.LateUpdateNode.Next;
                 item.OnLateUpdate();
+                if (item.LateUpdateNode != null)
+                    next = item.LateUpdateNode.Next;
             }
         }
     }
