@@ -60,6 +60,7 @@ namespace com.RalleVel
         {
             // Pick an object from the pool
             TObject obj = PickFromPoolAndSetInWorld(parent);
+            if (obj == null) return null;
 
             // Set at position
             if (worldPosition)
@@ -81,6 +82,7 @@ namespace com.RalleVel
         {
             // Pick an object from the pool
             TObject obj = PickFromPoolAndSetInWorld(parent);
+            if (obj == null) return null;
 
             // Set at position and rotation
             if (worldPosition)
@@ -173,7 +175,7 @@ namespace com.RalleVel
             {
                 for (int i = 0; i < _objectPoolSize; i++)
                 {
-                    Destroy(_pool[i].gameObject);
+                    if (_pool[i] != null) Destroy(_pool[i].gameObject);
                 }
 
                 // After this, Initialize must run again before the next pick.
