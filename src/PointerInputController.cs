@@ -157,6 +157,7 @@ using UnityEngine.EventSystems;
             {
                 if (_lastRaycastFrame != Time.frameCount)
                 {
+                    bool wasDragging = _dragging;
                     _clicked = false;
                     _touchedDown = false;
                     _touchedUp = false;
@@ -196,8 +197,9 @@ using UnityEngine.EventSystems;
                         {
                             // Starts the hold window on the down frame.
                             _dragTime = Time.time + _dragThresholdTime;
+                            _touchDownPosition = pos;
                         }
-                        else if (Time.time >= _dragTime && Vector2.Distance(_touchDownPosition, pos) < _dragThresholdSize)
+                        else if (Time.time >= _dragTime && Vector2.Distance(_touchDownPosition, pos) >= _dragThresholdSize)
                         {
                             _dragging = true;
                         }
@@ -208,11 +210,10 @@ using UnityEngine.EventSystems;
                         if (hit.collider != null)
                         {
                             _touch = hit.collider.transform;
-                            // The down target, position and UI state are remembered so the release
-                            // can be compared with them.
+                            // The down target and UI state are remembered so the release can be
+                            // compared with them.
                             if (_touchedDown)
                             {
-                                _touchDownPosition = pos;
                                 _touchDown = _touch;
                                 _touchDownTouchingUI = _touchingUI;
                             }
@@ -220,7 +221,6 @@ using UnityEngine.EventSystems;
                             {
                                 _clicked = true;
                                 _touchDown = null;
-                                _touchDownTouchingUI = false;
                             }
                             else if (!ReferenceEquals(_touch, _touchDown))
                             {
@@ -247,7 +247,7 @@ using UnityEngine.EventSystems;
                             {
                                 _touch = hit.collider.transform;
 
-                                if (ReferenceEquals(_touch , _touchDown) && !_dragging)
+                                if (ReferenceEquals(_touch , _touchDown) && !wasDragging)
                                 {
                                     _clicked = true;
                                 }
@@ -262,7 +262,7 @@ using UnityEngine.EventSystems;
                         // Keeps this branch from running again until a new single touch ends.
                         _wasTouchedUp = true;
                         _touchDown = null;
-                        _touchDownTouchingUI = false;
+                        if (!_clicked) _touchDownTouchingUI = false;
                     }
                     else
                     {
@@ -342,12 +342,12 @@ using UnityEngine.EventSystems;
             {
                 // Unless ignoreCanvas is set, a click needs UI to be clear both when pressed and
                 // on this frame.
-                return (ignoreCanvas || !_touchDownTouchingUI) && IsTouched(tag, ignoreCanvas) && _clicked;
+                return IsTouched(tag, ignoreCanvas) && (ignoreCanvas || !_touchDownTouchingUI) && _clicked;
             }
 
             public bool IsClicked(Transform target, bool ignoreCanvas = false)
             {
-                return (ignoreCanvas || !_touchDownTouchingUI) && IsTouched(target, ignoreCanvas) && _clicked;
+                return IsTouched(target, ignoreCanvas) && (ignoreCanvas || !_touchDownTouchingUI) && _clicked;
             }
 
             /// <summary>
