@@ -136,6 +136,8 @@ namespace com.RalleVel
 
         private void Zoom_OnZoomChange(float zoomFactor)
         {
+            _zoomFactor = zoomFactor;
+
             // Unlike the horizontal camera, the margin is added here, so a larger margin narrows
             // the resting range.
             _minSoftLimit = _minPosition + (_distanceToCenter + _cameraScreenMoveMargin) / _zoomFactor - (1f * zoomFactor);
