@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using com.RalleVel;
 using com.RalleVel.DeathTycoon;
 using com.RalleVel.GameFramework.Economy;
 using com.RalleVel.GameFramework.Generators;
@@ -115,6 +116,20 @@ namespace Game.Tests
             Assert.Equal(4u, HostGame.Generator(0).Level);
             Assert.Equal(game.Load<EconomySaveData>("EconomyModule").CurrenciesValues[0], HostGame.Soft.Value);
             Assert.True(HostGame.Soft.Value < 100);
+        }
+
+        [Fact]
+        public void ASaveWithoutExpansionsWithADealNoLongerOfferedAndFewerObjectivesThanGeneratorsLoads()
+        {
+            var game = HostGame.Seeded(0, 0, HostGame.Tutorials, 5, 0, 0);
+            File.Delete(Path.Combine(game.Dir, "ExpandGeneratorsModule_v2.gd"));
+            game.Save("DealsModule", new DealSaveData { CurrentDealKey = "Gone", CurrendDealEndTimestamp = TimeHelper.GetTimestamp() + 3600 });
+            game.Save("ObjectivesModule", new ObjectivesSaveData { GeneratorObjectiveData = new[] { new GeneratorObjectivesData() } });
+
+            game.Start().Do("wait 1.5");
+
+            Assert.Contains("scene GameScene\nloaded", game.Do("show"));
+            Assert.Equal(5u, HostGame.Generator(0).Level);
         }
 
         [Fact]
