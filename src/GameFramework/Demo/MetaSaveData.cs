@@ -54,11 +54,14 @@ namespace com.RalleVel.GameFramework.Demo
         private float _globalGeneratorUpgradeCostMultiplier = 1;
 
         /// <summary>
-        /// Getter-only property; no setter exists here, so deserialization cannot restore this
-        /// value through it.
+        /// Keyed property with a setter so deserialization can restore this value through it.
         /// </summary>
         [Key(4)]
-        public float GlobalGeneratorUpgradeCostMultiplier => _globalGeneratorUpgradeCostMultiplier;
+        public float GlobalGeneratorUpgradeCostMultiplier
+        {
+            get => _globalGeneratorUpgradeCostMultiplier;
+            set => _globalGeneratorUpgradeCostMultiplier = value;
+        }
 
         [Key(5)]
         public MetaProgression.GeneratorMultipliers[] GeneratorsMultipliers
@@ -73,9 +76,7 @@ namespace com.RalleVel.GameFramework.Demo
             _tapUpgradeCostMultiplier = MetaProgression.Instance.TapUpgradeCostMultiplier;
             _globalGeneratorPowerMultiplier = MetaProgression.Instance.GlobalGeneratorPowerMultiplier;
             _globalGeneratorRateMultiplier = MetaProgression.Instance.GlobalGeneratorRateMultiplier;
-            // Copies the global rate multiplier into the upgrade cost slot, matching how
-            // Initialize reads it back.
-            _globalGeneratorUpgradeCostMultiplier = MetaProgression.Instance.GlobalGeneratorRateMultiplier;
+            _globalGeneratorUpgradeCostMultiplier = MetaProgression.Instance.GlobalGeneratorUpgradeCostMultiplier;
             // Stores the same array reference, not a copy; later edits to the live multipliers
             // also change this object until it is written.
             _generatorsMultipliers = MetaProgression.Instance.GeneratorsMultipliers;
