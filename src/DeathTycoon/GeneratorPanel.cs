@@ -236,13 +236,13 @@ namespace com.RalleVel.DeathTycoon {
                 int previousKey = 0;
                 // A default pair has Key 0, which below means "no further milestone in this
                 // table".
-                var rateA = new KeyValuePair<int, float>();
+                var nextRateMilestone = new KeyValuePair<int, float>();
                 // Both loops assume the dictionary enumerates keys in ascending order; the first
                 // key above the current level is the next milestone. With unordered keys the wrong
                 // milestone would be picked.
                 foreach(var item in ((IntFloatDictionaryEquation)_context.GeneratorsModule.Progression.RateMultiplierEquation).IntFloatDictionary) {
                     if(item.Key > _generator.Level) {
-                        rateA = item;
+                        nextRateMilestone = item;
                         break;
 
                     } else {
@@ -250,10 +250,10 @@ namespace com.RalleVel.DeathTycoon {
                     }
                 }
 
-                var powerA = new KeyValuePair<int, float>();
+                var nextPowerMilestone = new KeyValuePair<int, float>();
                 foreach(var item in ((IntFloatDictionaryEquation)_context.GeneratorsModule.Progression.PowerMultiplierEquation).IntFloatDictionary) {
                     if(item.Key > _generator.Level) {
-                        powerA = item;
+                        nextPowerMilestone = item;
                         break;
 
                     } else if(item.Key > previousKey) {
@@ -263,7 +263,7 @@ namespace com.RalleVel.DeathTycoon {
 
                 // Both tables exhausted: the generator is past every milestone, so the milestone
                 // line is hidden.
-                if(rateA.Key == 0 && powerA.Key == 0) {
+                if(nextRateMilestone.Key == 0 && nextPowerMilestone.Key == 0) {
 
                     if(_levelInfoText != null)
                         _levelInfoText.gameObject.SetActive(false);
@@ -271,18 +271,18 @@ namespace com.RalleVel.DeathTycoon {
                 } else {
 
                     // The rate milestone wins only when it exists and comes strictly before the
-                    // power milestone. If powerA is 0 (no power milestone left) this test is
+                    // power milestone. If nextPowerMilestone is 0 (no power milestone left) this test is
                     // false, so a remaining rate milestone alone falls to the next branch and,
-                    // since powerA.Key is 0, nothing is shown for it.
-                    if(rateA.Key != 0 && rateA.Key < powerA.Key) {
+                    // since nextPowerMilestone.Key is 0, nothing is shown for it.
+                    if(nextRateMilestone.Key != 0 && nextRateMilestone.Key < nextPowerMilestone.Key) {
 
                         if(_levelInfoText != null)
-                            _levelInfoText.text = string.Format("<sprite name=\"Upgrade\">{0}: <sprite name=\"Time\">x{1}", rateA.Key, 1 / rateA.Value);
+                            _levelInfoText.text = string.Format("<sprite name=\"Upgrade\">{0}: <sprite name=\"Time\">x{1}", nextRateMilestone.Key, 1 / nextRateMilestone.Value);
                         // Example: previous milestone 25, next 50, level 30 gives cacheLevel 5 and
                         // cacheMaxLevel 24; the bar stays partial until level 49, then shows as
                         // complete.
                         var cacheLevel = (int)_generator.Level - previousKey;
-                        var cacheMaxLevel = rateA.Key - previousKey - 1;
+                        var cacheMaxLevel = nextRateMilestone.Key - previousKey - 1;
 
                         // When the level sits one below the milestone, cacheLevel equals
                         // cacheMaxLevel and the completed area is shown instead of a full fill.
@@ -298,12 +298,12 @@ namespace com.RalleVel.DeathTycoon {
                             _levelSliderCompletedArea.gameObject.SetActive(true);
                         }
 
-                    } else if(powerA.Key != 0) {
+                    } else if(nextPowerMilestone.Key != 0) {
 
                         if(_levelInfoText != null)
-                            _levelInfoText.text = string.Format("<sprite name=\"Upgrade\">{0}: <sprite name=\"SoftCurrency\">x{1}", powerA.Key, powerA.Value.FormatWithSuffix());
+                            _levelInfoText.text = string.Format("<sprite name=\"Upgrade\">{0}: <sprite name=\"SoftCurrency\">x{1}", nextPowerMilestone.Key, nextPowerMilestone.Value.FormatWithSuffix());
                         var cacheLevel = (int)_generator.Level - previousKey;
-                        var cacheMaxLevel = powerA.Key - previousKey - 1;
+                        var cacheMaxLevel = nextPowerMilestone.Key - previousKey - 1;
 
                         if(cacheLevel < cacheMaxLevel) {
                             _levelSlider.value = BigNumbersHelper.GetProgress(cacheLevel, cacheMaxLevel);
