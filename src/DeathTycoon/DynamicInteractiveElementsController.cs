@@ -57,9 +57,9 @@ namespace com.RalleVel.DeathTycoon
                     return;
                 }
                 var randomIndex = UnityEngine.Random.Range(0, randomModel.PossibleDynamicInteractiveElementsPrefabs.Length);
-                var pnlMorph = Instantiate(randomModel.PossibleDynamicInteractiveElementsPrefabs[randomIndex]);
+                var element = Instantiate(randomModel.PossibleDynamicInteractiveElementsPrefabs[randomIndex]);
 
-                pnlMorph.Setup(_context, randomModel);
+                element.Setup(_context, randomModel);
             }
 
             PrepareInvoke();
