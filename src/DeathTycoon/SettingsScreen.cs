@@ -23,11 +23,11 @@ namespace com.RalleVel.DeathTycoon
 		/// </summary>
 		private void UM_GameServiceManager_OnConnectionStateChnaged(UM_ConnectionState connectionState)
 		{
-			bool flag = connectionState == UM_ConnectionState.CONNECTED;
-			this._gameServicesButton_Connected.gameObject.SetActive(flag);
-			this._gameServicesButton_Disconnected.gameObject.SetActive(!flag);
-			this._cloudButton.Enabled = flag;
-			this._rankingButton.Enabled = flag;
+			bool isConnected = connectionState == UM_ConnectionState.CONNECTED;
+			this._gameServicesButton_Connected.gameObject.SetActive(isConnected);
+			this._gameServicesButton_Disconnected.gameObject.SetActive(!isConnected);
+			this._cloudButton.Enabled = isConnected;
+			this._rankingButton.Enabled = isConnected;
 		}
 
 		/// <summary>
