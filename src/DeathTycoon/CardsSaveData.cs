@@ -31,8 +31,8 @@ namespace com.RalleVel.DeathTycoon
 		public void Fill(CardsModule context)
 		{
 			_cards = new List<CardData>();
-			int num = context.PrestigeLocations.Manager.CurrentLocationIndex;
-			for (int i = 0; i <= num; i++)
+			int currentLocationIndex = context.PrestigeLocations.Manager.CurrentLocationIndex;
+			for (int i = 0; i <= currentLocationIndex; i++)
 			{
 				CardsSet cardsSet = context.Manager.CardsLocationSets[i];
 				for (int j = 0; j < cardsSet.Cards.Length; j++)
@@ -45,10 +45,10 @@ namespace com.RalleVel.DeathTycoon
 					}
 				}
 				CardModel legendaryCard = cardsSet.LegendaryCard;
-				Card card2 = context.Controller.Cards[legendaryCard];
-				if (card2.Level > 0)
+				Card legendary = context.Controller.Cards[legendaryCard];
+				if (legendary.Level > 0)
 				{
-					_cards.Add(new CardData(card2));
+					_cards.Add(new CardData(legendary));
 				}
 			}
 		}
