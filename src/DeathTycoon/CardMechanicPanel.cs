@@ -38,20 +38,20 @@ namespace com.RalleVel.DeathTycoon
 		{
 			if (_cardMechanic.Card.Level == 0)
 			{
-				double num = System.Math.Abs(_cardMechanic.GetValue(1));
-				_powerText.text = $"+{BigNumbersHelper.FormatWithSuffix(num * 100.0, true)}%";
+				double levelOneValue = System.Math.Abs(_cardMechanic.GetValue(1));
+				_powerText.text = $"+{BigNumbersHelper.FormatWithSuffix(levelOneValue * 100.0, true)}%";
 			}
 			else
 			{
-				double num2 = System.Math.Abs(_cardMechanic.GetValue(_cardMechanic.Card.Level));
+				double currentValue = System.Math.Abs(_cardMechanic.GetValue(_cardMechanic.Card.Level));
 				if (_cardMechanic.Card.CanUpgrade)
 				{
-					double num3 = System.Math.Abs(_cardMechanic.LevelIncrement);
-					_powerText.text = $"<size=32><color=#00a06c><sprite name=\"Upgrade\" color=#00a06c>+{BigNumbersHelper.FormatWithSuffix(num3 * 100.0, true)}%</color></size><br>+{BigNumbersHelper.FormatWithSuffix(num2 * 100.0, true)}%";
+					double levelIncrement = System.Math.Abs(_cardMechanic.LevelIncrement);
+					_powerText.text = $"<size=32><color=#00a06c><sprite name=\"Upgrade\" color=#00a06c>+{BigNumbersHelper.FormatWithSuffix(levelIncrement * 100.0, true)}%</color></size><br>+{BigNumbersHelper.FormatWithSuffix(currentValue * 100.0, true)}%";
 				}
 				else
 				{
-					_powerText.text = $"+{BigNumbersHelper.FormatWithSuffix(num2 * 100.0, true)}%";
+					_powerText.text = $"+{BigNumbersHelper.FormatWithSuffix(currentValue * 100.0, true)}%";
 				}
 			}
 		}
