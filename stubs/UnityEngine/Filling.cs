@@ -392,7 +392,7 @@ namespace UnityEngine
             return hasConstructor ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
         }
 
-        // After data: empty serialized fields get what the Unity editor would have shown (see DESIGN.md "Stand-ins").
+        // After data: empty serialized fields get what the Unity editor would have shown (see README.md, "Stand-ins (stubs/)").
         private static void AutoFill(object target, GameObject owner, Build build, int depth)
         {
             if (target == null || depth > MaxDepth)
