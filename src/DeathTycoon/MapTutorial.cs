@@ -37,7 +37,7 @@ namespace com.RalleVel.DeathTycoon
       }
       
       if (FindObjectOfType<PrestigeModule>() != null)
-        FindObjectOfType<PrestigeModule>().Controller.OnPrestige -= ResetController_OnReset;
+        FindObjectOfType<PrestigeModule>().Controller.OnPrestige -= Prestige_OnPrestige;
     }
 
     /// <summary>
@@ -68,7 +68,7 @@ namespace com.RalleVel.DeathTycoon
         {
           // The reset listener is added only once the story ends, so the Press_popUp_2_3 step is
           // logged only after the text is read.
-          FindObjectOfType<PrestigeModule>().Controller.OnPrestige += ResetController_OnReset;
+          FindObjectOfType<PrestigeModule>().Controller.OnPrestige += Prestige_OnPrestige;
 
           // The confirm button starts at zero scale, then pops in with an overshoot ease.
           _confirmResetButton.RectTransform.localScale = Vector3.zero;
@@ -79,10 +79,10 @@ namespace com.RalleVel.DeathTycoon
       _storyText.Begin();
     }
 
-    private void ResetController_OnReset()
+    private void Prestige_OnPrestige()
     { 
       // Unsubscribes first, so the step is logged once even when more resets follow.
-      FindObjectOfType<PrestigeModule>().Controller.OnPrestige -= ResetController_OnReset;
+      FindObjectOfType<PrestigeModule>().Controller.OnPrestige -= Prestige_OnPrestige;
       FindObjectOfType<GameStateModule>().FtueStateController.RegisterFirstTimeFlowStep(FtueStateController.EFirstTimeFlowStep.Press_popUp_2_3);
     }
 

@@ -25,21 +25,21 @@ namespace com.RalleVel.DeathTycoon
         {
             if (FindObjectOfType<PrestigeModule>() != null)
             {
-                FindObjectOfType<PrestigeModule>().Controller.OnPrestigeAvailable -= ResetController_OnCanReset;
+                FindObjectOfType<PrestigeModule>().Controller.OnPrestigeAvailable -= Prestige_OnPrestigeAvailable;
             }
             ViewManager.OnScreenBeforeChange -= ViewManager_OnScreenBeforeChange;
         }
 
         void Start()
         {
-            FindObjectOfType<PrestigeModule>().Controller.OnPrestigeAvailable += ResetController_OnCanReset;
+            FindObjectOfType<PrestigeModule>().Controller.OnPrestigeAvailable += Prestige_OnPrestigeAvailable;
         }
 
-        private void ResetController_OnCanReset()
+        private void Prestige_OnPrestigeAvailable()
         {
             // The handler unsubscribes right away, so the notice appears at most once for each
             // component's lifetime.
-            FindObjectOfType<PrestigeModule>().Controller.OnPrestigeAvailable -= ResetController_OnCanReset;
+            FindObjectOfType<PrestigeModule>().Controller.OnPrestigeAvailable -= Prestige_OnPrestigeAvailable;
             if (ViewManager.CurrentScreen == ViewManager.EScreen.boxing_bag || ViewManager.CurrentScreen == ViewManager.EScreen.drum)
             {
                 ViewManager.OnScreenBeforeChange += ViewManager_OnScreenBeforeChange;

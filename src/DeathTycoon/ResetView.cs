@@ -102,7 +102,7 @@ namespace com.RalleVel.DeathTycoon
 		{
 			if (FindObjectOfType<PrestigeModule>() != null)
 			{
-				Prestige.OnPrestigeAvailable -= ResetController_OnCanReset;
+				Prestige.OnPrestigeAvailable -= Prestige_OnPrestigeAvailable;
 			}
 
 			LocalizationManager.OnLocalizeEvent -= LocalizationManager_OnLocalizeEvent;
@@ -135,7 +135,7 @@ namespace com.RalleVel.DeathTycoon
 			}
 		}
 
-		private void ResetController_OnCanReset()
+		private void Prestige_OnPrestigeAvailable()
 		{
 			_notifyIcon.gameObject.SetActive(true);
 		}
@@ -162,7 +162,7 @@ namespace com.RalleVel.DeathTycoon
 			_notifyIcon.gameObject.SetActive(Prestige.PrestigeAvailable);
 			// Both subscriptions are removed in OnDestroy. PrestigeModule is checked first
 			// because it may already be destroyed at that point.
-			Prestige.OnPrestigeAvailable += ResetController_OnCanReset;
+			Prestige.OnPrestigeAvailable += Prestige_OnPrestigeAvailable;
 			LocalizationManager.OnLocalizeEvent += LocalizationManager_OnLocalizeEvent;
 		}
 
