@@ -26,7 +26,7 @@ namespace com.RalleVel.DeathTycoon
             // example during scene teardown.
             if (HardCurrencyView != null)
             {
-                HardCurrencyView.OnCurrencyChange -= EconomyController_OnHardCurrencyChange;
+                HardCurrencyView.OnCurrencyChange -= HardCurrencyView_OnCurrencyChange;
             }
         }
 
@@ -34,7 +34,7 @@ namespace com.RalleVel.DeathTycoon
         {
             if (HardCurrencyView != null)
             {
-                HardCurrencyView.OnCurrencyChange -= EconomyController_OnHardCurrencyChange;
+                HardCurrencyView.OnCurrencyChange -= HardCurrencyView_OnCurrencyChange;
             }
         }
 
@@ -47,7 +47,7 @@ namespace com.RalleVel.DeathTycoon
             {
                 SetHardCurrencyText();
 
-                HardCurrencyView.OnCurrencyChange += EconomyController_OnHardCurrencyChange;
+                HardCurrencyView.OnCurrencyChange += HardCurrencyView_OnCurrencyChange;
             }
         }
 
@@ -59,10 +59,10 @@ namespace com.RalleVel.DeathTycoon
         {
             SetHardCurrencyText();
 
-            HardCurrencyView.OnCurrencyChange += EconomyController_OnHardCurrencyChange;
+            HardCurrencyView.OnCurrencyChange += HardCurrencyView_OnCurrencyChange;
         }
 
-        private void EconomyController_OnHardCurrencyChange()
+        private void HardCurrencyView_OnCurrencyChange()
         {
             SetHardCurrencyText();
         }

@@ -24,7 +24,7 @@ namespace com.RalleVel.DeathTycoon
         {
             if (SoftCurrencyView != null)
             {
-                SoftCurrencyView.OnCurrencyChange -= EconomyController_OnSoftCurrencyChange;
+                SoftCurrencyView.OnCurrencyChange -= SoftCurrencyView_OnCurrencyChange;
             }
         }
 
@@ -32,7 +32,7 @@ namespace com.RalleVel.DeathTycoon
         {
             if (SoftCurrencyView != null)
             {
-                SoftCurrencyView.OnCurrencyChange -= EconomyController_OnSoftCurrencyChange;
+                SoftCurrencyView.OnCurrencyChange -= SoftCurrencyView_OnCurrencyChange;
             }
         }
 
@@ -45,7 +45,7 @@ namespace com.RalleVel.DeathTycoon
             {
                 SetSoftCurrencyText();
 
-                SoftCurrencyView.OnCurrencyChange += EconomyController_OnSoftCurrencyChange;
+                SoftCurrencyView.OnCurrencyChange += SoftCurrencyView_OnCurrencyChange;
             }
         }
 
@@ -57,10 +57,10 @@ namespace com.RalleVel.DeathTycoon
         {
             SetSoftCurrencyText();
 
-            SoftCurrencyView.OnCurrencyChange += EconomyController_OnSoftCurrencyChange;
+            SoftCurrencyView.OnCurrencyChange += SoftCurrencyView_OnCurrencyChange;
         }
 
-        private void EconomyController_OnSoftCurrencyChange()
+        private void SoftCurrencyView_OnCurrencyChange()
         {
             SetSoftCurrencyText();
         }
