@@ -102,6 +102,9 @@ namespace com.RalleVel.GameFramework.IdleGenerators
             SetEquations();
         }
 
+        /// <summary>
+        /// With no generators the minimum falls back to 0 rather than uint.MaxValue.
+        /// </summary>
         private uint GetCurrentMinLevel()
         {
             uint minLevel = uint.MaxValue;
@@ -132,19 +135,7 @@ namespace com.RalleVel.GameFramework.IdleGenerators
 
         public void SetMinLevel()
         {
-            uint minLevel = uint.MaxValue;
-            for (int i = 0; i < GeneratorsController.Instance.Generators.Length; i++)
-            {
-                if (GeneratorsController.Instance.Generators[i].Level < minLevel)
-                {
-                    minLevel = GeneratorsController.Instance.Generators[i].Level;
-                }
-            }
-            // With no generators the minimum falls back to 0 rather than uint.MaxValue.
-            if (minLevel == uint.MaxValue)
-            {
-                minLevel = 0;
-            }
+            uint minLevel = GetCurrentMinLevel();
             if (minLevel != _minLevel)
             {
                 uint previousMinLevel = _minLevel;
