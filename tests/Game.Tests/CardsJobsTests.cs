@@ -59,6 +59,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARateCardShortensItsGeneratorsCycle()
+        {
+            WithGems(0);
+            float rate = HostGame.Generator(0).Rate;
+            var game = WithGems(0, Owned("Mourner", 1, 1));
+
+            // Rate is seconds a cycle: the card's +20% takes a fifth off it.
+            Assert.Equal(rate * 0.8f, HostGame.Generator(0).Rate, 5);
+            game.Do("tap CardsButton SwitchCardsView", "wait 0.5", "tap InteractableCardPanel(Clone)#1 ShowCardInfo", "wait 0.5");
+            Assert.Contains("Card.Mourner.Name | 1 | 1/2 | Card.Mourner.Sentence | Mechanic.GeneratorRateMultiplier.Description | +20%", game.Do("show"));
+        }
+
+        [Fact]
         public void UpgradingACardWithoutEnoughGemsOffersGemsAndKeepsTheCard()
         {
             var game = WithGems(5, Owned("Gravedigger", 1, 3));
