@@ -144,6 +144,7 @@ namespace com.RalleVel.DeathTycoon
             {
                 _currentDeal = _starterDeal;
                 _currentDealEndTime = Time.time + _currentDeal.DealDuration;
+                _nextDealTime = _currentDealEndTime + _timeBetweenDeals;
                 _context.Persistence.SaveAsync();
             }
             else

@@ -100,6 +100,12 @@ namespace Game.Tests
             game.Do("wait 2.5");
             Assert.Contains("Map.Tutorial.1", game.Do("show"));
             Assert.Equal(FtueStateController.EFirstTimeFlowStep.Show_popUp_2, game.Load<GameStateSaveData>("GameStateModule").CurrentFirstTimeFlowStep);
+
+            // The first quit schedules the new deal after the starter deal's end and the time between deals.
+            DealsController deals = HostGame.Find<DealsModule>().Controller;
+            int due = deals.CurrentDeal.DealDuration + deals.TimeBetweenDeals;
+            game.Do("quit");
+            Assert.InRange(UTNotifications.Manager.Instance.ScheduledNotifications.Single(n => n.id == NotificationsController.NEW_DEAL_NOTIFICATION_ID).triggerInSeconds, due - 60, due);
         }
 
         [Fact]
