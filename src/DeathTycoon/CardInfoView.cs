@@ -30,8 +30,8 @@ namespace com.RalleVel.DeathTycoon
 		private CardInfoScreen _screen;
 
 		/// <summary>
-		/// Loads the screen from Resources only when none exists. The stored handlers are attached
-		/// on every read of this property, not only on creation.
+		/// Loads the screen from Resources only when none exists, and attaches the stored handlers
+		/// to it then.
 		/// </summary>
 		public CardInfoScreen Screen
 		{
@@ -42,9 +42,9 @@ namespace com.RalleVel.DeathTycoon
 					CardInfoScreen original = Resources.Load<CardInfoScreen>("CardInfoScreen");
 					_screen = UnityEngine.Object.Instantiate(original, base.Transform);
 					_screen.Setup(this);
+					_screen.OnShow += this._onShow;
+					_screen.OnHide += this._onHide;
 				}
-				_screen.OnShow += this._onShow;
-				_screen.OnHide += this._onHide;
 				return _screen;
 			}
 		}

@@ -9,12 +9,8 @@ namespace com.RalleVel.DeathTycoon
     public class MissionData
     {
         private string _modelKey;
-        /// <summary>
-        /// Stored as uint, so fractional or negative controller values are truncated or wrap when
-        /// saved.
-        /// </summary>
-        private uint _completeValue;
-        private uint _progress;
+        private double _completeValue;
+        private double _progress;
         private bool _cycled;
 
         [Key(0)]
@@ -30,7 +26,7 @@ namespace com.RalleVel.DeathTycoon
             }
         }
         [Key(1)]
-        public uint CompleteValue
+        public double CompleteValue
         {
             get
             {
@@ -42,7 +38,7 @@ namespace com.RalleVel.DeathTycoon
             }
         }
         [Key(2)]
-        public uint Progress
+        public double Progress
         {
             get
             {
@@ -73,8 +69,8 @@ namespace com.RalleVel.DeathTycoon
         public MissionData(Mission mission)
         {
             _modelKey = mission.Model.Key;
-            _completeValue = (uint)mission.CompleteConditionController.CompleteValue;
-            _progress = (uint)mission.CompleteConditionController.Progress;
+            _completeValue = mission.CompleteConditionController.CompleteValue;
+            _progress = mission.CompleteConditionController.Progress;
             _cycled = mission.Cycled;
         }
     }

@@ -48,11 +48,9 @@ namespace com.RalleVel.DeathTycoon
 					var screenPrefab = Resources.Load<NoHardCurrencyScreen>("NoHardCurrencyScreen");
 					_screen = Instantiate(screenPrefab, Transform);
 					_screen.Setup(this);
+					_screen.OnShow += _onShow;
+					_screen.OnHide += _onHide;
 				}
-				// Runs on every Screen access, so stored handlers are added again each time and
-				// can fire more than once.
-				_screen.OnShow += _onShow;
-				_screen.OnHide += _onHide;
 				return _screen;
 			} 
 		}	

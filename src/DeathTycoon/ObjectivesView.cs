@@ -24,8 +24,8 @@ namespace com.RalleVel.DeathTycoon
         private ObjectivesScreen _screen;
 
         /// <summary>
-        /// Loads and sets up the screen only when none exists; every get also subscribes the stored
-        /// handlers again, so repeated access on one instance adds duplicate subscriptions.
+        /// Loads and sets up the screen only when none exists, and subscribes the stored handlers
+        /// to it then.
         /// </summary>
         public ObjectivesScreen Screen
         {
@@ -36,10 +36,10 @@ namespace com.RalleVel.DeathTycoon
                     ObjectivesScreen prefab = Resources.Load<ObjectivesScreen>("ObjectivesScreen");
                     _screen = Instantiate(prefab, Transform);
                     _screen.Setup(this);
-                }
 
-                _screen.OnShow += _onShow;
-                _screen.OnHide += _onHide;
+                    _screen.OnShow += _onShow;
+                    _screen.OnHide += _onHide;
+                }
                                 
                 return _screen;
             }

@@ -60,10 +60,10 @@ namespace com.RalleVel.DeathTycoon
                     OfflineRewardScreen resource = Resources.Load<OfflineRewardScreen>("OfflineRewardScreen");
                     _screen = Instantiate(resource, Transform);
                     _screen.Setup(this);
-                }
 
-                _screen.OnShow += _onShow;
-                _screen.OnHide += _onHide;
+                    _screen.OnShow += _onShow;
+                    _screen.OnHide += _onHide;
+                }
 
                 return _screen;
             }

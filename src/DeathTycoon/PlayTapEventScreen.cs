@@ -165,6 +165,7 @@ namespace com.RalleVel.DeathTycoon
             {
                 double tapValue = _tapEvent.Tap();
                 SetTapEventValues();
+                SetTimeLeft();
                 TapEffects(tapValue);
             }
         }

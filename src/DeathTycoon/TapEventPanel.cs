@@ -173,6 +173,7 @@ namespace com.RalleVel.DeathTycoon
                 double tapValue = _tapEvent.Tap();
 
                 SetTapEventValues();
+                SetTimeLeft();
                 TapEffects(tapValue);
             }
         }

@@ -43,7 +43,11 @@ namespace Game.Tests
             Assert.Contains($"[StartTapEventScreen(Clone)] <size=70><color=#F7DA00FF>TapEvent.{key}.Name", game.Do("show"));
             game.Do("tap StartTapEventScreen(Clone)/_confirmButton Confirm", "wait 0.5");
             Assert.Contains($"[{key}(Clone)]", game.Do("show"));
-            game.Do(Enumerable.Repeat($"tap {key}(Clone) Tap", 4).ToArray());
+            game.Do(Enumerable.Repeat($"tap {key}(Clone) Tap", 3).ToArray());
+            // Before the next frame, the fourth tap's screen shows the time left, not the whole duration.
+            var playing = HostGame.Find<PlayTapEventScreen>();
+            playing.Tap();
+            Assert.Equal(TapEvents.TimeLeft, playing.GetComponentsInChildren<UnityEngine.UI.Slider>().Single().value);
             Assert.Equal(4, tapEvent.TapsCounter);
 
             game.Do("wait 7");
@@ -69,7 +73,7 @@ namespace Game.Tests
             SaveMissions(game, TimeHelper.GetTimestamp() + 3600, false, ("Improvements", 2, 0), ("Prestiges", 1, 1), ("FlyingMonsters", 1, 1));
             game.Start().Do("wait 1.5", "tap ImprovesButton SwitchUpgradesView", "wait 1", "tap ImprovePanel(Clone)/_purchaseButton Purchase");
             Assert.False(Missions.CurrentMissions[0].Completed);
-            Assert.Equal(1u, game.Load<DailyMissionsSaveData>("DailyMissionsModule").CurrentMissions[0].Progress);
+            Assert.Equal(1d, game.Load<DailyMissionsSaveData>("DailyMissionsModule").CurrentMissions[0].Progress);
 
             game.Do("tap ImprovesScreen(Clone)/_improveAllButton ImproveAll", "tap ImprovesScreen(Clone) Hide", "wait 1");
             Assert.True(Missions.CurrentMissions[0].Completed);
@@ -99,6 +103,21 @@ namespace Game.Tests
             Assert.True(saved.CurrentMissions[0].Cycled);
             Assert.Equal(3, saved.CurrentMissions.Select(m => m.ModelKey).Distinct().Count());
             Assert.Same(Missions.GetMissionByKey(saved.CurrentMissions[0].ModelKey), Missions.CurrentMissions[0].Model);
+        }
+
+        [Fact]
+        public void AnIncomeMissionPastFourBillionASecondIsSavedAsItIs()
+        {
+            var game = HostGame.Seeded(1e6, 0, HostGame.Tutorials, 100000, 100000, 100000);
+            // 2000 prestige currency multiplies the income by 100.
+            game.Save("EconomyModule", new com.RalleVel.GameFramework.Economy.EconomySaveData { CurrenciesValues = new[] { 1e6, 0, 2000.0 } });
+            SaveMissions(game, TimeHelper.GetTimestamp() + 3600, false, ("Income", 2, 0), ("Prestiges", 1, 0), ("FlyingMonsters", 1, 0));
+            game.Start().Do("wait 1.5", "tap ImprovesButton SwitchUpgradesView", "wait 1", "tap ImprovePanel(Clone)/_purchaseButton Purchase");
+            double income = HostGame.Find<com.RalleVel.GameFramework.Generators.GeneratorsModule>().Controller.TotalPowerPerSecond;
+            Assert.True(income > uint.MaxValue);
+
+            game.Do("quit");
+            Assert.Equal(income, game.Load<DailyMissionsSaveData>("DailyMissionsModule").CurrentMissions[0].Progress);
         }
 
         [Fact]

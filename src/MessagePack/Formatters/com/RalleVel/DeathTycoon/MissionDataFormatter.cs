@@ -24,9 +24,8 @@ namespace MessagePack.Formatters.com.RalleVel.DeathTycoon
             // The count 4 must match the four writes below.
             offset += global::MessagePack.MessagePackBinary.WriteFixedArrayHeaderUnsafe(ref bytes, offset, 4);
             offset += formatterResolver.GetFormatterWithVerify<string>().Serialize(ref bytes, offset, value.ModelKey, formatterResolver);
-            // CompleteValue and Progress are unsigned, so negative values cannot be stored.
-            offset += global::MessagePack.MessagePackBinary.WriteUInt32(ref bytes, offset, value.CompleteValue);
-            offset += global::MessagePack.MessagePackBinary.WriteUInt32(ref bytes, offset, value.Progress);
+            offset += global::MessagePack.MessagePackBinary.WriteDouble(ref bytes, offset, value.CompleteValue);
+            offset += global::MessagePack.MessagePackBinary.WriteDouble(ref bytes, offset, value.Progress);
             offset += global::MessagePack.MessagePackBinary.WriteBoolean(ref bytes, offset, value.Cycled);
             return offset - startOffset;
         }
@@ -47,8 +46,8 @@ namespace MessagePack.Formatters.com.RalleVel.DeathTycoon
             offset += readSize;
 
             string __ModelKey__ = default(string);
-            uint __CompleteValue__ = default(uint);
-            uint __Progress__ = default(uint);
+            double __CompleteValue__ = default(double);
+            double __Progress__ = default(double);
             bool __Cycled__ = default(bool);
             
             for (int i = 0; i < length; i++)
@@ -59,10 +58,11 @@ namespace MessagePack.Formatters.com.RalleVel.DeathTycoon
                         __ModelKey__ = formatterResolver.GetFormatterWithVerify<string>().Deserialize(bytes, offset, formatterResolver, out readSize);
                         break;
                     case 1:
-                        __CompleteValue__ = global::MessagePack.MessagePackBinary.ReadUInt32(bytes, offset, out readSize);
+                        // Also reads the unsigned integers that older saves hold.
+                        __CompleteValue__ = global::MessagePack.MessagePackBinary.ReadDouble(bytes, offset, out readSize);
                         break;
                     case 2:
-                        __Progress__ = global::MessagePack.MessagePackBinary.ReadUInt32(bytes, offset, out readSize);
+                        __Progress__ = global::MessagePack.MessagePackBinary.ReadDouble(bytes, offset, out readSize);
                         break;
                     case 3:
                         __Cycled__ = global::MessagePack.MessagePackBinary.ReadBoolean(bytes, offset, out readSize);
@@ -75,8 +75,7 @@ namespace MessagePack.Formatters.com.RalleVel.DeathTycoon
                 offset += readSize;
             }
 
-            // For example, a 1-byte header, a 3-byte key, two 1-byte small uints and a bool give
-            // 7.
+            // For example, a 1-byte header, a 3-byte key, two 9-byte doubles and a bool give 23.
             readSize = offset - startOffset;
             
             var result = new global::com.RalleVel.DeathTycoon.MissionData();
